@@ -1,0 +1,39 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using melritec.unity.pirates.playerData;
+
+namespace melritec.unity.pirates.units
+{
+    public class TowerCannon : Tower
+    {
+        protected override void DestroyTarget()
+        {
+            curHealth = 0;
+            Mission.Instance.CheckMissionStatus();
+
+            Instantiate(Effects.Instance.buildingExplosion, gameObject.transform.position, Quaternion.identity);
+            Instantiate(PrefabsLibrary.Instance.TowerDebrisPrefabs[(int)TowerTypes.TowerCannon].BuildingDebris[level - 1], transform.position, Quaternion.identity);  
+            aniMgr.Death();
+
+            OnDeath();
+
+            gameObject.transform.parent.transform.parent.gameObject.animation.Play("Building destroy");
+            StartCoroutine(WaitAnimation(gameObject.transform.parent.transform.parent.gameObject.animation["Building destroy"].length));
+
+            AudioManager.Instance.Play(AudioManager.Instance.ShipDestroySound);
+        }
+
+        IEnumerator WaitAnimation(float animationTime)
+        {
+            yield return new WaitForSeconds(animationTime);
+            Destroy(gameObject.transform.parent.transform.parent.gameObject);
+        }
+
+        protected override void ShowHitEffect(GameObject target)
+        {
+            GameObject hit = Instantiate(Effects.Instance.cannonTowerHitEffect, target.transform.position, Quaternion.identity) as GameObject;
+            Destroy(hit, 3);
+        }
+    }
+}

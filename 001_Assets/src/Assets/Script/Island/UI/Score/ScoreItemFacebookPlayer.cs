@@ -1,0 +1,10 @@
+using melritec.unity.pirates.playerData;
+using UnityEngine;
+
+namespace melritec.unity.pirates.island
+{
+    public class ScoreItemFacebookPlayer : ScoreItemPlayer
+    {
+        public UITexture FacebookIcon;
+    }
+}

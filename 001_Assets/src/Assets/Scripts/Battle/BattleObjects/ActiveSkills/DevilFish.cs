@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates.Battle.BattleObjects.ActiveSkills
+{
+    public class DevilFish : MonoBehaviour
+    {
+        public GameObject ParentRoot;
+    }
+}

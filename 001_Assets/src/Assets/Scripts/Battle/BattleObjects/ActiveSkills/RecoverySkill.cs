@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates.Battle.BattleObjects.ActiveSkills
+{
+    internal class RecoverySkill : RestoreHPSkill
+    {
+        public override void Use(BattleObject target, Sfs2X.Entities.Data.ISFSObject data)
+        {
+            base.Use(target, data);
+
+            AudioManager.Instance.Play(AudioManager.Instance.ActiveSkillsSounds[6]);
+        }
+    }
+}

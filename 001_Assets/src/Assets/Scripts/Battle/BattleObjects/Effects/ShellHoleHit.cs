@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates.Battle.BattleObjects.Effects
+{
+	public class ShellHoleHit : MonoBehaviour
+	{
+		public GameObject HitPrefab;
+	}
+}

@@ -1,0 +1,7 @@
+namespace melritec.unity.pirates.replay {
+    public class ReplayKitIOS {
+        public ReplayKitIOS() {
+            
+        }
+    }
+}

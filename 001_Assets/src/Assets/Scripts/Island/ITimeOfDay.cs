@@ -1,0 +1,9 @@
+namespace melritec.unity.pirates.island
+{
+	public interface ITimeOfDay
+	{
+		void OnDayStart();
+
+		void OnNightStart();
+	}
+}

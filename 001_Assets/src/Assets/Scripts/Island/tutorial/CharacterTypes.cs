@@ -1,0 +1,8 @@
+namespace melritec.unity.pirates.island.tutorial
+{
+    public enum CharacterTypes
+    {
+        PirateMan,
+        PirateWoman
+    }
+}

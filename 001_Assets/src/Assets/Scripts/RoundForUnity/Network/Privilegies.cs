@@ -1,0 +1,4 @@
+public class PrivilegeManager
+{
+    public const int CHAT_BANNED = 1;
+}

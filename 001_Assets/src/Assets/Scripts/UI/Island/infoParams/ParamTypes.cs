@@ -1,0 +1,13 @@
+namespace melritec.unity.pirates.ui.island.infoParams
+{
+	public enum ParamTypes
+	{
+		Body,
+		GunPowder,
+		Cannons,
+		Sail,
+		HealPower,
+		PassiveSkill,
+		Max
+	}
+}

@@ -1,0 +1,10 @@
+using melritec.unity.pirates.playerData;
+
+namespace melritec.unity.pirates.wheelOgFortune
+{
+	public enum CurrencyType
+	{
+		Free,
+		Crystals
+	}
+}

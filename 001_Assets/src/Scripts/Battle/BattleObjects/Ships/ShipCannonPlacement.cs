@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates.Battle.BattleObjects.Ships
+{
+	public class ShipCannonPlacement : MonoBehaviour
+	{
+		public ShootShip.ShootingPos[] CannonPlacements;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates.Battle.BattleObjects.Ships
+{
+	public class ShipSailsPlacement : MonoBehaviour
+	{
+		public Renderer SailsRenderer;
+	}
+}

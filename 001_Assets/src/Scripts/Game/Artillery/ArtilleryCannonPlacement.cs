@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates
+{
+	public class ArtilleryCannonPlacement : UnitCannonPlacement
+	{
+		public GameObject FireEffect;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates
+{
+	public class UnitCannonPlacement : MonoBehaviour
+	{
+		public Unit.ShootingPos[] CannonPlacements;
+	}
+}

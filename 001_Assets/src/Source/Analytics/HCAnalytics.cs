@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates
+{
+	public class HCAnalytics 
+	{
+	
+	}
+
+}

@@ -1,0 +1,16 @@
+using Sfs2X.Entities.Data;
+
+namespace melritec.unity.pirates.playerData.tables.structures {
+	public class CannonTowerUpgradesData : BaseUpgradesData
+	{
+		public int Damage;
+		public int AttackRange;
+		
+		public CannonTowerUpgradesData(SFSObject data, int level)
+			: base(StructureTypes.CannonTower, level, data.GetInt("health"), data.GetInt("buildTimeSeconds"), data.GetInt("buildCost"), data.GetInt("portLevel"), ResourceTypes.Gold)
+		{
+			AttackRange = data.GetInt("attackRange");
+			Damage = data.GetInt("damage");
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace melritec.unity.pirates.playerData
+{
+    public class ScoreDataBase
+    {
+    }
+}
