@@ -1,0 +1,1 @@
+namespace MiniJSON { public static class Json {} }

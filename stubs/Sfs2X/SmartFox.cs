@@ -1,0 +1,1 @@
+namespace Sfs2X { public class SmartFox {} }
