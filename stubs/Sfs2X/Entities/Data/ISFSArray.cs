@@ -1,0 +1,32 @@
+// Stand-in for Sfs2X.Entities.Data.ISFSArray (SmartFoxServer 2X client): see SFSArray.
+using System.Collections;
+
+namespace Sfs2X.Entities.Data
+{
+    public interface ISFSArray : IEnumerable
+    {
+        int Size();
+        int Count { get; }
+        bool GetBool(int index);
+        byte GetByte(int index);
+        short GetShort(int index);
+        int GetInt(int index);
+        long GetLong(int index);
+        float GetFloat(int index);
+        double GetDouble(int index);
+        string GetUtfString(int index);
+        string GetText(int index);
+        ISFSObject GetSFSObject(int index);
+        void AddBool(bool value);
+        void AddByte(byte value);
+        void AddShort(short value);
+        void AddInt(int value);
+        void AddLong(long value);
+        void AddFloat(float value);
+        void AddDouble(double value);
+        void AddUtfString(string value);
+        void AddText(string value);
+        void AddSFSObject(ISFSObject value);
+        void AddSFSArray(ISFSArray value);
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.Screen (Unity engine): a fixed-size screen, settable.
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        public static int width { get; set; } = 1280;
+        public static int height { get; set; } = 720;
+        public static int sleepTimeout { get; set; }
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+}

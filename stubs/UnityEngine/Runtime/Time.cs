@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.Time (Unity engine): clock values advanced by EngineLoop.Step.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float realtimeSinceStartup { get; private set; }
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; private set; }
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
+            realtimeSinceStartup += dt;
+        }
+
+        internal static void Reset()
+        {
+            time = deltaTime = realtimeSinceStartup = 0f;
+            timeScale = 1f;
+            frameCount = 0;
+        }
+    }
+}
