@@ -1,4 +1,6 @@
 using UnityEngine;
+using melritec.unity.pirates;
+using static melritec.unity.pirates.quests.QuestsData;
 
 public class QuestsIconController : MonoBehaviour
 {

@@ -4,6 +4,6 @@ namespace melritec.unity.pirates
 {
 	public class UnitCannonPlacement : MonoBehaviour
 	{
-		public Unit.ShootingPos[] CannonPlacements;
+		public Battle.BattleObjects.Ships.ShootShip.ShootingPos[] CannonPlacements;
 	}
 }

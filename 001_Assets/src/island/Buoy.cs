@@ -126,7 +126,7 @@ namespace melritec.unity.pirates.island
 
             BuoyNeighborsList.Clear();
 
-            Vector3[] neighbors = MapManager.Instance.GetCellNeighbors(p);
+            Vector3[] neighbors = MapManager.Instance.GetCellNeighbors(p, 1);
 
             foreach (IslandBuilding building in IslandManager.Instance.BuildingsInScene.Values)
             {                
@@ -162,7 +162,7 @@ namespace melritec.unity.pirates.island
 
             BuoyNeighborsList.Clear();
 
-            Vector3[] neighbors = MapManager.Instance.GetCellNeighbors(MapPosition);
+            Vector3[] neighbors = MapManager.Instance.GetCellNeighbors(MapPosition, 1);
 
             foreach (IslandBuilding building in IslandManager.Instance.BuildingsInScene.Values)
             {
@@ -196,7 +196,7 @@ namespace melritec.unity.pirates.island
             }
             BuoyNeighborsList.Clear();
 
-            Vector3[] neighbors = MapManager.Instance.GetCellNeighbors(MapPosition);
+            Vector3[] neighbors = MapManager.Instance.GetCellNeighbors(MapPosition, 1);
 
             foreach (Buoy buoy in buoyList)
             {                

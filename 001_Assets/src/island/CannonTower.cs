@@ -13,7 +13,7 @@ namespace melritec.unity.pirates.island
         private static List<CannonTowerUpgradesData> m_CannonTowerUpgradesData;
         private CannonTowerUpgradesData m_CurrentUpgrade;
 
-        public Unit.ShootingPos[] ShootPositions;
+        public Battle.BattleObjects.Ships.ShootShip.ShootingPos[] ShootPositions;
         public float ShootAdditionalHeight = 0f;
         public GameObject TowerObj;
         public GameObject CannonBall;

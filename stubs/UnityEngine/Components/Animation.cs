@@ -49,6 +49,7 @@ namespace UnityEngine
         public void Stop() { }
         public void Stop(string name) { }
         public void Rewind() { }
+        public System.Collections.IEnumerator GetEnumerator() { return m_states.Values.GetEnumerator(); }
     }
 
     public class AnimationState

@@ -8,6 +8,8 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         public void Play() { }
+        public void PlayScheduled(double time) { }
+        public void PlayDelayed(float delay) { }
         public void Stop() { }
     }
 }

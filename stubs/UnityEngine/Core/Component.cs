@@ -10,6 +10,7 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject.transform; } }
         public Animation animation { get { return m_gameObject.GetComponent<Animation>(); } }
+        public Renderer renderer { get { return m_gameObject.GetComponent<Renderer>(); } }
         public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 
         internal override string GetName() { return m_gameObject != null ? m_gameObject.name : base.GetName(); }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW (Unity engine): performs the request for the caller's http(s)/file URL; its results wait for the answer, so a coroutine that yields it goes on with it.
+// Stand-in for UnityEngine.WWW (Unity engine): performs the request for the caller's http(s)/file URL; its results wait for the answer, so a coroutine that yields it goes on with it; an image's texture is a blank placeholder, as all art.
 using System;
 using System.Collections;
 using System.IO;
@@ -44,5 +44,6 @@ namespace UnityEngine
         public string error { get { return isDone && m_task.IsFaulted ? m_task.Exception.InnerException.Message : null; } }
         public byte[] bytes { get { return isDone && m_task.Status == TaskStatus.RanToCompletion ? m_task.Result : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+        public Texture2D texture { get { return new Texture2D(); } }
     }
 }

@@ -41,7 +41,7 @@ namespace melritec.unity.pirates.island
             }
         }
 
-        public Unit.ShootingPos[] ShootPositions;
+        public Battle.BattleObjects.Ships.ShootShip.ShootingPos[] ShootPositions;
         public float ShootAdditionalHeight;
         public GameObject TowerObj;
         public GameObject CannonBall;

@@ -254,7 +254,7 @@ namespace melritec.unity.pirates.Battle.Mission
             UIResultScreen resultScreen = FindObjectOfType<UIResultScreen>();
             if (resultScreen != null)
             {
-                TutorialUtils.Instance.ShowGUITutorialArrow(resultScreen.OkButton.gameObject);
+                TutorialUtils.Instance.ShowGUITutorialArrow(resultScreen.OkButton.gameObject, RelativeDirections.Top);
             }
 
             if (!AnalyticsEvents.EventCalled(AnalyticsEvents.AnalyticsEventTypes.TutorialFinishSingleBattle))

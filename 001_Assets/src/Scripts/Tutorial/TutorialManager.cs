@@ -3,7 +3,7 @@ using melritec.unity.analytics;
 using melritec.unity.localnotifications;
 using melritec.unity.pirates.Battle.BattleObjects.Ships;
 using melritec.unity.pirates.playerData;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.timer;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.ui.island.shipShop;
@@ -123,8 +123,8 @@ namespace melritec.unity.pirates.island.tutorial
         private bool m_RepairShipAnalyticsSend = false;
         private bool m_PlaceUnitSend = false;
 
-        private Unit m_SelectableUnit;
-        private Unit m_AttackTarget;
+        private Ship m_SelectableUnit;
+        private Ship m_AttackTarget;
 
         private bool m_UpgradeShipTutorialGirlWasShowed
 

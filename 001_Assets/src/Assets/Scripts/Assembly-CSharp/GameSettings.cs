@@ -404,7 +404,7 @@ namespace melritec.unity.pirates
                     if (account_data != null)
                     {
                         m_Player.PlayerCharacter = new melritec.unity.pirates.playerData.CharacterData(account_data,false);
-                        m_Player.PlayerResources = new global::Resources(account_data);
+                        m_Player.PlayerResources = new Resources(account_data);
                         m_Player.MaxPlayerResourcesAmount = new MaxResourcesAmount(account_data);
                     }
                     else
@@ -567,7 +567,7 @@ namespace melritec.unity.pirates
                         {
                             PlayerStartedTutorial playerStartedTutorial = TutorialManager.PlayerStartedToPlay(TutorialManager.TutorialType);
 
-                            if (playerStartedTutorial.TutorialType == TutorialManager.TutorialTypes.TrialTutorial)
+                            if (playerStartedTutorial.TutorialType == TutorialManager.TutorialTypes.StartsWithBattle)
                             {
                                 if (playerStartedTutorial.StartTutorialBattle)
                                 {

@@ -52,5 +52,9 @@ namespace melritec.unity.pirates {
             return new Resources(resourceA.Gold - resourceB.Gold, resourceA.Rum - resourceB.Rum,
                 resourceA.Builders - resourceB.Builders, resourceA.CrystalMoney - resourceB.CrystalMoney, resourceA.Trophy - resourceB.Trophy);
         }
+
+        public static UnityEngine.Object Load(string path) { return UnityEngine.Resources.Load(path); }
+        public static void UnloadAsset(UnityEngine.Object asset) { UnityEngine.Resources.UnloadAsset(asset); }
+        public static UnityEngine.AsyncOperation UnloadUnusedAssets() { return UnityEngine.Resources.UnloadUnusedAssets(); }
     }
 }

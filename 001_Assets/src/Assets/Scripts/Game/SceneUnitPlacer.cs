@@ -57,7 +57,7 @@ namespace melritec.unity.pirates
             if (Battle.Inputs.InputManager.Instance != null)
                 m_HexController = Battle.Inputs.InputManager.Instance.HexController;
             else
-                m_HexController = InputManager.Instance.HexManager;
+                m_HexController = ui.island.InputManager.Instance.HexManager;
         }
 
         protected virtual void Update()

@@ -147,7 +147,7 @@ namespace melritec.unity.pirates
 
         public void SetExp(int exp, int level)
         {
-            if (level < melritec.unity.pirates.playerData.PlayerTables.MaxHeroLevel)
+            if (level < PlayerTables.MaxHeroLevel)
             {
                 int charLevel = PlayerTables.GetHeroExpToLevel(level);
                 int charNextLevel = PlayerTables.GetHeroExpToLevel(level + 1);
@@ -172,7 +172,7 @@ namespace melritec.unity.pirates
 
         public void SetExpAnim(int exp, int newExp)
         {
-            if (m_CurLevel >= melritec.unity.pirates.playerData.PlayerTables.MaxHeroLevel)
+            if (m_CurLevel >= PlayerTables.MaxHeroLevel)
             {
                 return;
             }
@@ -199,7 +199,7 @@ namespace melritec.unity.pirates
         public void SetHeroName(string name)
         {
             CharacterName.text = name;
-            if (UIResultScreen.Instance == null)
+            if (FindObjectOfType<Battle.UI.UIResultScreen>() == null)
             {
                 if (CharacterName.localSize.x > 314f)
                 {
@@ -230,26 +230,26 @@ namespace melritec.unity.pirates
         {
             switch (Mission.GameType)
             {
-                case GameTypes.SinglePlayer:
+                case Battle.MissionTypes.SinglePlayer:
                 {
                     Icon.spriteName = "single_hero";
                     Mission.EnemyPlayer.PlayerCharacter.characterName = LocalizationManager.GetText("SingleMissionBossName");
                 }
                     break;
-                case GameTypes.BonusMission:
+                case Battle.MissionTypes.BonusMission:
                 {
                     Icon.spriteName = "bonus_hero";
                         Mission.EnemyPlayer.PlayerCharacter.characterName = LocalizationManager.GetText("BonusMissionBossName");
                 }
                     break;
-                case GameTypes.BossMission:
+                case Battle.MissionTypes.BossMission:
                 {
                     int avarIndex = UnityEngine.Random.Range(1, 3);
                     Icon.spriteName = "boss" + avarIndex;
                         Mission.EnemyPlayer.PlayerCharacter.characterName = LocalizationManager.GetText("BossMissionBossName" + avarIndex);
                 }
                     break;
-                case GameTypes.MultiPlayer:
+                case Battle.MissionTypes.MultiPlayer:
                 {
                     Icon.spriteName = (avatarIndex <= (m_EnemyHeroAvatarNames.Length - 1)
                         ? m_EnemyHeroAvatarNames[avatarIndex]

@@ -11,7 +11,7 @@ using melritec.unity.pirates.Battle.BattleObjects;
 using melritec.unity.pirates.Battle.BattleObjects.Ships;
 using melritec.unity.pirates.map;
 using melritec.unity.pirates.playerData;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.ui.island;
 
 namespace melritec.unity.pirates.island
@@ -823,7 +823,7 @@ namespace melritec.unity.pirates.island
                         unit.sailUpgradeLvl = unitObj.GetInt("sailLevel");
                         unit.bodyUpgradeLvl = unitObj.GetInt("bodyLevel");
                         unit.powderUpgradeLvl = unitObj.GetInt("powderLevel");
-                        unit.health = SceneManager.GetUnitParamWithLevelBonus(UnitInfoParams.Health,ShipUpgrater.GetUpgrade(unit.shipType, UpgradeTypes.Body, unit.bodyUpgradeLvl).Value, unit.level);
+                        unit.health = PlayerTables.GetShipHealthWithLevelBonus(ShipUpgrater.GetUpgrade(unit.shipType, UpgradeTypes.Body, unit.bodyUpgradeLvl).Value, unit.level);
                         unit.currentHealth = unit.health;
                         unit.sailColor = 33;
                         unit.sailDecalColor = 28;
@@ -922,7 +922,7 @@ namespace melritec.unity.pirates.island
                         unit.sailUpgradeLvl = unitObj.GetInt("sailLevel");
                         unit.bodyUpgradeLvl = unitObj.GetInt("bodyLevel");
                         unit.powderUpgradeLvl = unitObj.GetInt("powderLevel");
-                        unit.health = SceneManager.GetUnitParamWithLevelBonus(UnitInfoParams.Health,ShipUpgrater.GetUpgrade(unit.shipType, UpgradeTypes.Body, unit.bodyUpgradeLvl).Value, unit.level);
+                        unit.health = PlayerTables.GetShipHealthWithLevelBonus(ShipUpgrater.GetUpgrade(unit.shipType, UpgradeTypes.Body, unit.bodyUpgradeLvl).Value, unit.level);
                         unit.currentHealth = unit.health;
                         unit.sailColor = 33;
                         unit.sailDecalColor = 28;
@@ -994,10 +994,6 @@ namespace melritec.unity.pirates.island
                     }
 
 
-                    var boss = new MapGeneratorBoss.BossData(bossData);
-                    boss.CurrentHealth = boss.Health;
-                    MapGeneratorBoss.SetBossData(boss);
-
                     ISFSArray ships = data.GetSFSArray("minions_data");
                     foreach (SFSObject unitObj in ships)
                     {
@@ -1012,7 +1008,7 @@ namespace melritec.unity.pirates.island
                         unit.powderUpgradeLvl = unitObj.GetInt("powderLevel");
                         unit.sailColor = 33;
                         unit.sailDecalColor = 28;
-                        unit.health = SceneManager.GetUnitParamWithLevelBonus(UnitInfoParams.Health,ShipUpgrater.GetUpgrade(unit.shipType, UpgradeTypes.Body, unit.bodyUpgradeLvl).Value, unit.level);
+                        unit.health = PlayerTables.GetShipHealthWithLevelBonus(ShipUpgrater.GetUpgrade(unit.shipType, UpgradeTypes.Body, unit.bodyUpgradeLvl).Value, unit.level);
                         unit.currentHealth = unit.health;
                         Mission.EnemyPlayer.AddUnit(unit, false, false);
                     }

@@ -131,7 +131,7 @@ namespace melritec.unity.pirates.island
 
                 BuildingsInScene.Add(bData.Id, structure);
 
-                if (bData.StoredResourceType != ResourcesTypes.None)
+                if (bData.StoredResourceType != BuildingData.StoredResourcesTypes.None)
                 {
                    structure.StoredResourceCount = bData.StoredResourceCount;
                 }

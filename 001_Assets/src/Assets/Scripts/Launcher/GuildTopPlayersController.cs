@@ -312,7 +312,7 @@ namespace melritec.unity.pirates.island
             GuildsInfo[(int)GuildInfoTypes.Players].InfoParam.text = string.Format("{0}/{1}", m_GuildPlayersData.Count, 30);
             
             //Creating onscreen players items for Score type of window
-            GuildPlayersLoader.FillPlayers(m_GuildPlayersData, null, null, null);
+            GuildPlayersLoader.FillPlayers(m_GuildPlayersData, null, null, null, false, true);
 
             if (OnFill != null)
             {
@@ -455,7 +455,7 @@ namespace melritec.unity.pirates.island
                 return;
             }
 
-            if (m_CurGuild.GuildType == ScoreDataGuild.GuildTypes.FreeJoin)  //Guild is of type "money and level limit, no accept required"
+            if (m_CurGuild.GuildType == ScoreDataGuild.GuildTypes.Opened)  //Guild is of type "money and level limit, no accept required"
             {
                 //And now checking if player has enough level
                 if (m_CurGuild.LevelRequire <= GameSettings.Instance.Player.PlayerCharacter.level)

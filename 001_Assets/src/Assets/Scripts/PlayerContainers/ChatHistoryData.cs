@@ -13,7 +13,7 @@ namespace melritec.unity.pirates.playerData
             public int RecepientID;
             public bool IsRead;
 
-            public ChatHistoryMessage(string message, long date, int senderID, int recipientID, bool isRead)
+            public ChatHistoryMessage(string message, long date, int senderID, int recipientID, bool isRead = false)
             {
                 Message = message;
                 Date = date;

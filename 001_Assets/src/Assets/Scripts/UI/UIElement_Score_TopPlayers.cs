@@ -76,8 +76,8 @@ namespace melritec.unity.pirates.island
             TopPlayersLoader.FillPlayers(GameSettings.Instance.Player.PlayerHighScore.PlayerDataList, null,
                 IslandScoreManager.Instance.TopPlayersVisitGuildHandler,
                 data.GetSFSObject("playerRank"),
-                mergeEqualRang: true,
-                addColorTint: false);
+                sort: true,
+                guildPlayers: false);
         }
     }
 }

@@ -4,7 +4,7 @@ using TMPro;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.windows;
 using UnityEngine;
-using melritec.unity.pirates.analytics;
+using melritec.unity.pirates.ui.island;
 using melritec.unity.analytics;
 
 namespace melritec.unity.pirates.island

@@ -184,10 +184,6 @@ namespace melritec.unity.pirates {
             }
         }
 
-        private void SetHealthVal(Unit unit) {
-            HealthBar.fillAmount = (float) unit.CurHealth / (float) unit.health;
-            SetUnitActive(HealthBar.fillAmount > 0);
-        }
     
         private void ShowLevelUpAnim(int gainedLevel) {
             UnitLevel.text = gainedLevel.ToString();

@@ -311,7 +311,7 @@ namespace melritec.unity.pirates.Battle.Mission
 
         void objective_OnObjectiveStatusChanged(MissionObjectiveTypes objectiveType, MissionObjectiveStatus status)
         {
-            var pvpInfo = missionInfo as UIPvPInfo;
+            var pvpInfo = m_InfoUI as UIPvPInfo;
 
             switch (status)
             {

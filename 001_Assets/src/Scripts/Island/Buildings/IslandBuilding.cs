@@ -341,11 +341,11 @@ namespace melritec.unity.pirates.island
             Point p = MapManager.Instance.GetCellIndexByPosition(transform.position);
             if (!BuildingOnWater && !BuildingOnBeach)
             {
-                transform.position = IslandMapManager.IslandInstance.GetPositionByCellIndex(p, m_PlaceHeight);
+                transform.position = MapManager.Instance.GetPositionByCellIndex(p, m_PlaceHeight);
             }
             else
             {
-                transform.position = IslandMapManager.IslandInstance.GetPositionByCellIndex(p);
+                transform.position = MapManager.Instance.GetPositionByCellIndex(p);
             }
 
             if (BuildingIsNew)

@@ -4,7 +4,7 @@ using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.ui.shipManager;
 using System;
 using UnityEngine;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.ui.island.shipUpgrade;
 
 namespace melritec.unity.pirates.ui.island
@@ -153,7 +153,7 @@ namespace melritec.unity.pirates.ui.island
             int DefUnitsCount = 0;
             int unitCount = 0;
             foreach (var data in GameSettings.Instance.Player.PlayerUnits.Values)
-                if (data.status == UnitStatus.Idle || data.status == UnitStatus.Repair || data.status == UnitStatus.Upgrade)
+                if (data.status == UnitStatus.Available || data.status == UnitStatus.Repair || data.status == UnitStatus.Upgrade)
                     if (data.currentHealth > 0 || data.isDefence)
                     {
                         unitCount++;

@@ -9,6 +9,8 @@ namespace melritec.unity.pirates.Battle.BattleObjects
 		{
 			AttackMarker = 0,
 			SelfMarker = 1,
+			Enemy = AttackMarker,
+			Own = SelfMarker,
 		}
 
 		public static MarkersController Instance;

@@ -11,7 +11,7 @@ using melritec.unity.pirates.island;
 using melritec.unity.pirates.island.tutorial;
 using melritec.unity.pirates.Localization;
 using melritec.unity.pirates.playerData;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.timer;
 using melritec.unity.pirates.ui.character;
 using melritec.unity.pirates.ui.shipManager;

@@ -3,7 +3,7 @@ using melritec.unity.pirates.Battle.BattleObjects.Ships;
 using melritec.unity.pirates.Battle.Objectives;
 using melritec.unity.pirates.Battle.UI.Character.Params;
 using melritec.unity.pirates.Battle.UI.UIInfo;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.UI.Character;
 using melritec.unity.pirates.UI.Character.Params;
 using melritec.unity.pirates.ui.shipManager;
@@ -198,7 +198,7 @@ namespace melritec.unity.pirates.Battle.Mission
                     UICharacter character = m_MainUI.GetPlayerInfo(playerID);
                     character.ShowPlayerDisconnected(true);
 
-                    melritec.unity.analytics.Analytics.TrackAnalytics(melritec.unity.analytics.AnalyticsEvents.EventName(melritec.unity.analytics.AnalyticsEvents.AnalyticsEventTypes.BattleDisconnect));
+                    melritec.unity.analytics.Analytics.TrackAnalytics(AnalyticsEvents.EventName(AnalyticsEvents.AnalyticsEventTypes.BattleDisconnect));
 
                     break;
                 case BattleMessageTypes.USER_RETURN_TO_GAME:

@@ -54,8 +54,8 @@ namespace melritec.unity.pirates.Battle.Mission
             int payedMoney = moneyBeforePay - GameSettings.Instance.Player.PlayerResources.CrystalMoney;
             if (payedMoney > 0)
             {
-                melritec.unity.analytics.Analytics.TrackAnalytics(melritec.unity.analytics.AnalyticsEvents.EventName(melritec.unity.analytics.AnalyticsEvents.AnalyticsEventTypes.UseCrystals),
-                    melritec.unity.analytics.AnalyticsEvents.SubEventName(melritec.unity.analytics.AnalyticsEvents.AnalyticsSubEventTypes.BuyTime), melritec.unity.analytics.AnalyticsEvents.AnalyticsSubEventTypes.BattleTypePvE.ToString(), payedMoney.ToString());
+                melritec.unity.analytics.Analytics.TrackAnalytics(AnalyticsEvents.EventName(AnalyticsEvents.AnalyticsEventTypes.UseCrystals),
+                    AnalyticsEvents.SubEventName(AnalyticsEvents.AnalyticsSubEventTypes.BuyTime), AnalyticsEvents.AnalyticsSubEventTypes.BattleTypePvE.ToString(), payedMoney.ToString());
             }
         }
     }

@@ -6,6 +6,7 @@ using melritec.unity.pirates.Battle.Inputs;
 using melritec.unity.pirates.Battle.UI;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
+using melritec.unity.pirates.UI;
 using melritec.unity.pirates.UI.Character;
 using melritec.unity.pirates.windows;
 using Sfs2X.Entities.Data;
@@ -182,7 +183,7 @@ namespace melritec.unity.pirates.Battle.Mission
                 Battle.IsBattleBegun = true;
                 ISFSObject beginData = data.GetSFSObject("beginData");
                 long endBattleDate = beginData.GetLong("endBattleDate");
-                il.HideUIInfo(endBattleDate);
+                m_InfoUI.HideUIInfo(endBattleDate);
                 m_MainUI.BeginBattle();
             }
         }
@@ -484,7 +485,7 @@ namespace melritec.unity.pirates.Battle.Mission
 
         protected virtual void FinishBattle(ISFSObject data, FinishResult result, FinishReason reason)
         {
-            il.Close();
+            m_InfoUI.Close();
             m_MainUI.Hide();
             CameraManager.BlockMoving = true;
             AudioManager.Instance.StopAll();

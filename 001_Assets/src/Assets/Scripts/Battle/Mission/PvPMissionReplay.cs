@@ -12,7 +12,7 @@ namespace melritec.unity.pirates.Battle.Mission
     using Battle.UI;
     using Battle.UI.UIInfo;
     using playerData;
-    using playerData.ResponseReciver;
+    using static playerData.ResponseReciver;
     using Sfs2X.Entities.Data;
     using UI.Character;
     using UI.Character.Params;
@@ -20,6 +20,9 @@ namespace melritec.unity.pirates.Battle.Mission
     using UnityEngine;
     using windows;
     using UI;
+    using melritec.unity.pirates.UI;
+    using melritec.unity.pirates.UI.Character;
+    using melritec.unity.pirates.UI.Character.Params;
 
     public class PvPMissionReplay : MissionActions
     {
@@ -130,14 +133,14 @@ namespace melritec.unity.pirates.Battle.Mission
 
         protected override void TimeUp(ISFSObject data)
         {
-            UITimerInfoBuyTime timeInfo = (UITimerInfoBuyTime)il;
+            UITimerInfoBuyTime timeInfo = (UITimerInfoBuyTime)m_InfoUI;
             int timerValue = data.GetInt("leftTime");
             timeInfo.TimeBought(timerValue, 0);
         }
 
         protected override void FinishBattle(ISFSObject data, FinishResult result, FinishReason reason)
         {
-            il.Close();
+            m_InfoUI.Close();
             m_MainUI.Hide();
             CameraManager.BlockMoving = true;
             AudioManager.Instance.StopAll();
@@ -334,7 +337,7 @@ namespace melritec.unity.pirates.Battle.Mission
                     break;
                 case EventTypes.BeginBattle:
                     long endBattleDate = event_.EventData.GetLong("endBattleDate");
-                    il.HideUIInfo(endBattleDate);
+                    m_InfoUI.HideUIInfo(endBattleDate);
                     break;
                 case EventTypes.Move:
                     MoveRecived(event_.EventData);
@@ -423,7 +426,7 @@ namespace melritec.unity.pirates.Battle.Mission
 
         private void objective_OnObjectiveStatusChanged(MissionObjectiveTypes objectiveType, MissionObjectiveStatus status)
         {
-            UIPvPInfo missionInfo = (UIPvPInfo)il;
+            UIPvPInfo missionInfo = (UIPvPInfo)m_InfoUI;
             switch (status)
             {
                 case MissionObjectiveStatus.CantComplete:

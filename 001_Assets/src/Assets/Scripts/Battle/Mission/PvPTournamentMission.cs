@@ -1,3 +1,4 @@
+using melritec.unity.pirates.Battle.Mission;
 using melritec.unity.pirates.Battle.UI.UIInfo;
 using UnityEngine;
 

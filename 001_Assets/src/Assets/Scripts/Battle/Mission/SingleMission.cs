@@ -9,6 +9,8 @@ namespace melritec.unity.pirates.Battle.Mission
     using UI.Shop.OnMap.Data;
     using UnityEngine;
     using UI;
+    using melritec.unity.pirates.UI.Character;
+    using melritec.unity.pirates.UI.Character.Params;
     using Battle.UI.UIInfo;
     using Battle.Maps;
     using Battle.Objectives;

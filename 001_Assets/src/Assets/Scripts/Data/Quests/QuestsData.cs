@@ -13,7 +13,7 @@ namespace melritec.unity.pirates.quests {
     using melritec.unity.pirates.ui.island.shipUpgrade;
     using melritec.unity.pirates.ui.island;
     using melritec.unity.pirates.island;
-    using melritec.unity.pirates.windows.StringShow;
+    using static melritec.unity.pirates.windows.StringShow;
     using melritec.unity.pirates.ui.island.playerInventory;
     using melritec.unity.pirates.ui.island.playerCharacter;
     using UnityEngine;

@@ -8,7 +8,7 @@ using melritec.unity.pirates.island;
 using melritec.unity.pirates.Battle;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.playerData;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.analytics;
 using Sfs2X.Entities.Data;
 using melritec.unity.pirates.windows.informationWindows;

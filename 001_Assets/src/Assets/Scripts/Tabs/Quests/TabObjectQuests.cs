@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using melritec.unity.pirates.ui.island;
-using melritec.unity.pirates.quests.QuestsData;
+using static melritec.unity.pirates.quests.QuestsData;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.windows;
 using melritec.unity.pirates.windows.informationWindows;

@@ -242,7 +242,7 @@ namespace melritec.unity.pirates.ui.shipManager
             int hospitaledUnitsCount = 0;
             foreach (var unit in GameSettings.Instance.Player.PlayerUnits.Values)
             {
-                if (unit.status == UnitStatus.Normal || unit.status == UnitStatus.Repair || unit.status == UnitStatus.Upgrade)
+                if (unit.status == UnitStatus.Available || unit.status == UnitStatus.Repair || unit.status == UnitStatus.Upgrade)
                 {
                     ++hospitaledUnitsCount;
                 }
@@ -295,10 +295,10 @@ namespace melritec.unity.pirates.ui.shipManager
             }
             try
             {
-                foreach (var unitId in GameSettings.Instance.Player.SortedUnitsManager)
+                foreach (int unitId in GameSettings.Instance.Player.SortedUnitsManager)
                 {
                     UnitData ud = GameSettings.Instance.Player.PlayerUnits[unitId];
-                    if (ud.status == UnitStatus.Normal || ud.status == UnitStatus.Repair || ud.status == UnitStatus.Upgrade)
+                    if (ud.status == UnitStatus.Available || ud.status == UnitStatus.Repair || ud.status == UnitStatus.Upgrade)
                     {
                         AddToCell(CreateUIUnit(ud.id, ud.shipType), m_Cells[index++]);
                     }

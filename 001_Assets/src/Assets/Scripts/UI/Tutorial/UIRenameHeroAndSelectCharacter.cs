@@ -1,4 +1,4 @@
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.windows;
 using melritec.unity.pirates.windows.informationWindows;
@@ -147,7 +147,7 @@ namespace melritec.unity.pirates.island.tutorial
             {
                 if (GameSettings.Instance.Player.PlayerCharacter.avatarID != (int) SelectedItem.CharacterType)
                 {
-                    analytics.Analytics.TrackAnalytics(AnalyticsEvents.EventName(AnalyticsEvents.AnalyticsEventTypes.PlayerGender), AnalyticsEvents.SubEventName(((int) SelectedItem.CharacterType == 0) ? AnalyticsEvents.AnalyticsSubEventTypes.Male : AnalyticsEvents.AnalyticsSubEventTypes.Female));
+                    analytics.Analytics.TrackAnalytics(AnalyticsEvents.EventName(AnalyticsEvents.AnalyticsEventTypes.PlayerGender), AnalyticsEvents.SubEventName(((int) SelectedItem.CharacterType == 0) ? AnalyticsEvents.AnalyticsSubEventTypes.MaleGender : AnalyticsEvents.AnalyticsSubEventTypes.FemaleGender));
                 }
 
                 GameSettings.Instance.Player.PlayerCharacter.avatarID = (int) SelectedItem.CharacterType;

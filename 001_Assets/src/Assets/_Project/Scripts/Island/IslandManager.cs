@@ -555,7 +555,7 @@ namespace melritec.unity.pirates.island
                 building.CurLevel = buildLevel;
                 building.CurID = buildingID;
 
-                if (buildData.StoredResourceType != ResourceTypes.None)
+                if (buildData.StoredResourceType != BuildingData.StoredResourcesTypes.None)
                 {
                     building.StoredResourceCount = buildData.StoredResourceCount;
                 }
@@ -1442,7 +1442,7 @@ namespace melritec.unity.pirates.island
             {
                 TutorialManager.Instance.StartTutorial();
             }
-            else if (QuestsController.IsAnyRewardAvailable())
+            else if (GameSettings.Instance.Player.PlayerQuests.PlayerQuestsController.NotifyCompleteQuestsCount > 0)
             {
                 DailyLoginTabsManager manager = IslandWindowsManager.Instance.ShowQuestsWindow() as DailyLoginTabsManager;
                 manager.OnWindowDisabled += DailyRewardManager_OnWindowDisabled;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Sfs2X.Entities.Data;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.windows;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.analytics;

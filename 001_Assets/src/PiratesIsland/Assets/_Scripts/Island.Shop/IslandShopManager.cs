@@ -1,6 +1,6 @@
 using melritec.unity.analytics;
 using melritec.unity.iTweens;
-using melritec.unity.pirates.playerData.CharacterData;
+using static melritec.unity.pirates.playerData.CharacterData;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.windows;
 using melritec.unity.sound;

@@ -4,7 +4,7 @@ using melritec.unity.pirates.island;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.windows;
 using melritec.unity.pirates.windows.informationWindows;
-using melritec.unity.pirates.windows.StringShow;
+using static melritec.unity.pirates.windows.StringShow;
 using melritec.unity.pirates.playerData;
 using Sfs2X.Entities.Data;
 using melritec.unity.pirates.Battle.BattleObjects.Ships;

@@ -73,7 +73,7 @@ namespace melritec.unity.pirates.island {
 
 			//	description
 			if((InfoShort != null) && (transform.parent.parent.name == "Decoration Content")) {
-				InfoShort.text = string.Format(LocalizationManager.GetText(m_StructureClass + StructureType + "D"));
+				InfoShort.text = string.Format(LocalizationManager.GetText(m_StructureClass.ToString() + StructureType + "D"));
 			} else if(InfoShort != null) {
 				InfoShort.text = string.Format(LocalizationManager.GetText(StructureType + "_InfoShortTitle"));
 			} else {
@@ -115,7 +115,7 @@ namespace melritec.unity.pirates.island {
 
 		private void InfoButtonHandler(object sender) {
 			IslandWindowsManager.Instance.ShowInfoWindowWithClose(LocalizationManager.GetText(m_StructureClass + "InfoTitle"), 
-				LocalizationManager.GetText(m_StructureClass + StructureType + "D"), delegate(object a) {
+				LocalizationManager.GetText(m_StructureClass.ToString() + StructureType + "D"), delegate(object a) {
 				IslandWindowsManager.Instance.HideWindowOnTop();	
 			});
 		}

@@ -43,7 +43,7 @@ namespace melritec.unity.pirates.island {
 		private class FreeRum : FreeResources {
 			#region FreeResources implementation
 			public void GetFreeResources() {
-				island.adspawner.WindowApproveRewardedVideo iw = (island.adspawner.WindowApproveRewardedVideo)IslandWindowsManager.Instance.ShowApproveRewardedVideoWindow();
+				island.WindowApproveRewardedVideo iw = (island.WindowApproveRewardedVideo)IslandWindowsManager.Instance.ShowApproveRewardedVideoWindow();
 				Analytics.TrackAnalytics(AnalyticsEvents.
 				EventName(AnalyticsEvents.AnalyticsEventTypes.RewardedVideoOpenFromShop));
 			}

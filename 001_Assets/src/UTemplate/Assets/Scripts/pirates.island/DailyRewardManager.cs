@@ -265,14 +265,14 @@ namespace melritec.unity.pirates.island
             for (int i = 0; i < 76; i++)
             {
                 InventoryItem item = GameSettings.Instance.Player.PlayerInventory.GetInventoryItem((InventoryItemType)i);
-                if (item.ItemClass == ItemClass.Common) percentageSum += item.DropChance;
+                if (item.ItemClass == InventoryItemClass.None) percentageSum += item.DropChance;
             }
             int currentIndex = UnityEngine.Random.Range(0, percentageSum);
             int val = 0;
             for (int i = 0; i < 76; i++)
             {
                 InventoryItem item = GameSettings.Instance.Player.PlayerInventory.GetInventoryItem((InventoryItemType)i);
-                if (item.ItemClass == ItemClass.Common)
+                if (item.ItemClass == InventoryItemClass.None)
                 {
                     val += item.DropChance;
                     if (currentIndex < val) return item;

@@ -1,6 +1,6 @@
 using Sfs2X.Entities.Data;
 using UnityEngine;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.tutorial;
 

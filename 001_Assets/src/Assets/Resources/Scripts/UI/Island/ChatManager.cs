@@ -6,9 +6,9 @@ using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
 using melritec.unity.analytics;
 using Sfs2X.Entities.Data;
-using melritec.unity.pirates.playerData.ChatHistoryData;
-using melritec.unity.pirates.playerData.ResponseReciver;
-using melritec.unity.pirates.playerData.GuildBonusesData;
+using static melritec.unity.pirates.playerData.ChatHistoryData;
+using static melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.GuildBonusesData;
 using melritec.unity.pirates.Battle.BattleObjects.Ships;
 
 namespace melritec.unity.pirates.ui.island
@@ -431,7 +431,7 @@ namespace melritec.unity.pirates.ui.island
                 TabGuildContent.UpdateMessageState(m_UpdateStateMEssages[i], m_UpdateStateMEssages1[i]);
             }
             TabGuildContent.RemoveFromHistory();
-            TabGuildContent.RefreshMessages();
+            TabGuildContent.RealignMessages();
         }
         List<int> m_UpdateStateMEssages = new List<int>();
         List<string> m_UpdateStateMEssages1 = new List<string>();

@@ -209,7 +209,7 @@ namespace melritec.unity.pirates.island
             FacebookPlayersLoader.FillFacebookPlayers(GameSettings.Instance.Player.PlayerHighScore.FacebookOutTop != null, 
                 GameSettings.Instance.Player.PlayerHighScore.PlayerFacebookDataList, FacebookPlayersLoadedHandler,
                 TopPlayersVisitGuildHandler, 
-                GameSettings.Instance.Player.PlayerHighScore.FacebookOutTop);
+                GameSettings.Instance.Player.PlayerHighScore.FacebookOutTop, false, false);
         }
 
         private void FacebookPlayersLoadedHandler()

@@ -54,7 +54,7 @@ namespace melritec.unity.pirates.Battle.BattleObjects.Ships
 								shootShip.SetShootRadiusLeft(0);
 						}
 					}
-					if(!player.ItsMe() && !CameraManager.Instance.MeshIsInCamera(GetComponent<Collider>().bounds))
+					if(!player.ItsMe() && !CameraManager.Instance.MeshIsInCamera(GetComponent<UnityEngine.Collider>().bounds))
 					{
 						if(CameraManager.Instance.transform.localPosition.y < 20)
 						{

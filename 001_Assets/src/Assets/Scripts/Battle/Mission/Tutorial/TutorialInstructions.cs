@@ -22,7 +22,7 @@ namespace melritec.unity.pirates.Battle.Mission
         public TutorialInstructions()
         {
         }
-        public void InstructShipControl(BattlePlayer player, BattleObject selectedObj)
+        public void InstructShipControl(BattlePlayer player, BattleObject selectedObj = null)
         {
             int maxTargetPossibleForMove = 0;
             BattleObject bestTarget = null;

@@ -2,6 +2,7 @@ using melritec.unity.analytics;
 using melritec.unity.pirates.Battle.BattleObjects;
 using melritec.unity.pirates.Battle.BattleObjects.ActiveSkills;
 using melritec.unity.pirates.Battle.BattleObjects.Ships;
+using melritec.unity.pirates.island;
 using melritec.unity.pirates.island.tutorial;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.timer;
@@ -222,7 +223,7 @@ namespace melritec.unity.pirates.Battle.Mission
             Dictionary<int, Ship> ptShips = mePlayer.GetShips();
             foreach (Ship ship in ptShips.Values)
             {
-                if (ship.ShipType != Shipyard.ShipTypes.ShipWhite && enemySkillsStack.Count > 0)
+                if (ship.ShipType != ShipTypes.ShipWhite && enemySkillsStack.Count > 0)
                 {
                     ISFSObject skillData = SFSObject.NewInstance();
                     ISFSObject dmgData = SFSObject.NewInstance();
@@ -311,7 +312,7 @@ namespace melritec.unity.pirates.Battle.Mission
             List<int> deshipUnitsIds = new List<int>();
             foreach (UnitData unit in GameSettings.Instance.Player.PlayerUnits.Values)
             {
-                if (unit.shipType != Shipyard.ShipTypes.ShipWhite)
+                if (unit.shipType != ShipTypes.ShipWhite)
                 {
                     deshipUnitsIds.Add(unit.id);
                 }

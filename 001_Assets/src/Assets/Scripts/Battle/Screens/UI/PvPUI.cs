@@ -4,7 +4,7 @@ using Sfs2X.Entities.Data;
 using melritec.unity.pirates.playerData.tables.structures;
 using melritec.unity.pirates.ui.shipManager;
 using melritec.unity.pirates.island;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.windows;
 using melritec.unity.pirates.windows.informationWindows;
 using melritec.unity.analytics;
@@ -44,7 +44,7 @@ namespace melritec.unity.pirates.Battle.UI
 
 			foreach( BuildingData building in GameSettings.Instance.Player.PlayerBuildings.Values )
 			{
-				if ( building.StructureType == StructureType.Pirate_Port )
+				if ( building.StructureType == (int)StructureTypes.PiratePort )
 				{
 					PiratePortUpgradesData data = Port.GetPiratePorthUpgradeData( building.StructureLevel );
 

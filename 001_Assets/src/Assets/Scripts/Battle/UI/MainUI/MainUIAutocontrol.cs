@@ -4,7 +4,7 @@ using UnityEngine;
 using melritec.unity.analytics;
 using melritec.unity.pirates.Battle.Inputs;
 using melritec.unity.pirates.windows;
-using melritec.unity.pirates.windows.StringShow;
+using static melritec.unity.pirates.windows.StringShow;
 
 namespace melritec.unity.pirates.Battle.UI
 {

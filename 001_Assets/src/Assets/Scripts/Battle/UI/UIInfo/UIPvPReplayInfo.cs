@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using melritec.unity.iTweens;
 using melritec.unity.pirates.timer;
+using melritec.unity.pirates.windows;
 using TMPro;
 using UnityEngine;
 

@@ -11,7 +11,7 @@ namespace melritec.unity.pirates.ui.island
 		public string Message;
 		public bool IsRead;
 		
-		public SavedGlobalChatMessage(string message, bool isRead)
+		public SavedGlobalChatMessage(string message, bool isRead = false)
 		{
 			Message = message;
 			IsRead = isRead;

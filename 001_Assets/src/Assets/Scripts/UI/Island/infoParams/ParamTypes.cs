@@ -8,6 +8,10 @@ namespace melritec.unity.pirates.ui.island.infoParams
 		Sail,
 		HealPower,
 		PassiveSkill,
-		Max
+		Max,
+		Impact = Cannons,
+		Lethality = GunPowder,
+		Move = Sail,
+		Repair = HealPower
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Sfs2X.Entities.Data;
 using melritec.unity.pirates.Battle.BattleObjects;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.activeSkills;
 using melritec.unity.pirates.windows;

@@ -1,9 +1,8 @@
 using UnityEngine;
 using Sfs2X.Entities.Data;
 using melritec.unity.pirates.windows;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.playerData;
-using melritec.unity.pirates.analytics;
 using melritec.unity.pirates.island;
 
 namespace melritec.unity.pirates.ui.island.playerInventory

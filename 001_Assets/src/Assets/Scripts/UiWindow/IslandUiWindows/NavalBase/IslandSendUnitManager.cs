@@ -60,7 +60,7 @@ namespace melritec.unity.pirates.ui.island
                 m_Levels.Add((ShipTypes)i, (m_UNIT_MAX_ADD_LEVEL));
             }
 
-            var maxLevel = PrefabsLibrary.Instance.BuildingsPrefabs[(int)IslandBuildings.Shipyard].BuildingsLevels.Count;
+            var maxLevel = PrefabsLibrary.Instance.BuildingsPrefabs[(int)StructureTypes.Shipyard].BuildingsLevels.Count;
             ShipyardUpgradesData shipyardUpgradesData = Shipyard.GetShipyardUpgradeData(Mathf.Clamp(shipyardLevel + m_SHIPYARD_ADD_LEVEL, (shipyardLevel) + m_SHIPYARD_ADD_LEVEL, maxLevel));
             var propsShips = Shipyard.GetShipyardShips(shipyardUpgradesData.Level);
 

@@ -139,6 +139,10 @@ namespace melritec.unity.pirates.Battle.BattleObjects
             return m_Effects.ContainsKey(effectType);
         }
 
+        public void AddEffect(System.Enum effectType, IObjectEffect effect) { AddEffect(System.Convert.ToInt32(effectType), effect); }
+
+        public bool HasEffect(System.Enum effectType) { return HasEffect(System.Convert.ToInt32(effectType)); }
+
         public void RemoveEffect(int effectType)
         {
             m_Effects.Remove(effectType);

@@ -50,7 +50,7 @@ namespace melritec.unity.pirates.ui.shipManager
         {
             m_Cam = SelectionPanel.root.transform.GetComponentInChildren<Camera>();
             foreach (BuildingData building in GameSettings.Instance.Player.PlayerBuildings.Values)
-                if (building.StructureType == BuildingTypes.UnitBuilding)
+                if (building.StructureType == (int)StructureTypes.PiratePort)
                 {
                     m_MaxUnitAvailable = Port.GetPiratePorthUpgradeData(building.StructureLevel).AttackUnitsCount;
                     break;
@@ -86,7 +86,7 @@ namespace melritec.unity.pirates.ui.shipManager
 
             foreach (UnitData unit in player.PlayerUnits.Values)
                 if (unit.currentHealth > 0)
-                    if (unit.status == UnitStatus.InField || unit.status == UnitStatus.Guild)
+                    if (unit.status == UnitStatus.Available || unit.status == UnitStatus.Guild)
                         if (!unit.isDefence)
                             ++availableCountForCells;
 

@@ -40,11 +40,6 @@ namespace melritec.unity.pirates.ui.island.infoParams {
             unitParams[(int)paramType].UpgradeValue.text =  diff > 0 ? string.Format("+{0}", diff) : diff.ToString();
         }
 
-        public virtual void SetBonusInfo(InfoParam[] unitParams, Unit u) {
-            unitParams[0].UpgradeValue.text = string.Format("({0})", u.GetPickedBonusValue(UnitInfoParams.Health));
-            unitParams[(int)ParamTypes.Move].UpgradeValue.text = string.Format("({0})", u.GetPickedBonusValue(UnitInfoParams.MoveRange));
-        }
-
         public void SetCurrentHealth(InfoParam durabilityParam, int count) {
             durabilityParam.Value.text = string.Format("{0}/{1}", count, durabilityParam.Value.text);
         }

@@ -16,11 +16,6 @@ namespace melritec.unity.pirates.ui.island.infoParams {
             unitParams[(int)ParamTypes.Lethality].gameObject.SetActive(false);
         }
 
-        public override void SetBonusInfo(InfoParam[] unitParams, Unit u) {
-            base.SetBonusInfo(unitParams, u);
-            unitParams[(int)ParamTypes.Repair].UpgradeValue.text = string.Format("({0})", u.GetPickedBonusValue(UnitInfoParams.RestoreHP));
-        }
-
         public override void SetUpgradeButtons(UIUpgradeButton[] buttons) {
             buttons[(int)ParamTypes.Lethality].gameObject.SetActive(false);
             buttons[(int)ParamTypes.Move].gameObject.SetActive(false);

@@ -9,16 +9,10 @@ namespace melritec.unity.pirates.ui.island.infoParams {
             base.SetUnitInfo(unitParams, paramPositions, unitData);
             unitParams[(int)ParamTypes.Move].transform.localPosition = paramPositions[3];
             unitParams[(int)ParamTypes.Repair].gameObject.SetActive(false);
-            unitParams[(int)ParamTypes.Impact].Value.text = SceneManager.GetUnitParamWithLevelBonus(UnitInfoParams.Damage, ShipUpgrater.GetUpgrade(unitData.shipType, UpgradeTypes.Cannons, unitData.cannonsUpgradeLvl).Value, unitData.level).ToString();
+            unitParams[(int)ParamTypes.Impact].Value.text = PlayerTables.GetShipDamageWithLevelBonus(ShipUpgrater.GetUpgrade(unitData.shipType, UpgradeTypes.Cannons, unitData.cannonsUpgradeLvl).Value, unitData.level).ToString();
             unitParams[(int)ParamTypes.Impact].gameObject.SetActive(true);
             unitParams[(int)ParamTypes.Lethality].Value.text = ShipUpgrater.GetUpgrade(unitData.shipType, UpgradeTypes.GunPowder, unitData.powderUpgradeLvl).Value.ToString();
             unitParams[(int)ParamTypes.Lethality].gameObject.SetActive(true);
-        }
-
-        public override void SetBonusInfo(InfoParam[] unitParams, Unit u) {
-            base.SetBonusInfo(unitParams, u);
-            unitParams[(int)ParamTypes.Impact].UpgradeValue.text = string.Format("({0})", u.GetPickedBonusValue(UnitInfoParams.Damage));
-            unitParams[(int)ParamTypes.Lethality].UpgradeValue.text = string.Format("({0})", u.GetPickedBonusValue(UnitInfoParams.AttackRange));
         }
 
         public override void SetUpgradeButtons(UIUpgradeButton[] buttons) {

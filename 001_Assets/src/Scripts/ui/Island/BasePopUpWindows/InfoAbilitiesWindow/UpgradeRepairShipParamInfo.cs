@@ -3,7 +3,7 @@ namespace melritec.unity.pirates.ui.island.infoParams {
         public override void SetUnitInfo(InfoParam[] unitParams, UnityEngine.Vector3[] paramPositions, playerData.UnitData unit) {
             base.SetUnitInfo(unitParams, paramPositions, unit);
             SetCurrentHealth(unitParams[0], unit.currentHealth);
-            SetPassiveSkill(unitParams[(int)ParamTypesExtended.PassiveSkill], unit);
+            SetPassiveSkill(unitParams[(int)ParamTypes.PassiveSkill], unit);
         }
     }
 }

@@ -1,4 +1,3 @@
-using melritec.unity.pirates.ui.inGame;
 using UnityEngine;
 using melritec.unity.pirates.timer;
 using melritec.unity.iTweens;
@@ -124,10 +123,10 @@ namespace melritec.unity.pirates.ui.shipManager
             }
             try 
             {
-                foreach(var unitId in sortedUnitsManager)
+                foreach(int unitId in sortedUnitsManager)
                 {
                     var unit = GameSettings.Instance.Player.PlayerUnits[unitId];
-                    if (unit.currentHealth > 0 && unit.status == UnitStatus.Fleet && !unit.isDefence)
+                    if (unit.currentHealth > 0 && unit.status == UnitStatus.Available && !unit.isDefence)
                     {
                         AddToCell(CreateUIUnit(unit.id, unit.shipType), m_Cells[index++]);
                     }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.windows;
 using Sfs2X.Entities.Data;
 

@@ -1,6 +1,6 @@
 using melritec.unity.pirates.battle;
 using melritec.unity.pirates.Battle.BattleObjects.Ships;
-using melritec.unity.pirates.playerData.ResponseReciver;
+using static melritec.unity.pirates.playerData.ResponseReciver;
 using melritec.unity.pirates.windows;
 using TMPro;
 using UnityEngine;

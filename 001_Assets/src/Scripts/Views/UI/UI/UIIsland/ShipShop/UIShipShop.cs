@@ -401,7 +401,7 @@ namespace melritec.unity.pirates.ui.island.shipShop
             shipInstance.transform.parent = WaterObj.transform;
             shipInstance.transform.localScale = Vector3.one;
 
-            int shipHealth = SceneManager.GetUnitParamWithLevelBonus(UnitInfoParams.Health, ShipUpgrater.GetUpgrade(type, UpgradeTypes.Body, 0).Value, 1);
+            int shipHealth = PlayerTables.GetShipHealthWithLevelBonus(ShipUpgrater.GetUpgrade(type, UpgradeTypes.Body, 0).Value, 1);
 
             UnitData TempUnitData = new UnitData(0,
                                                  "Default",

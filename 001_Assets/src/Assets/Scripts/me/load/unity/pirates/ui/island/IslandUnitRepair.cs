@@ -169,12 +169,12 @@ namespace melritec.unity.pirates.ui.island
 
         private void FillDamagedUnits()
         {
-            UnitsCollection unitsCollection = GameSettings.Instance.Player.PlayerUnits;
+            Dictionary<int, UnitData> unitsCollection = GameSettings.Instance.Player.PlayerUnits;
             int damagedUnitInRow = 0;
 
 	        foreach (var unitData in unitsCollection.Values)
 	        {
-		        if (unitData.currentHealth == unitData.health || unitData.status != UnitStatus.ok)
+		        if (unitData.currentHealth == unitData.health || unitData.status != UnitStatus.Available)
 		        {
 			        continue;
 		        }
@@ -236,7 +236,7 @@ namespace melritec.unity.pirates.ui.island
             {
                 for (int i = index + 1; i < m_DamagedUnits.Count; i++)
                 {
-                    m_DamagedUnits[i].gameObject.AddComponent<TransformChanger>().Move(m_DamagedUnits[i - 1].transform.position, m_MOVE_ANIMATION_TIME);
+                    m_DamagedUnits[i].gameObject.AddComponent<TransformChanger>().Move(m_DamagedUnits[i - 1].transform.position, m_MOVE_ANIMATION_TIME, true, null);
                 }
             }
 

@@ -12,7 +12,7 @@ using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.windows.informationWindows;
 using melritec.unity.analytics;
 using Sfs2X.Entities.Data;
-using melritec.unity.pirates.windows.StringShow;
+using static melritec.unity.pirates.windows.StringShow;
 
 namespace melritec.unity.pirates
 {

@@ -1,5 +1,5 @@
 using melritec.unity.pirates.quests;
-using melritec.unity.pirates.quests.QuestsData;
+using static melritec.unity.pirates.quests.QuestsData;
 using melritec.unity.pirates.windows;
 using melritec.unity.pirates.windows.informationWindows;
 using System;

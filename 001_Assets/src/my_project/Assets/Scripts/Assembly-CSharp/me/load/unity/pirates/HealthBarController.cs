@@ -12,7 +12,7 @@ namespace melritec.unity.pirates
         public UISprite UnitLevelIconBG;
         public UILabel UnitLevel;
         private GameObject m_HealthBar;
-        private BaseObject m_Object;
+        private Battle.BattleObjects.BattleObject m_Object;
         private Transform m_CamTransform;
         private Transform m_Transform;
         private Vector2 m_InitSize;
@@ -33,14 +33,14 @@ namespace melritec.unity.pirates
             m_CamTransform = Camera.main.transform;
         }
 
-        public void InitHealthBar(BaseObject obj, string iconName, GameObject healthBarObj)
+        public void InitHealthBar(Battle.BattleObjects.BattleObject obj, string iconName, GameObject healthBarObj)
         {
             UnitLevel.gameObject.SetActive(false);
             UnitLevelIconBG.gameObject.SetActive(false);
             InitHealthBar(obj, iconName, healthBarObj, -1);
         }
 
-        public void InitHealthBar(BaseObject obj, string iconName, GameObject healthBarObj,int level)
+        public void InitHealthBar(Battle.BattleObjects.BattleObject obj, string iconName, GameObject healthBarObj,int level)
         {
             m_Object = obj;
             m_HealthBar = healthBarObj;
@@ -77,7 +77,7 @@ namespace melritec.unity.pirates
                 return;
             }
 
-            SetHealth(m_Object.CurHealth,m_Object.health);
+            SetHealth(m_Object.CurrentHealth,m_Object.Health);
         }
 
         public void ShowHealthBar()

@@ -48,15 +48,15 @@ namespace melritec.unity.pirates.island
 
                 if (Physics.Raycast(ray, out hit))
                 {
-                    Unit unit = hit.collider.GetComponent<Unit>();
+                    var unit = hit.collider.GetComponent<Battle.BattleObjects.Ships.Ship>();
 
                     if (unit != null)
                     {
                         if (PlayerIslandManager.Instance.SelectedBuilding != null)
                             PlayerIslandManager.Instance.SelectedBuilding.UnselectBuildingOnShowIsland();
 
-                        PlayerIslandManager.Instance.UnitName.text = unit.UnitData_.unitName;
-                        PlayerIslandManager.Instance.UnitLevel.text = LocalizationManager.GetText("Level") + " " + unit.UnitData_.level;
+                        PlayerIslandManager.Instance.UnitName.text = unit.ShipName;
+                        PlayerIslandManager.Instance.UnitLevel.text = LocalizationManager.GetText("Level") + " " + unit.Level;
                         m_UnitIsSelected = true;
                     }
                     else if (PlayerIslandManager.Instance.SelectedBuilding != null || m_UnitIsSelected)

@@ -1,0 +1,11 @@
+using System;
+
+namespace melritec.unity.advertising
+{
+    public interface IVideoAdvertiser : IAdvertiser
+    {
+        event Action DidComplete;
+
+        Action GetDidComplete { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace melritec.unity.gameservices
+{
+    public interface iGameServices
+    {
+        void Connect();
+        void RegisterDevice();
+        bool IsConnected();
+        string DeviceID();
+    }
+}

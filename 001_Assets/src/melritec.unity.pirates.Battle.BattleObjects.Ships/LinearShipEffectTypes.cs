@@ -1,0 +1,8 @@
+namespace melritec.unity.pirates.Battle.BattleObjects.Ships
+{
+    // An effect id no current effect adds (ids: see EffectTypes); the value is not readable from the code.
+    public enum LinearShipEffectTypes
+    {
+        Poison = 302
+    }
+}

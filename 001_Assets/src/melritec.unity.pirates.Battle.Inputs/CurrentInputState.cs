@@ -1,0 +1,11 @@
+namespace melritec.unity.pirates.Battle.Inputs
+{
+    public enum CurrentInputState
+    {
+        WaitForInput,
+        FirstClick,
+        CameraMoving,
+        CameraPush,
+        ResetClick
+    }
+}

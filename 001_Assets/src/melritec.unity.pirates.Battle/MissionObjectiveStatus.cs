@@ -1,0 +1,9 @@
+namespace melritec.unity.pirates.Battle
+{
+    public enum MissionObjectiveStatus
+    {
+        Succeeded,
+        Failed,
+        CantComplete
+    }
+}

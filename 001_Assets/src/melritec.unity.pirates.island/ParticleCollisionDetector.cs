@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates.island
+{
+    public class ParticleCollisionDetector : MonoBehaviour
+    {
+        public delegate void AnimationEndHandler();
+    }
+}

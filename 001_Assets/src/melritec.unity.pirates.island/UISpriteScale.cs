@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates.island
+{
+    public class UISpriteScale : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace melritec.unity.pirates.island
+{
+    [System.Serializable]
+    public class UnpassablePoints
+    {
+        public int X;
+        public int Y;
+    }
+}

@@ -1,0 +1,7 @@
+namespace melritec.unity.pirates.ui.island
+{
+    [System.Serializable]
+    public class ReferenceBuildingIconAtals
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace melritec.unity.pirates.ui.island
+{
+    public class ScaleObject : MonoBehaviour
+    {
+    }
+}

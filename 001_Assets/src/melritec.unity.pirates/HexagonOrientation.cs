@@ -1,0 +1,7 @@
+namespace melritec.unity.pirates
+{
+    public enum HexagonOrientation
+    {
+        Flat
+    }
+}

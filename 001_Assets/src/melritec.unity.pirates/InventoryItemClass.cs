@@ -1,0 +1,8 @@
+namespace melritec.unity.pirates
+{
+    public enum InventoryItemClass
+    {
+        None,
+        Equipable
+    }
+}

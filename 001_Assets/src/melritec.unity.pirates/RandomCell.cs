@@ -1,0 +1,9 @@
+namespace melritec.unity.pirates
+{
+    [System.Serializable]
+    public class RandomCell
+    {
+        public int X;
+        public int Y;
+    }
+}

@@ -1,0 +1,9 @@
+namespace melritec.unity.pirates
+{
+    public enum RegionTypes
+    {
+        Tropics,
+        Glacier,
+        Max
+    }
+}

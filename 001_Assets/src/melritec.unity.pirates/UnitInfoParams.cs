@@ -1,0 +1,11 @@
+namespace melritec.unity.pirates
+{
+    public enum UnitInfoParams
+    {
+        Health,
+        Damage,
+        AttackRange,
+        MoveRange,
+        RestoreHP
+    }
+}

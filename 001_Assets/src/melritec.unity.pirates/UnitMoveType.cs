@@ -1,0 +1,10 @@
+namespace melritec.unity.pirates
+{
+    public enum UnitMoveType
+    {
+        Ground,
+        Fly,
+        GroundButIgnoreUnits,
+        FlyButIgnoreUnits
+    }
+}

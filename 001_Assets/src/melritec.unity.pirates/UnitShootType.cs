@@ -1,0 +1,8 @@
+namespace melritec.unity.pirates
+{
+    public enum UnitShootType
+    {
+        Ground,
+        Artillery
+    }
+}

@@ -1,0 +1,8 @@
+namespace melritec.unity
+{
+    // LocalizationManager.CurrentLanguage values.
+    public enum LocalizationLanguage
+    {
+        Rus = (int)LocalizationManager.Languages.russian
+    }
+}
