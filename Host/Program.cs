@@ -1,8 +1,54 @@
-// The start: a short host doing Unity's part (filled by the start issue).
+// The start: a short host doing Unity's part: it builds the start scene, runs the engine loop until a level is loaded and prints it.
+using System;
+using System.IO;
+using melritec.unity;
+using melritec.unity.advertising;
+using melritec.unity.pirates;
+using melritec.unity.pirates.playerData;
+using melritec.unity.pirates.quality;
+using melritec.unity.pirates.windows;
+using Sfs2X.StandIn;
+using UnityEngine;
+
 public static class Program
 {
     public static int Main(string[] args)
     {
-        return 0;
+        string root = FindRoot(Directory.GetCurrentDirectory()) ?? FindRoot(AppContext.BaseDirectory);
+        GameServer.DataFolder = Path.Combine(root, "stubs", "Sfs2X", "server");
+        UnityEngine.Resources.DataFolder = Path.Combine(root, "001_Assets", "Resources");
+
+        BuildStartScene();
+        EngineLoop.RunUntil(() => EngineLoop.LoadedLevel != null, 600);
+
+        Console.WriteLine("Requests: " + string.Join(", ", GameServer.Requests.ConvertAll(r => r.Name)));
+        Console.WriteLine("Loaded level: " + (EngineLoop.LoadedLevel ?? "none"));
+        return EngineLoop.LoadedLevel == null ? 1 : 0;
+    }
+
+    static string FindRoot(string dir)
+    {
+        while (dir != null && !Directory.Exists(Path.Combine(dir, "stubs", "Sfs2X", "server")))
+            dir = Path.GetDirectoryName(dir);
+        return dir;
+    }
+
+    static void BuildStartScene()
+    {
+        GameObject library = SceneSetup.Prefab<PrefabsLibrary>();
+        var lib = library.GetComponent<PrefabsLibrary>();
+        UnityEngine.Object.DestroyImmediate(lib.ResponseReciver.gameObject);
+        lib.ResponseReciver = SceneSetup.Prefab<SFSResponseReciver>().GetComponent<SFSResponseReciver>();
+        GameObject windows = SceneSetup.Prefab<InformationWindowsManager>("WindowsController");
+        SceneSetup.Fill(windows.AddComponent<StringShow>());
+        GameObject settings = SceneSetup.Prefab<GameSettings>();
+        SceneSetup.Fill(settings.AddComponent<AdvertisingManager>());
+        SceneSetup.Add<MainScript>("MainScript", m =>
+        {
+            m.settingsPrefab = settings;
+            m.prefabsLibraryPrefab = library;
+            m.windowsController = windows;
+            m.qualityPrefab = SceneSetup.Prefab<QualityManager>();
+        });
     }
 }

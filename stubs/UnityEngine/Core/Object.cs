@@ -27,10 +27,12 @@ namespace UnityEngine
 
         public static bool operator ==(Object a, Object b)
         {
-            if ((object)a == null) return (object)b == null || b.m_destroyed;
-            if ((object)b == null) return a.m_destroyed;
+            if ((object)a == null) return (object)b == null || b.Dead;
+            if ((object)b == null) return a.Dead;
             return ReferenceEquals(a, b);
         }
+
+        bool Dead { get { return m_destroyed || this is Component && ((Component)this).m_gameObject == null; } }
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 

@@ -8,13 +8,14 @@ namespace UnityEngine
     {
         static readonly List<string> s_levels = new List<string> { "0" };
         static readonly string s_root = Path.Combine(Path.GetTempPath(), "unity-standin");
+        static string s_streamingAssets;
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor { get { return false; } }
         public static bool runInBackground { get; set; }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static string dataPath { get { return Folder("Data"); } }
-        public static string streamingAssetsPath { get { return Folder("StreamingAssets"); } }
+        public static string streamingAssetsPath { get { return s_streamingAssets ?? Folder("StreamingAssets"); } set { s_streamingAssets = value; } }
         public static string persistentDataPath { get { return Folder("Persistent"); } }
 
         public static string loadedLevelName { get { return EngineLoop.LoadedLevel ?? ""; } }
