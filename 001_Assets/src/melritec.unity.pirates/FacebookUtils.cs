@@ -77,7 +77,7 @@ namespace melritec.unity.pirates
 
         public static void CallAppRequestAsFriendSelector(string title, FacebookDelegate<IResult> callback = null)
         {
-            FB.AppRequest(title, null, null, null, string.Empty, title, callback);
+            FB.AppRequest(title, null, null, null, null, string.Empty, title, callback);
         }
 
         public static void CallAppRequestAsGetAppRequests(Action<List<AppRequestData>> onRequests)

@@ -1,6 +1,7 @@
 namespace melritec.unity.pirates
 {
-    // Order not readable from the code beyond None (the empty cell) first.
+    // Order not readable from the code beyond None (the empty cell) first. Free and Empty are the names other
+    // callers give the empty (open water) cell: HexGridController's range and IslandInputManager's water moves.
     public enum ObstacleType
     {
         None,
@@ -8,7 +9,7 @@ namespace melritec.unity.pirates
         Hole,
         Hill,
         UnitPlacement,
-        Free,
-        Empty
+        Free = None,
+        Empty = None
     }
 }

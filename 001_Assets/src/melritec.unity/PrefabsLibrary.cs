@@ -4,10 +4,13 @@ using UnityEngine;
 using melritec.unity.pirates;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
+using melritec.unity.pirates.timer;
 using melritec.unity.pirates.Battle.BattleObjects;
 using melritec.unity.pirates.Battle.BattleObjects.Ships;
+using melritec.unity.pirates.Battle.BattleObjects.Animations;
 using melritec.unity.pirates.Battle.BattleObjects.Ships.Cannonballs;
 using BattleStructures = melritec.unity.pirates.Battle.BattleObjects.Structures;
+using HealthBarController = melritec.unity.pirates.Battle.BattleObjects.HealthBarController;
 
 namespace melritec.unity
 {
@@ -41,6 +44,7 @@ namespace melritec.unity
 
         private const string m_SHIPS_RPATH = "Prefabs/Ships/";
         private const string m_BATTLE_STRUCTURES_RPATH = "Prefabs/Battle/Structures/";
+        private const string m_BATTLE_EFFECTS_RPATH = "Prefabs/Battle/Effects/";
         private const string m_ISLAND_RPATH = "Prefabs/Island/";
         private const string m_GUILD_ICON_RPATH = "Prefabs/Guild/GuildIcon";
         private const string m_ISLAND_GUILD_ICON_RPATH = "Prefabs/Guild/IslandGuildIcon";
@@ -86,9 +90,9 @@ namespace melritec.unity
             {
                 string path = string.Format("{0}/{1} Lvl_{2}", GetBuildingHomePath(structureClass, type.ToString()), type, i + 1);
                 GameObject prefab = LoadPrefab(path, GetIslandBuildingComponent(type));
-                if (prefab.transform.childCount == 0)
-                    new GameObject("Model").transform.SetParent(prefab.transform, false);
                 IslandBuilding building = prefab.GetComponent<IslandBuilding>();
+                if (prefab.transform.childCount == 0)
+                    AddBuildingView(building);
                 building.CurBuildingType = type;
                 building.CurBuildingClass = structureClass;
                 levels.Add(building);
@@ -105,7 +109,10 @@ namespace melritec.unity
         {
             GameObject prefab = LoadPrefab(m_ISLAND_RPATH + "BuildingMenu/" + (IslandBuilding.MenuIconTypes)type, typeof(UIButtonClick));
             if (prefab.GetComponent<UISprite>() == null)
+            {
                 prefab.AddComponent<UISprite>();
+                prefab.AddComponent<BoxCollider>();
+            }
             return prefab.GetComponent<UIButtonClick>();
         }
 
@@ -141,6 +148,46 @@ namespace melritec.unity
             GameObject iconObj = NGUITools.AddChild(parent, prefab);
             iconObj.transform.localScale = Vector3.one * scale;
             return iconObj.GetComponent<GuildIconController>();
+        }
+
+        private void AddBuildingView(IslandBuilding building)
+        {
+            AddChild(building.gameObject, "Model").AddComponent<MeshRenderer>();
+            building.LabelParent = AddChild(AddChild(building.gameObject, "UI"), "LabelParent").AddComponent<UIPanel>();
+            building.BuilderPositions.Add(AddChild(building.gameObject, "BuilderPosition"));
+            building.gameObject.AddComponent<BoxCollider>();
+            building.gameObject.AddComponent<Timer>();
+            building.ScaffoldingName = string.Empty;
+            Builder builder = building as Builder;
+            if (builder != null)
+            {
+                builder.StartPosition = AddChild(building.gameObject, "StartPosition");
+                builder.AddPirateCreatePositionn = AddChild(building.gameObject, "AddPirateCreatePosition");
+                builder.AddPirateStartPosition = AddChild(building.gameObject, "AddPirateStartPosition");
+                builder.PiratePrefab = GetBuilderPirate();
+            }
+        }
+
+        private IslandPirateBuilderController GetBuilderPirate()
+        {
+            GameObject prefab = LoadPrefab(m_ISLAND_RPATH + "Pirates/Builder", typeof(IslandPirateBuilderController));
+            IslandPirateBuilderController pirate = prefab.GetComponent<IslandPirateBuilderController>();
+            if (pirate.Agent == null)
+            {
+                pirate.Agent = prefab.AddComponent<UnityEngine.AI.NavMeshAgent>();
+                prefab.AddComponent<Animator>();
+                pirate.IdleAnimation = "Idle";
+                pirate.WalkAnimation = "Walk";
+                pirate.BuildingAnimation = "Build";
+            }
+            return pirate;
+        }
+
+        private static GameObject AddChild(GameObject parent, string name)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
         }
 
         private static Type GetIslandBuildingComponent(StructureTypes type)
@@ -180,18 +227,96 @@ namespace melritec.unity
 
         public GameObject GetShipPrefab(ShipTypes type)
         {
-            return LoadPrefab(m_SHIPS_RPATH + type, GetShipComponent(type));
+            return LoadBattlePrefab(m_SHIPS_RPATH + type, GetShipComponent(type));
         }
 
         public GameObject GetShipUpgradePrefab(ShipTypes ship, UpgradeTypes upgrade, int level)
         {
-            return LoadPrefab(string.Format("{0}{1}/Upgrades/{2}_{3}", m_SHIPS_RPATH, ship, upgrade, level), null);
+            GameObject prefab = LoadPrefab(string.Format("{0}{1}/Upgrades/{2}_{3}", m_SHIPS_RPATH, ship, upgrade, level), null);
+            if (upgrade == UpgradeTypes.Sail && prefab.GetComponent<ShipSailsPlacement>() == null)
+                prefab.AddComponent<ShipSailsPlacement>().SailsRenderer = prefab.AddComponent<MeshRenderer>();
+            if (upgrade == UpgradeTypes.Cannons && prefab.GetComponent<ShipCannonPlacement>() == null)
+                prefab.AddComponent<ShipCannonPlacement>().CannonPlacements = Guns(prefab);
+            return prefab;
         }
 
         public GameObject CreateBattlStructure(StructureTypes type, int level, Vector3 position)
         {
-            GameObject prefab = LoadPrefab(string.Format("{0}{1} Lvl_{2}", m_BATTLE_STRUCTURES_RPATH, type, level), GetBattleStructureComponent(type));
+            GameObject prefab = LoadBattlePrefab(string.Format("{0}{1} Lvl_{2}", m_BATTLE_STRUCTURES_RPATH, type, level), GetBattleStructureComponent(type));
             return Instantiate(prefab, position, Quaternion.identity);
+        }
+
+        private GameObject LoadBattlePrefab(string path, Type component)
+        {
+            GameObject prefab = LoadPrefab(path, component);
+            if (prefab.GetComponent<Collider>() == null)
+                AddBattleView(prefab.GetComponent<BattleObject>());
+            return prefab;
+        }
+
+        // A battle object's view: collider, mesh and animation on it, its animation manager (its field's type; a plain
+        // structure's one) with effect prefabs, and the parts of its kind: shadow and trail, health bar, upgrades, cannonball, guns.
+        private void AddBattleView(BattleObject obj)
+        {
+            GameObject view = obj.gameObject;
+            view.AddComponent<BoxCollider>();
+            view.AddComponent<MeshFilter>();
+            view.AddComponent<Animation>();
+            System.Reflection.FieldInfo animField = obj.GetType().GetField("AnimManager");
+            var anim = (AnimationManager)view.AddComponent(animField.FieldType.IsAbstract ? typeof(StructureAnimationManager) : animField.FieldType);
+            animField.SetValue(obj, anim);
+            anim.DestroyPrefab = LoadPrefab(m_BATTLE_EFFECTS_RPATH + "Destroy", null);
+            anim.DebrisPrefab = LoadPrefab(m_BATTLE_EFFECTS_RPATH + "Debris", typeof(Animation));
+            var shipAnim = anim as ShipAnimationManager;
+            if (shipAnim != null)
+            {
+                shipAnim.ShadowObj = AddChild(view, "Shadow");
+                shipAnim.ShadowObj.AddComponent<ParticleSystem>();
+                shipAnim.TrailGenerator = AddChild(view, "Trail").AddComponent<ShipTrailGenerator>();
+                shipAnim.PlacePrefab = LoadPrefab(m_BATTLE_EFFECTS_RPATH + "Place", null);
+            }
+            var shootAnim = anim as ShootShipAnimationManager;
+            if (shootAnim != null)
+                shootAnim.HitPrefab = LoadPrefab(m_BATTLE_EFFECTS_RPATH + "Hit", null);
+            var health = obj as BattleObjectHealth;
+            if (health != null)
+            {
+                health.HealthBatPrefab = LoadPrefab(m_BATTLE_EFFECTS_RPATH + "HealthBar", typeof(HealthBarController));
+                HealthBarController bar = health.HealthBatPrefab.GetComponent<HealthBarController>();
+                if (bar.BarTexture == null)
+                {
+                    bar.BarTexture = AddChild(bar.gameObject, "Bar").AddComponent<UISprite>();
+                    bar.PosibleDemageTex = AddChild(bar.gameObject, "PossibleDamage").AddComponent<UISprite>();
+                    bar.BarBGTex = AddChild(bar.gameObject, "Background").AddComponent<UISprite>();
+                }
+            }
+            var ship = obj as Ship;
+            if (ship != null)
+                ship.UpgradesParent = AddChild(view, "Upgrades");
+            var shooter = obj as ShootShip;
+            if (shooter != null)
+            {
+                shooter.CannonBallPrefab = LoadPrefab(m_BATTLE_EFFECTS_RPATH + "CannonBall", typeof(CannonBall));
+                CannonBall ball = shooter.CannonBallPrefab.GetComponent<CannonBall>();
+                if (ball.Trail == null)
+                    (ball.Trail = AddChild(ball.gameObject, "Trail")).AddComponent<TrailRenderer>();
+            }
+            var tower = obj as BattleStructures.Tower;
+            if (tower != null)
+            {
+                tower.ShootPositions = Guns(view);
+                tower.RepairEffectParentObj = AddChild(view, "Repair");
+                tower.RepairEffectPrefab = LoadPrefab(m_BATTLE_EFFECTS_RPATH + "Repair", null);
+            }
+        }
+
+        private static ShootShip.ShootingPos[] Guns(GameObject view)
+        {
+            return new[] { new ShootShip.ShootingPos
+            {
+                ShootDir = AddChild(view, "ShootDir").transform,
+                Cannons = new[] { AddChild(view, "Cannon").AddComponent<Animation>().transform }
+            } };
         }
 
         private static Type GetShipComponent(ShipTypes type)

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        Material[] m_materials = { new Material((Shader)null) };
+        Material[] m_materials = { new Material(Shader.Find("Standard")) };
 
         public bool enabled { get; set; } = true;
         public Material material { get { return m_materials[0]; } set { m_materials = new[] { value }; } }

@@ -1,4 +1,5 @@
-// Stand-in machinery for Object.Instantiate (Unity engine): copies a GameObject tree with its components' field values, remapping references inside the copied tree.
+// Stand-in machinery for Object.Instantiate (Unity engine): copies a GameObject tree with its components' field values, remapping references inside the copied tree
+// ([Serializable] class fields are copied by value, as Unity serializes them).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -83,6 +84,14 @@ namespace UnityEngine
                 foreach (object item in list) copy.Add(Remap(item, map));
                 return copy;
             }
+            Type type = value == null ? null : value.GetType();
+            if (type != null && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !type.FullName.StartsWith("System"))
+            {
+                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+                foreach (FieldInfo f in Fields(type)) f.SetValue(copy, Remap(f.GetValue(value), map));
+                return copy;
+            }
             return value;
         }
 
@@ -91,7 +100,7 @@ namespace UnityEngine
             List<FieldInfo> list;
             if (s_fields.TryGetValue(type, out list)) return list;
             list = new List<FieldInfo>();
-            for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+            for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false)) list.Add(f);
             s_fields[type] = list;

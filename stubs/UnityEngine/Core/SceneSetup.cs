@@ -1,7 +1,7 @@
 // Stand-in only (not Unity API): what Unity's editor would have set up for a scene object or a prefab asset. Each
 // null serialized field that references a GameObject or a component (or an array/list of them) gets a named child
 // carrying that component (a prefab template when the field's name says "Prefab"); strings, lists, arrays and
-// [Serializable] classes get Unity's non-null defaults. Blank art, no content: the host and the tests use it as a scene would.
+// [Serializable] classes get Unity's non-null defaults (their reference fields too). Blank art, no content: the host and the tests use it as a scene would.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,14 +31,15 @@ namespace UnityEngine
         {
             var go = new GameObject(name ?? type.Name, true);
             if (type != typeof(Transform) && type != typeof(GameObject))
-                Fill(go.AddComponent(type), 0, new List<Type>());
+                Fill(go.AddComponent(type), null, 0, new List<Type>());
             return go;
         }
 
-        public static void Fill(Component c) { Fill(c, 0, new List<Type>()); }
+        public static void Fill(Component c) { Fill(c, null, 0, new List<Type>()); }
 
-        static void Fill(object owner, int depth, List<Type> path)
+        static void Fill(object owner, Component host, int depth, List<Type> path)
         {
+            host = owner as Component ?? host;
             Type type = owner.GetType();
             path.Add(type);
             for (Type t = type; t != null && t.Assembly != typeof(Object).Assembly && t != typeof(object); t = t.BaseType)
@@ -48,7 +49,7 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     if (f.GetValue(owner) != null) continue;
-                    object value = Make(f.FieldType, f.Name, owner as Component, depth, path);
+                    object value = Make(f.FieldType, f.Name, host, depth, path);
                     if (value != null) f.SetValue(owner, value);
                 }
             }
@@ -80,14 +81,14 @@ namespace UnityEngine
                 go.transform.SetParent(owner.transform, false);
                 go.m_template = owner.gameObject.m_template;
                 Component c = type == typeof(GameObject) || type == typeof(Transform) ? go.transform : go.AddComponent(type);
-                if (!(c is Transform)) Fill(c, depth + 1, path);
+                if (!(c is Transform)) Fill(c, null, depth + 1, path);
                 return Asset(go, type);
             }
             if (type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false)
                 && type.GetConstructor(Type.EmptyTypes) != null && !path.Contains(type) && depth < MaxDepth)
             {
                 object value = Activator.CreateInstance(type);
-                Fill(value, depth + 1, path);
+                Fill(value, owner, depth + 1, path);
                 return value;
             }
             return null;

@@ -230,6 +230,7 @@ namespace melritec.unity.pirates.island
             {
                 m_SelectedPlayersId.Add(m_SelectedPlayerItemsList[playerID].PlayerID);
             }
+            FB.AppRequest(Title.text, m_SelectedPlayersId, null, null, null, FacebookUtils.AskRumTag, Title.text, SendRumRequestCallback);
         }
 
         public void SendGiveRumRequest(object sender)
@@ -244,6 +245,7 @@ namespace melritec.unity.pirates.island
             {
                 m_SelectedPlayersId.Add(m_SelectedPlayerItemsList[playerID].PlayerID);
             }
+            FB.AppRequest(Title.text, m_SelectedPlayersId, null, null, null, FacebookUtils.GiveRumTag, Title.text, GiveRumRequestCallback);
         }
 
         void SendRumRequestCallback(IResult result)

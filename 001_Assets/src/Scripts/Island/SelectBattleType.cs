@@ -119,10 +119,12 @@ namespace melritec.unity.pirates.island
 			if (TipManager.Instance.CanShowIslandPvPToolTip())
 			{
 				TipManager.Instance.ShowIslandPvPToolTip();
+				IslandWindowsManager.Instance.GetWindowOnTop().OnWindowDisabled += EnableInput;
 			}
 			else if (TipManager.Instance.CanShowSeaPvPToolTip())
 			{
 				TipManager.Instance.ShowSeaPvPToolTip();
+				IslandWindowsManager.Instance.GetWindowOnTop().OnWindowDisabled += EnableInput;
 			}
 		}
 		
@@ -201,6 +203,7 @@ namespace melritec.unity.pirates.island
 		private void EnableInput (object sender)
 		{
 			DisableInput(false);
+			Localize();
 		}
 
 		

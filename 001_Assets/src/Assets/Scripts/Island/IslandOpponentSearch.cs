@@ -38,6 +38,7 @@ namespace melritec.unity.pirates.island
             m_Timer.Init(leftTime);
             m_Timer.StartCountdown();
             m_Timer.OnTotalTimeElapsed += new melritec.unity.pirates.timer.Timer.TimeElapsedHandler(m_Timer_OnTotalTimeElapsed);
+            m_Timer.OnStep += new melritec.unity.pirates.timer.Timer.TimeElapsedHandler(m_Timer_OnStep);
         }
 
         private void m_Timer_OnStep(melritec.unity.pirates.timer.Timer sender)

@@ -145,6 +145,7 @@ namespace melritec.unity.pirates.Battle.Mission
         {
             int playerID = data.GetInt("id");
             BattlePlayer player = Battle.GetPlayer(playerID);
+            melritec.unity.pirates.Mission.EnterToBattle = true;
             EnterToBattle(data, player);
         }
 

@@ -1,0 +1,47 @@
+using System;
+using melritec.unity.pirates;
+using melritec.unity.pirates.playerData;
+using melritec.unity.pirates.ui.island.shipUpgrade;
+using Sfs2X.Entities.Data;
+using Sfs2X.StandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Pirates.Tests.Island
+{
+    public class J15_CustomizeShipTests
+    {
+        [Fact]
+        public void BuyingASailDecalForGoldEquipsItOnTheShip()
+        {
+            PlayerData player = ShipIsland.Start(d =>
+            {
+                var items = new SFSArray();
+                for (int i = 0; i < (int)ShipCustomizer.DecalTypes.Max; i++)
+                    items.AddSFSObject(GameServer.FromJson(string.Format(
+                        "{{\"equipType\": \"sailDecal\", \"id\": {0}, \"itemType\": \"{1}\", \"currency\": \"Gold\", \"price\": 100}}", i + 1, (ShipCustomizer.DecalTypes)i)));
+                d.PutSFSArray("info_ships_customize", items);
+            });
+            UIShipUpgrade window = ShipIsland.ShipUpgrade();
+            window.CustumizeButton.CallMouseUpEvent();
+            EngineLoop.Run(60);
+            UIShipCustomize customize = window.ShipCustomizerManager;
+            UIDecalItem crab = Array.Find(customize.DecalsAnchor.GetComponentsInChildren<UIDecalItem>(), i => i.DecalType == ShipCustomizer.DecalTypes.crab);
+            Assert.Equal("100", crab.Price.text);
+
+            crab.GetComponent<UIButtonClick>().CallMouseUpEvent();
+            Assert.Equal("100", customize.BuyButtonMoneyText.text);
+            GameServer.AnswerOnce("RequestCustomizeShip", GameServer.FromJson(
+                "{\"currency\": 0, \"gold\": 900, \"itemsData\": [{\"shipID\": 1, \"itemID\": 14, \"equipType\": \"sailDecal\", \"isEquiped\": true}]}"));
+            customize.BuyButton.CallMouseUpEvent();
+            EngineLoop.Run(2);
+            ISFSObject sent = Game.Sent("RequestCustomizeShip");
+            Assert.Equal(1, sent.GetInt("shipID"));
+            Assert.Equal(new[] { 14 }, sent.GetIntArray("itemIDs"));
+            Assert.Equal((int)ResourceTypes.Gold, sent.GetInt("currency"));
+            Assert.Equal(14, player.GetUnit(1).sailDecal);
+            Assert.Equal(900, player.PlayerResources.Gold);
+            Assert.Equal("SailDecalEquiped", crab.Text.text);
+        }
+    }
+}

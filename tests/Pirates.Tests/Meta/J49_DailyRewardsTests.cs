@@ -1,0 +1,58 @@
+using melritec.unity.pirates.island;
+using melritec.unity.pirates.playerData;
+using melritec.unity.pirates.tabs;
+using melritec.unity.pirates.tabs.dailyLogin;
+using melritec.unity.pirates.ui.island;
+using melritec.unity.pirates.windows;
+using Sfs2X.StandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Pirates.Tests.Meta
+{
+    public class J49_DailyRewardsTests
+    {
+        // The daily window's monthly-login tab and the reward window's gold icon, as the editor holds them.
+        internal static void MonthlyPrefabs()
+        {
+            var tab = SceneSetup.Prefab<TabObjectMonthlyLogin>().GetComponent<TabObjectMonthlyLogin>();
+            DailyLoginTabsManager window = IslandWindowsManager.Instance.QuestsWindowPrefab;
+            tab.transform.SetParent(window.transform, false);
+            window.Tabs = new TabObject[] { tab };
+            UILoginRewardWindow reward = IslandWindowsManager.Instance.LoginRewardWindowPrefab;
+            reward.RewardIconParams = new[] { new UILoginRewardWindow.RewardIconParam { RewardType = "Resource", RewardID = 1, SpriteName = "coin" } };
+            reward.BoxParticleScales = reward.StarsParticleScales = new[] { Vector3.one };
+        }
+
+        internal static TabObjectMonthlyLogin OpenMonthlyTab()
+        {
+            IslandUIManager.Instance.QuestsButton.CallMouseUpEvent();
+            EngineLoop.Run(5);
+            return Object.FindObjectOfType<TabObjectMonthlyLogin>();
+        }
+
+        [Fact]
+        public void TakingTodaysMonthlyRewardCreditsItMarksTheDayAndShowsTheRewardWindow()
+        {
+            PlayerData player = Game.StartGame();
+            MetaStart.Island(MonthlyPrefabs, MetaStart.Loaded);
+            TabObjectMonthlyLogin tab = OpenMonthlyTab();
+            Assert.True(tab.IsShowing);
+            Assert.True(tab.ButtonActiveEffect.activeSelf);
+
+            GameServer.AnswerOnce("RequestGetMonthlyLoginReward", GameServer.FromJson(
+                "{\"takeCount\": 1, \"rewards\": [{\"rewardType\": \"Resource\", \"rewardID\": 1, \"amount\": 100}]}"));
+            tab.Button_TakeReward.CallMouseUpEvent();
+            EngineLoop.Run(2);
+
+            Assert.NotNull(Game.Sent("RequestGetMonthlyLoginReward"));
+            Assert.Equal(1100, player.PlayerResources.Gold);
+            Assert.Equal(1, player.PlayerCharacter.MonthlyLogin);
+            Assert.InRange(player.PlayerCharacter.MonthlyRewardDate, 1700000000000L, IslandUIManager.Instance.StartGameServerTime);
+            Assert.False(tab.IsActionAvailable());
+            Assert.False(tab.ButtonActiveEffect.activeSelf);
+            var window = Assert.IsType<UILoginRewardWindow>(IslandWindowsManager.Instance.GetWindowOnTop());
+            Assert.Equal("100", window.InstantiateRoot.GetComponentInChildren<UILoginReward>().Amount.text);
+        }
+    }
+}

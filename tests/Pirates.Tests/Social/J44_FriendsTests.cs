@@ -1,0 +1,52 @@
+using System.Linq;
+using melritec.unity.pirates;
+using melritec.unity.pirates.playerData;
+using melritec.unity.pirates.ui.island;
+using Sfs2X.Entities.Data;
+using Sfs2X.StandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Pirates.Tests.Social
+{
+    public class J44_FriendsTests
+    {
+        [Fact]
+        public void FoundPlayerInvitedFromTheChatBecomesAFriendWhenHeAccepts()
+        {
+            PlayerData player = SocialIsland.Start(d =>
+            {
+                d.PutSFSArray("player_friends", new SFSArray());
+                d.PutSFSArray("player_friends_invites", new SFSArray());
+                GameServer.Answer("RequestFindFriends", SocialIsland.Json("{'players': [{'id': 42, 'heroName': 'Bart', 'heroLevel': 5, 'trophy': 120}]}"));
+                GameServer.Answer("RequestFriendInvite", SocialIsland.Json("{'friend': {'id': 42, 'senderID': 1, 'heroName': 'Bart', 'heroLevel': 5}}"));
+            }, SocialIsland.Chat);
+            ChatManager chat = ChatManager.Instance;
+            FriendsChatTab friends = chat.TabFriendsContent;
+            chat.ChatButton.CallMouseUpEvent();
+            EngineLoop.Run(5);
+            chat.TabFriends.CallMouseUpEvent();
+            friends.gameObject.SetActive(true); // what the tab's toggle does in the scene
+            EngineLoop.Run(1);
+
+            friends.PlayerSearchInput.value = "Bart";
+            friends.PlayerSearchButton.CallMouseUpEvent();
+            EngineLoop.Run(2);
+            Assert.Equal("Bart", Game.Sent("RequestFindFriends").GetUtfString("name"));
+            FindFriendItem bart = friends.ItemsParent.GetComponentsInChildren<FindFriendItem>().Single();
+            Assert.Equal("Bart", bart.PlayerName.text);
+
+            bart.InviteFriendButton.CallMouseUpEvent();
+            EngineLoop.Run(2);
+            Assert.Equal(42, Game.Sent("RequestFriendInvite").GetInt("targetID"));
+            Assert.True(FriendsManager.IsFriendInviteSent(42));
+            Assert.IsType<InboxDataInviteFriendSent>(Assert.Single(player.PlayerInboxData));
+
+            GameServer.Push("ResponseAcceptFriend", SocialIsland.Json("{'targetID': 42}"));
+            EngineLoop.Run(2);
+            Assert.True(FriendsManager.IsFriendExists(42));
+            Assert.False(FriendsManager.IsFriendInviteSent(42));
+            Assert.Empty(player.PlayerInboxData);
+        }
+    }
+}
