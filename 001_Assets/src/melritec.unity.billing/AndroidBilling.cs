@@ -1,9 +1,9 @@
+// Stand-in for the Google Play billing service (not on this machine): the store never connects and every purchase fails.
 using System;
 using UnityEngine;
 
 namespace melritec.unity.billing
 {
-    // No Google Play billing service on this machine: the store never connects and every purchase fails.
     public class AndroidBilling : iBilling
     {
         private bool m_BillingConnected;

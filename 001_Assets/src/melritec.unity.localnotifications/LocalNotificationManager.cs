@@ -1,9 +1,9 @@
+// Stand-in for the device's local notifications (no device here): notifications are recorded, never delivered.
 using System;
 using System.Collections.Generic;
 
 namespace melritec.unity.localnotifications
 {
-    // No device: notifications are recorded, never delivered.
     public class LocalNotificationManager
     {
         public class Notification

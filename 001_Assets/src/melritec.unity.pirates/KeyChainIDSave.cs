@@ -1,8 +1,8 @@
+// Stand-in for the iOS key chain (no device here): the id is kept in PlayerPrefs.
 using UnityEngine;
 
 namespace melritec.unity.pirates
 {
-    // The id is kept in PlayerPrefs where the device would keep it in its key chain.
     public static class KeyChainIDSave
     {
         private const string m_KEY = "KeyChainDeviceID";
