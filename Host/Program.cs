@@ -1,12 +1,15 @@
-// The start: a short host doing Unity's part: it builds the start scene, runs the engine loop until a level is loaded and prints it.
+// The start: a short host doing Unity's part: it builds the start scene (as tests/Pirates.Tests/Support/Game.cs does), runs the engine loop until a level is loaded and prints it.
 using System;
 using System.IO;
+using System.Reflection;
 using melritec.unity;
 using melritec.unity.advertising;
 using melritec.unity.pirates;
+using melritec.unity.pirates.island.tutorial;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.quality;
 using melritec.unity.pirates.windows;
+using melritec.unity.pirates.windows.informationWindows;
 using Sfs2X.StandIn;
 using UnityEngine;
 
@@ -39,8 +42,18 @@ public static class Program
         var lib = library.GetComponent<PrefabsLibrary>();
         UnityEngine.Object.DestroyImmediate(lib.ResponseReciver.gameObject);
         lib.ResponseReciver = SceneSetup.Prefab<SFSResponseReciver>().GetComponent<SFSResponseReciver>();
+        lib.TutorialPrefab = SceneSetup.Prefab<TutorialManager>();
+        lib.TutorialUtilsPrefab = SceneSetup.Prefab<TutorialUtils>();
+        foreach (FieldInfo f in typeof(AudioManager).GetFields())
+            if (f.FieldType == typeof(AudioClipObj))
+                f.SetValue(lib.AudioManager, new AudioClipObj { Clip = new AudioClip { length = 1 } });
+            else if (f.FieldType == typeof(AudioClipObj[]))
+                f.SetValue(lib.AudioManager, Array.ConvertAll(new int[16], i => new AudioClipObj { Clip = new AudioClip { length = 1 } }));
         GameObject windows = SceneSetup.Prefab<InformationWindowsManager>("WindowsController");
         SceneSetup.Fill(windows.AddComponent<StringShow>());
+        var info = windows.GetComponent<InformationWindowsManager>();
+        info.InfoTutorialPrefabLeft = SceneSetup.Prefab<TutorialInformation>();
+        info.InfoTutorialPrefabRight = SceneSetup.Prefab<TutorialInformation>();
         GameObject settings = SceneSetup.Prefab<GameSettings>();
         SceneSetup.Fill(settings.AddComponent<AdvertisingManager>());
         SceneSetup.Add<MainScript>("MainScript", m =>

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK for Unity (Facebook.Unity, Facebook.MiniJSON): initialised, never logged in (calls that need a session answer with an error); the SDK's JSON parser.
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity, Facebook.MiniJSON): initialised, never logged in (calls that need a session answer with an error, on the next frame); the SDK's JSON parser.
 using System;
 using System.Collections.Generic;
 
@@ -51,9 +51,24 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IResult> callback = null) { Answer(callback); }
 
+        // The SDK answers after the call returns: on the next frame.
+        class Answerer : UnityEngine.MonoBehaviour
+        {
+            internal FacebookDelegate<IResult> Callback;
+
+            void Update()
+            {
+                Destroy(gameObject);
+                Callback(new NoSessionResult());
+            }
+        }
+
         static void Answer(FacebookDelegate<IResult> callback)
         {
-            if (callback != null) callback(new NoSessionResult());
+            if (callback == null) return;
+            var go = new UnityEngine.GameObject("FacebookAnswer");
+            UnityEngine.Object.DontDestroyOnLoad(go);
+            go.AddComponent<Answerer>().Callback = callback;
         }
     }
 }

@@ -1,5 +1,4 @@
 using melritec.unity;
-using melritec.unity.pirates;
 using melritec.unity.pirates.Battle;
 using melritec.unity.pirates.ui.shipManager;
 using melritec.unity.pirates.windows;
@@ -20,8 +19,8 @@ namespace Pirates.Tests.Battle
             var selection = UIAttackUnitSelection.AttackSelectionInstance;
             Assert.True(EngineLoop.RunUntil(() => selection.EnableInput, 100));
 
-            Drag(selection, new Point(1, 3));
-            Drag(selection, new Point(1, 4));
+            BattleScene.PlaceShip(selection, new Point(1, 3));
+            BattleScene.PlaceShip(selection, new Point(1, 4));
             selection.StartBattleButton.CallMouseUpEvent();
             ((InformationWindowOkCancelClose)InformationWindowsManager.Instance.GetWindowOnTop()).ButtonOkHandler.CallMouseUpEvent();
 
@@ -34,25 +33,6 @@ namespace Pirates.Tests.Battle
             GameServer.Push("ResponseEnterToBattle", GameServer.FromJson("{\"id\": 1, \"beginData\": {\"endBattleDate\": 1700000600000}}"));
             EngineLoop.Run(5);
             Assert.True(mission.Battle.IsBattleBegun);
-        }
-
-        // Mouse down on the first ship card, over the map cell, up: the placer puts the ship there.
-        static void Drag(UIAttackUnitSelection selection, Point to)
-        {
-            Camera ui = selection.SelectionPanel.root.GetComponentInChildren<Camera>();
-            Input.mousePosition = ui.WorldToScreenPoint(selection.CellsList[0].transform.position);
-            Input.MouseButtons.Add(0);
-            Input.MouseButtonsDown.Add(0);
-            EngineLoop.Step();
-            Input.MouseButtonsDown.Clear();
-            Input.mousePosition = Camera.main.WorldToScreenPoint(MapManager.Instance.GetPositionByCellIndex(to));
-            EngineLoop.Step();
-            Input.MouseButtons.Clear();
-            Input.MouseButtonsUp.Add(0);
-            EngineLoop.Step();
-            Input.MouseButtonsUp.Clear();
-            Input.mousePosition = Vector3.zero;
-            EngineLoop.Run(10);
         }
     }
 }

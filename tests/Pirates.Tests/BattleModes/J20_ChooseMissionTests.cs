@@ -18,7 +18,8 @@ namespace Pirates.Tests.BattleModes
         static SelectMission SelectMissionPrefab()
         {
             var window = SceneSetup.Prefab<SelectMission>().GetComponent<SelectMission>();
-            Modes.Buttons(window);
+            foreach (UIButtonClick button in window.GetComponentsInChildren<UIButtonClick>(true))
+                button.gameObject.AddComponent<BoxCollider>();
             foreach (SelectMissionRegion filler in window.Regions)
                 Object.DestroyImmediate(filler.gameObject);
             window.Selection.AddComponent<Animation>();
@@ -71,7 +72,6 @@ namespace Pirates.Tests.BattleModes
         {
             IslandScene.Start();
             IslandWindowsManager.Instance.SelectMissionWindowPrefab = SelectMissionPrefab();
-            Modes.Buttons(IslandWindowsManager.Instance.SelectBattleTypeWindowPrefab);
             IslandUIManager.Instance.Attack.CallMouseUpEvent();
             Modes.TapTips();
             SelectBattleType.Instance.PVEData.ActionButton.CallMouseUpEvent();

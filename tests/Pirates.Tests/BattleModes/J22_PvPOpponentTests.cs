@@ -19,8 +19,6 @@ namespace Pirates.Tests.BattleModes
                 d.GetSFSObject("account_data").PutInt("heroLevel", heroLevel);
                 PlayerPrefs.SetInt("heroLevel", heroLevel);
             });
-            var windows = IslandWindowsManager.Instance;
-            Modes.Buttons(windows.SelectBattleTypeWindowPrefab, windows.SelectPvPTypeWindowPrefab, windows.OpponentSearchInformationWindowPrefab);
             IslandUIManager.Instance.Attack.CallMouseUpEvent();
             Modes.TapTips();
             SelectBattleType.Instance.PVPData.ActionButton.CallMouseUpEvent();

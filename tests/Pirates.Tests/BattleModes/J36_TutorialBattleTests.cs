@@ -27,7 +27,6 @@ namespace Pirates.Tests.BattleModes
                 d.GetSFSArray("ships").AddSFSObject(GameServer.FromJson(@"{""id"": 3, ""shipName"": ""Wind"", ""shipType"": ""Scout"",
                     ""experience"": 0, ""level"": 1, ""health"": 100, ""currentHealth"": 100, ""isDefence"": 0, ""pointX"": 0, ""pointY"": 0}"));
             }, () => Game.Sent("RequestStartTutorialBattle") != null);
-            Modes.TutorialPrefabs();
             GameServer.Push("ResponseStartBattle", Modes.Data("Tutorial"));
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.LoadedLevel == "Tutorial_map", 5));
             TutorialMission mission = Modes.Scene<TutorialMission>(typeof(UITutorialInfo), typeof(MainUIAutocontrol));
@@ -60,7 +59,6 @@ namespace Pirates.Tests.BattleModes
         public void SecondTutorialBattleGuidesTheNearestShipToAShootingCell()
         {
             BattleScene.StartGame();
-            Modes.TutorialPrefabs();
             ISFSObject data = BattleScene.Answer("SingleMission");
             data.GetSFSArray("playersData").GetSFSObject(1).GetSFSArray("objects").GetSFSObject(0).PutInt("ptX", 7);
             MissionCreateObjects.BattleData = data;
@@ -71,8 +69,8 @@ namespace Pirates.Tests.BattleModes
             EngineLoop.Step();
             var selection = UIAttackUnitSelection.AttackSelectionInstance;
             Assert.True(EngineLoop.RunUntil(() => selection.EnableInput, 100));
-            Drag(selection, new Point(1, 3));
-            Drag(selection, new Point(1, 4));
+            BattleScene.PlaceShip(selection, new Point(1, 3));
+            BattleScene.PlaceShip(selection, new Point(1, 4));
             selection.StartBattleButton.CallMouseUpEvent();
             ((InformationWindowOkCancelClose)InformationWindowsManager.Instance.GetWindowOnTop()).ButtonOkHandler.CallMouseUpEvent();
             GameServer.Push("ResponseEnterToBattle", GameServer.FromJson("{\"id\": 1, \"beginData\": {\"endBattleDate\": 1700000600000}}"));
@@ -109,23 +107,6 @@ namespace Pirates.Tests.BattleModes
             EngineLoop.Step();
             Input.MouseButtonsDown.Clear();
             EngineLoop.Run(5);
-        }
-
-        // A ship card dragged onto a placement cell (mouse down on the card, over the cell, up), as battle J24 does.
-        static void Drag(UIAttackUnitSelection selection, Point to)
-        {
-            Input.mousePosition = selection.SelectionPanel.root.GetComponentInChildren<Camera>().WorldToScreenPoint(selection.CellsList[0].transform.position);
-            Input.MouseButtons.Add(0);
-            Input.MouseButtonsDown.Add(0);
-            EngineLoop.Step();
-            Input.MouseButtonsDown.Clear();
-            Input.mousePosition = Camera.main.WorldToScreenPoint(MapManager.Instance.GetPositionByCellIndex(to));
-            EngineLoop.Step();
-            Input.MouseButtons.Clear();
-            Input.MouseButtonsUp.Add(0);
-            EngineLoop.Step();
-            Input.MouseButtonsUp.Clear();
-            EngineLoop.Run(10);
         }
     }
 }

@@ -4,10 +4,7 @@ using System.IO;
 using melritec.unity;
 using melritec.unity.pirates;
 using melritec.unity.pirates.Battle;
-using melritec.unity.pirates.island.tutorial;
 using melritec.unity.pirates.playerData;
-using melritec.unity.pirates.windows;
-using melritec.unity.pirates.windows.informationWindows;
 using Sfs2X.Entities.Data;
 using Sfs2X.StandIn;
 using UnityEngine;
@@ -16,34 +13,10 @@ namespace Pirates.Tests.BattleModes
 {
     internal static class Modes
     {
-        // Window prefabs as the editor holds them: every NGUI button with its collider.
-        public static void Buttons(params Component[] prefabs)
-        {
-            foreach (Component prefab in prefabs)
-                foreach (var button in prefab.GetComponentsInChildren<melritec.unity.pirates.UIButtonClick>(true))
-                    if (button.GetComponent<Collider>() == null)
-                        button.gameObject.AddComponent<BoxCollider>();
-        }
-
-        // The start scene's tutorial prefabs as the editor holds them (SceneSetup leaves GameObject prefab fields blank).
-        public static void TutorialPrefabs()
-        {
-            InformationWindowsManager.Instance.InfoTutorialPrefabLeft = SceneSetup.Prefab<TutorialInformation>();
-            InformationWindowsManager.Instance.InfoTutorialPrefabRight = SceneSetup.Prefab<TutorialInformation>();
-            PrefabsLibrary.Instance.TutorialUtilsPrefab = SceneSetup.Prefab<TutorialUtils>();
-        }
-
-        // Runs frames, tapping away the tips a window shows as it appears, as a player would.
+        // Runs `frames` frames (or until no tip is left), tapping away the tips a window shows as it appears, as a player would.
         public static void TapTips(int frames = 20)
         {
-            for (int i = 0; i < frames; i++)
-            {
-                Input.MouseButtonsDown.Clear();
-                if (UnityEngine.Object.FindObjectOfType<melritec.unity.pirates.windows.informationWindows.TutorialInformation>() != null)
-                    Input.MouseButtonsDown.Add(0);
-                EngineLoop.Step();
-            }
-            Input.MouseButtonsDown.Clear();
+            IslandScene.RunTapping(() => --frames <= 0);
         }
 
         public static ISFSObject Data(string name)
@@ -55,26 +28,14 @@ namespace Pirates.Tests.BattleModes
         // changed by `change`; runs until `until` (default: "Player_island" loaded).
         public static PlayerData StartGame(Action<ISFSObject> change = null, Func<bool> until = null)
         {
-            Game.Reset();
-            ISFSObject full = Game.Shipped("ResponseFullPlayerData"), rows = BattleScene.Answer("PlayerData");
-            foreach (string table in rows.GetKeys())
-                foreach (ISFSObject row in rows.GetSFSArray(table))
-                    full.GetSFSArray(table).AddSFSObject(row);
-            foreach (string type in new[] { "PvPMission", "MultiPlayer", "MultiplayerAI", "PvPTournament" })
-                full.GetSFSArray("info_time_up").AddSFSObject(GameServer.FromJson(
-                    "{\"missionType\": \"" + type + "\", \"maxBuyAmount\": 1, \"timeUpAmount\": 60, \"crystalCost\": 5}"));
-            if (change != null)
-                change(full);
-            GameServer.Answer("RequestFullPlayerData", full);
-            Game.BuildStartScene();
-            foreach (System.Reflection.FieldInfo f in typeof(AudioManager).GetFields())
-                if (f.FieldType == typeof(AudioClipObj))
-                    f.SetValue(PrefabsLibrary.Instance.AudioManager, new AudioClipObj { Clip = new AudioClip { length = 1 } });
-                else if (f.FieldType == typeof(AudioClipObj[]))
-                    f.SetValue(PrefabsLibrary.Instance.AudioManager, Array.ConvertAll(new int[16], i => new AudioClipObj { Clip = new AudioClip { length = 1 } }));
-            if (!EngineLoop.RunUntil(until ?? (() => EngineLoop.LoadedLevel == "Player_island"), 600))
-                throw new InvalidOperationException(string.Join("\n", EngineLoop.Logs));
-            return GameSettings.Instance.Player;
+            return BattleScene.StartGame(full =>
+            {
+                foreach (string type in new[] { "PvPMission", "MultiPlayer", "MultiplayerAI", "PvPTournament" })
+                    full.GetSFSArray("info_time_up").AddSFSObject(GameServer.FromJson(
+                        "{\"missionType\": \"" + type + "\", \"maxBuyAmount\": 1, \"timeUpAmount\": 60, \"crystalCost\": 5}"));
+                if (change != null)
+                    change(full);
+            }, until);
         }
 
         // A mode's battle as the island starts it: BattleData set, the level loaded, the scene built, then the mission's Start.

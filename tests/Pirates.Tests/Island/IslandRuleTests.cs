@@ -1,4 +1,3 @@
-using System.Linq;
 using melritec.unity;
 using melritec.unity.pirates;
 using melritec.unity.pirates.island;
@@ -13,11 +12,6 @@ namespace Pirates.Tests.Island
 {
     public class IslandRuleTests
     {
-        static bool ShowsMessage(string key)
-        {
-            return WindowsManager.Instance.InstantiateRoot.GetComponentsInChildren<UILabel>().Any(l => l.text == LocalizationManager.GetText(key));
-        }
-
         static IslandConfirm BuyVillaAnswered(string answer)
         {
             IslandBuilding villa = VillaIsland.BuyFromShop(StructureTypes.Villa);
@@ -71,7 +65,7 @@ namespace Pirates.Tests.Island
             villa.CollectResourceButton.Button.CallMouseUpEvent();
             EngineLoop.Run(2);
             Assert.Null(Game.Sent("RequestCollectStructureResources"));
-            Assert.True(ShowsMessage("RequestStorageNoWarehouse"));
+            Assert.True(IslandScene.Shows("RequestStorageNoWarehouse"));
         }
 
         [Fact]
@@ -85,7 +79,7 @@ namespace Pirates.Tests.Island
             window.Upgrade.CallMouseUpEvent();
             EngineLoop.Run(2);
             Assert.Null(Game.Sent("RequestUpgradeStructure"));
-            Assert.True(ShowsMessage("UpgradePortRequest"));
+            Assert.True(IslandScene.Shows("UpgradePortRequest"));
         }
     }
 }

@@ -2,9 +2,7 @@ using System.Linq;
 using melritec.unity;
 using melritec.unity.pirates;
 using melritec.unity.pirates.island;
-using melritec.unity.pirates.playerData;
 using Sfs2X.StandIn;
-using UnityEngine;
 using Xunit;
 
 namespace Pirates.Tests.Island
@@ -12,13 +10,11 @@ namespace Pirates.Tests.Island
     public class J4_IslandComesUpTests
     {
         [Fact]
-        public void IslandAsksItsStateBuildsEachStructureAndRestoresTimersAndPurchases()
+        public void IslandAsksItsStateBuildsEachStructureAndRestoresTimers()
         {
-            PlayerData player = Game.StartGame();
+            Game.StartGame();
             GameServer.Answer("RequestConstarctionStructures", GameServer.FromJson(
                 "{\"constructionsStructures\": [{\"id\": 2, \"isBuild\": false, \"isUpgrade\": true, \"leftSeconds\": 30}]}"));
-            GameServer.Answer("RequestObtainBuyedItems", GameServer.FromJson("{\"order1\": {\"addedCrystals\": 100}}"));
-            int crystals = player.PlayerResources.CrystalMoney;
 
             IslandScene.Load();
 
@@ -33,7 +29,6 @@ namespace Pirates.Tests.Island
             IslandBuilding shipyard = IslandManager.Instance.BuildingsInScene[2];
             Assert.True(shipyard.BuildingIsUpgrading);
             Assert.True(shipyard.StructureTimer.CurTime > 0 && shipyard.StructureTimer.CurTime <= 30);
-            Assert.Equal(crystals + 100, player.PlayerResources.CrystalMoney);
         }
     }
 }

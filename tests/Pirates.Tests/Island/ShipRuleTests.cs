@@ -1,8 +1,6 @@
 using System;
 using melritec.unity.pirates;
-using melritec.unity;
 using melritec.unity.pirates.island;
-using melritec.unity.pirates.island.tutorial;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.ui;
 using melritec.unity.pirates.ui.island;
@@ -27,7 +25,7 @@ namespace Pirates.Tests.Island
     {
         public static PlayerData Start(Action<ISFSObject> change = null)
         {
-            IslandScene.StartGame(data =>
+            Game.StartGame(data =>
             {
                 var upgrades = new SFSArray();
                 foreach (string ship in new[] { "Scout", "Light" })
@@ -38,13 +36,9 @@ namespace Pirates.Tests.Island
                 data.PutSFSArray("info_ships_upgrades", upgrades);
                 if (change != null) change(data);
             });
-            PrefabsLibrary.Instance.TutorialUtilsPrefab = SceneSetup.Prefab<TutorialUtils>();
             SceneSetup.Add<ShipCustomizer>("ShipCustomizer", c => c.Decals = Array.ConvertAll(new int[(int)ShipCustomizer.DecalTypes.Max], i => (Texture)new Texture2D(1, 1)));
-            SceneSetup.Add<ObjectInfoController>();
             GameObject placer = SceneSetup.Prefab<DefenceUnitPlacer>("DefenceUnitPlacer");
             PlayerData player = IslandScene.Load();
-            Buttons(IslandWindowsManager.Instance.InformationWindowOkClosePrefab);
-            Buttons(IslandUIManager.Instance);
             UIDefenceUnitSelection selection = IslandUIManager.Instance.DefenceUnitsSelection;
             UnityEngine.Object.DestroyImmediate(selection.UnitPlacer.gameObject);
             selection.UnitPlacer = UnityEngine.Object.Instantiate(placer).GetComponent<DefenceUnitPlacer>();
@@ -52,19 +46,12 @@ namespace Pirates.Tests.Island
             return player;
         }
 
-        // Taps the building and clicks its menu icon, as the player opens its windows.
-        public static void ClickMenu(IslandBuilding building, IslandBuilding.MenuIconTypes icon)
-        {
-            IslandScene.Tap(building.transform.position);
-            IslandScene.MenuButton(icon).CallMouseUpEvent();
-            EngineLoop.Run(2);
-        }
-
         // A window prefab's NGUI buttons as the editor holds them: collider and background sprite.
         public static T Buttons<T>(T window) where T : Component
         {
             foreach (var button in window.GetComponentsInChildren<UIButtonClick>(true))
             {
+                if (button.GetComponent<Collider>() != null) continue;
                 button.gameObject.AddComponent<BoxCollider>();
                 new GameObject("Background", typeof(UISprite)).transform.SetParent(button.transform, false);
             }
@@ -74,14 +61,14 @@ namespace Pirates.Tests.Island
         // Opens the ship shop from the shipyard's menu, its prefab completed as the editor holds it.
         public static UIShipShop ShipShop()
         {
-            UIShipShop prefab = Buttons(IslandWindowsManager.Instance.ShipShopWindowPrefab);
+            UIShipShop prefab = IslandWindowsManager.Instance.ShipShopWindowPrefab;
             Cells(prefab.ShipSelection);
             prefab.ShipSelection.ShipShopRoot = prefab;
             prefab.cam.tag = "MainCamera";
             prefab.ScaffoldingObj.AddComponent<Animation>();
             prefab.BuildingAnim.AddComponent<Animation>();
             prefab.ConfirmScreenPrefab = Buttons(SceneSetup.Prefab<ConfirmScreen>().GetComponent<ConfirmScreen>()).gameObject;
-            ClickMenu(Shipyard.Instance, IslandBuilding.MenuIconTypes.ShipShopButton);
+            VillaIsland.ClickMenu(Shipyard.Instance, IslandBuilding.MenuIconTypes.ShipShopButton);
             return UIShipShop.Instance;
         }
 
@@ -113,7 +100,7 @@ namespace Pirates.Tests.Island
                 BodyUpgradePosition = prefab.transform, CannonsUpgradePosition = prefab.transform,
                 SailUpgradePosition = prefab.transform, PowderUpgradePosition = prefab.transform
             });
-            ClickMenu(Shipyard.Instance, IslandBuilding.MenuIconTypes.ManageShipsButton);
+            VillaIsland.ClickMenu(Shipyard.Instance, IslandBuilding.MenuIconTypes.ManageShipsButton);
             return UIShipUpgrade.Instance;
         }
 
@@ -129,10 +116,10 @@ namespace Pirates.Tests.Island
         // Opens the repair queue window from the dock's menu, its prefab completed as the editor holds it (unit views carry their collider).
         public static IslandUnitRepair RepairQueue()
         {
-            IslandUnitRepair prefab = Buttons(IslandWindowsManager.Instance.RepairQueueInformationWindowPrefab);
+            IslandUnitRepair prefab = IslandWindowsManager.Instance.RepairQueueInformationWindowPrefab;
             prefab.DamagedUnitPrefab.gameObject.AddComponent<BoxCollider>();
             prefab.QueueUnitPrefab.gameObject.AddComponent<BoxCollider>();
-            ClickMenu(Dock.Instance, IslandBuilding.MenuIconTypes.RepairQueue);
+            VillaIsland.ClickMenu(Dock.Instance, IslandBuilding.MenuIconTypes.RepairQueue);
             EngineLoop.Run(20);
             return IslandUnitRepair.Instance;
         }
@@ -179,7 +166,7 @@ namespace Pirates.Tests.Island
             selection.CloseButtonPrefab = SceneSetup.Prefab<UIButtonClick>();
             selection.CloseButtonPrefab.AddComponent<BoxCollider>();
             selection.UnitCountTextPrefab = SceneSetup.Prefab<UILabel>();
-            ClickMenu(Port.Instance, IslandBuilding.MenuIconTypes.ChooseUnitScreen);
+            VillaIsland.ClickMenu(Port.Instance, IslandBuilding.MenuIconTypes.ChooseUnitScreen);
             EngineLoop.Run(20);
             return selection;
         }
@@ -187,7 +174,7 @@ namespace Pirates.Tests.Island
         // Opens the hero window from the hero house's menu, its prefab completed as the editor holds it.
         public static UIPlayerChatacter HeroWindow()
         {
-            UIPlayerChatacter prefab = Buttons(IslandWindowsManager.Instance.PlayerCharacterWindowPrefab);
+            UIPlayerChatacter prefab = IslandWindowsManager.Instance.PlayerCharacterWindowPrefab;
             UIItemsController items = prefab.TabEquipement.ItemsController;
             items.CellPrefab = SceneSetup.Prefab<UIItemCell>();
             UIItemCell cell = items.CellPrefab.GetComponent<UIItemCell>();
@@ -208,7 +195,7 @@ namespace Pirates.Tests.Island
                 skill.SkillClickHandler = skill.gameObject.AddComponent<UIButtonClick>();
             foreach (UISkillCell skillCell in prefab.SkillsController.SelectedSkillCells)
                 skillCell.ClickHandler = skillCell.gameObject.AddComponent<UIButtonClick>();
-            ClickMenu(HeroHome.Instance, IslandBuilding.MenuIconTypes.HeroMenu);
+            VillaIsland.ClickMenu(HeroHome.Instance, IslandBuilding.MenuIconTypes.HeroMenu);
             return UIPlayerChatacter.Instance;
         }
 
@@ -216,7 +203,7 @@ namespace Pirates.Tests.Island
         // collection views with their buttons).
         public static UIPlayerInventory Inventory()
         {
-            UIPlayerInventory prefab = Buttons(IslandWindowsManager.Instance.InventoryWindowPrefab);
+            UIPlayerInventory prefab = IslandWindowsManager.Instance.InventoryWindowPrefab;
             prefab.ItemsInstantiateAnchor.transform.parent.gameObject.AddComponent<UIScrollView>();
             prefab.ItemPrefab = SceneSetup.Prefab<UISelledInventoryItem>();
             prefab.CollectionPrefab = SceneSetup.Prefab<UICollection>();
@@ -229,7 +216,7 @@ namespace Pirates.Tests.Island
         // Opens the laboratory from its building's menu, its prefab completed as the editor holds it (an item a passive skill).
         public static IslandLaboratory Laboratory()
         {
-            IslandLaboratory prefab = Buttons(IslandWindowsManager.Instance.LaboratoryWindowPrefab);
+            IslandLaboratory prefab = IslandWindowsManager.Instance.LaboratoryWindowPrefab;
             for (var ship = ShipTypes.Scout; ship <= ShipTypes.Assault; ship++)
             {
                 GameObject item = SceneSetup.Prefab<IslandLaboratoryItem>(ship.ToString());
@@ -238,14 +225,8 @@ namespace Pirates.Tests.Island
                 item.AddComponent<UIButtonClick>().ClickButtonValue = (int)ship;
                 prefab.SkillsList.Add(item.GetComponent<IslandLaboratoryItem>());
             }
-            ClickMenu(melritec.unity.pirates.island.Laboratory.Instance, IslandBuilding.MenuIconTypes.LabMenu);
+            VillaIsland.ClickMenu(melritec.unity.pirates.island.Laboratory.Instance, IslandBuilding.MenuIconTypes.LabMenu);
             return IslandLaboratory.Instance;
-        }
-
-        // Whether the island shows the message string of that text key.
-        public static bool Shown(string key)
-        {
-            return Array.Exists(UnityEngine.Object.FindObjectsOfType<UILabel>(), l => l.text == key);
         }
 
         // A ship list window's cell (its 2D collider on itself) and unit prefabs as the editor holds them; the list's clip
@@ -269,7 +250,7 @@ namespace Pirates.Tests.Island
             ShipIsland.Start();
             UIShipUpgrade window = ShipIsland.ShipUpgrade();
             window.SellButton.CallMouseUpEvent();
-            Assert.True(ShipIsland.Shown("MinShipRequired"));
+            Assert.True(IslandScene.Shows("MinShipRequired"));
             Assert.IsNotType<InformationWindowOkClose>(IslandWindowsManager.Instance.GetWindowOnTop());
             Assert.Null(Game.Sent("RequestSellShip"));
         }
@@ -281,7 +262,7 @@ namespace Pirates.Tests.Island
             UIShipShop shop = ShipIsland.ShipShop();
             shop.BuildMoneyButton.CallMouseUpEvent();
             EngineLoop.Run(2);
-            Assert.True(ShipIsland.Shown("ShipIsUpgrading"));
+            Assert.True(IslandScene.Shows("ShipIsUpgrading"));
             Assert.Null(Game.Sent("RequestBuildShip"));
         }
 

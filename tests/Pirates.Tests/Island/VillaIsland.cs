@@ -1,4 +1,3 @@
-using System;
 using melritec.unity.pirates;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
@@ -14,7 +13,7 @@ namespace Pirates.Tests.Island
     {
         public static PlayerData StartGame(params string[] villas)
         {
-            return IslandScene.StartGame(data =>
+            return Game.StartGame(data =>
             {
                 data.GetSFSArray("info_structures").AddSFSObject(GameServer.FromJson("{\"structureType\": \"Villa\", \"buildCost\": 500, "
                     + "\"buildTimeSeconds\": 60, \"portLevel\": 1, \"buildAvailableCount\": 3, \"buildResourceType\": \"Gold\"}"));
@@ -47,21 +46,11 @@ namespace Pirates.Tests.Island
             EngineLoop.Run(2);
         }
 
-        // Opens the shop (its prefab as the editor holds it: tab buttons and a buildings tab with one item) and buys `type`.
+        // Opens the shop (its buildings tab holding an item of `type`) and buys `type`.
         public static IslandBuilding BuyFromShop(StructureTypes type)
         {
-            IslandShopManager shop = IslandWindowsManager.Instance.ShopWindowPrefab;
-            shop.gameObject.AddComponent<UIAnchor>();
-            foreach (UIElement_Shop_MainPage_Tab mainTab in shop.MainPageTabs)
-                mainTab.gameObject.AddComponent<UIButtonClick>();
-            GameObject tab = SceneSetup.Prefab<UIElement_Shop_Tab_Buildings>("Buildings");
-            tab.transform.SetParent(shop.transform, false);
-            GameObject item = SceneSetup.Prefab<IslandBuildingShopItem>();
-            item.AddComponent<UIButtonClick>();
-            item.GetComponent<IslandBuildingShopItem>().StructureType = type;
-            item.GetComponent<IslandBuildingShopItem>().icon3dHelper = null;
-            item.transform.SetParent(tab.transform.GetChild(0), false);
-            shop.ContentTabs.Add(tab.GetComponent<UIElement_Shop_Tab_Buildings>());
+            IslandShopTab tab = IslandWindowsManager.Instance.ShopWindowPrefab.ContentTabs[(int)IslandShopManager.TabTypes.Buildings];
+            IslandScene.ShopItem<IslandBuildingShopItem>(i => { i.StructureType = type; i.icon3dHelper = null; }).transform.SetParent(tab.transform.GetChild(0), false);
 
             melritec.unity.pirates.ui.island.IslandUIManager.Instance.Shop.CallMouseUpEvent();
             EngineLoop.Run(5);

@@ -14,41 +14,6 @@ namespace Pirates.Tests.Meta
 {
     public class J19_ShopTests
     {
-        // The shop prefab as the editor holds it: main-page tab buttons and, per content tab, a grid with its items.
-        internal static void ShopPrefab()
-        {
-            IslandShopManager shop = IslandWindowsManager.Instance.ShopWindowPrefab;
-            shop.gameObject.AddComponent<UIAnchor>();
-            Object.DestroyImmediate(shop.BeginnerSetItem.gameObject);
-            shop.BeginnerSetItem = Item<IslandBeginnersSetCrystalPackItem>(i => { }).GetComponent<IslandBeginnersSetCrystalPackItem>();
-            foreach (UIElement_Shop_MainPage_Tab tab in shop.MainPageTabs)
-                tab.gameObject.AddComponent<UIButtonClick>();
-            shop.ContentTabs.Add(Tab<UIElement_Shop_Tab_Treasures>(shop, IslandShopManager.TabTypes.Treasures,
-                Item<IslandFillResourcesItem>(i => i.Resource = ResourceTypes.Gold),
-                Item<IslandCrystalPackItem>(i => { i.Id = "1"; i.AndroidPackType = CrystallPacksData.CrystalPackTypes.Android_Pack_Starter; })));
-            for (var type = IslandShopManager.TabTypes.Buildings; type < IslandShopManager.TabTypes.HeroItems; type++)
-                shop.ContentTabs.Add(Tab<IslandShopTab>(shop, type));
-            shop.ContentTabs.Add(Tab<UIElement_Shop_Tab_HeroItems>(shop, IslandShopManager.TabTypes.HeroItems, Item<IslandHeroItemsShopItem>(i => i.ItemType = InventoryItemType.Spyglass)));
-            shop.ContentTabs.Add(Tab<UIElement_Shop_Tab_Shields>(shop, IslandShopManager.TabTypes.Shields, Item<IslandShiledShopItem>(i => i.ResourceType = ResourceTypes.Crystals)));
-        }
-
-        static IslandShopTab Tab<T>(IslandShopManager shop, IslandShopManager.TabTypes type, params GameObject[] items) where T : IslandShopTab
-        {
-            GameObject tab = SceneSetup.Prefab<T>(type.ToString());
-            foreach (GameObject item in items)
-                item.transform.SetParent(tab.transform.GetChild(0), false);
-            tab.transform.SetParent(shop.transform, false);
-            return tab.GetComponent<T>();
-        }
-
-        static GameObject Item<T>(System.Action<T> setup) where T : Component
-        {
-            GameObject item = SceneSetup.Prefab<T>();
-            item.AddComponent<UIButtonClick>();
-            setup(item.GetComponent<T>());
-            return item;
-        }
-
         internal static IslandShopManager OpenShop()
         {
             IslandUIManager.Instance.Shop.CallMouseUpEvent();
@@ -74,7 +39,6 @@ namespace Pirates.Tests.Meta
         public void ShopTabsFillGoldBuyAShieldAndAHeroItemForTheServersPrices()
         {
             PlayerData player = IslandScene.Start(d => d.Account().PutInt("crystals", 500));
-            ShopPrefab();
 
             IslandShopManager shop;
             shop = OpenShop();

@@ -1,8 +1,5 @@
-using melritec.unity.pirates;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
-using melritec.unity.pirates.tabs;
-using melritec.unity.pirates.tabs.dailyLogin;
 using melritec.unity.pirates.windows;
 using Sfs2X.StandIn;
 using UnityEngine;
@@ -12,19 +9,6 @@ namespace Pirates.Tests.Meta
 {
     public class J48_QuestsTests
     {
-        // The quests window prefab: one quests tab whose item prefab has claim and show-me buttons.
-        internal static void QuestsPrefab()
-        {
-            var tab = SceneSetup.Prefab<TabObjectQuests>().GetComponent<TabObjectQuests>();
-            tab.ItemPrefab.ClaimBtn.gameObject.AddComponent<BoxCollider>();
-            tab.ItemPrefab.ShowBtn.gameObject.AddComponent<BoxCollider>();
-            tab.RewardAnimation = SceneSetup.Prefab<AchivementItemRewardAnimationController>().GetComponent<AchivementItemRewardAnimationController>();
-            tab.RewardAnimation.gameObject.AddComponent<Animation>();
-            DailyLoginTabsManager window = IslandWindowsManager.Instance.QuestsWindowPrefab;
-            tab.transform.SetParent(window.transform, false);
-            window.Tabs = new TabObject[] { tab };
-        }
-
         internal static UIQuestItem ShownQuest()
         {
             return Object.FindObjectOfType<UIQuestItem>();
@@ -36,7 +20,7 @@ namespace Pirates.Tests.Meta
             PlayerData player = Game.StartGame();
             IslandManager.WasInBattle = true;
             GameServer.AnswerOnce("RequestQuestsProgress", GameServer.FromJson("{\"questsData\": [{\"questID\": 1, \"reachedValue\": 1}]}"));
-            MetaStart.Island(QuestsPrefab, () => IslandWindowsManager.Instance.GetWindowOnTop() is DailyLoginTabsManager);
+            IslandScene.Load(null, () => IslandWindowsManager.Instance.GetWindowOnTop() is DailyLoginTabsManager);
             EngineLoop.Run(5);
             return player;
         }

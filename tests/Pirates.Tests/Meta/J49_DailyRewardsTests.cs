@@ -1,6 +1,4 @@
-using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
-using melritec.unity.pirates.tabs;
 using melritec.unity.pirates.tabs.dailyLogin;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.windows;
@@ -12,31 +10,11 @@ namespace Pirates.Tests.Meta
 {
     public class J49_DailyRewardsTests
     {
-        // The daily window's monthly-login tab and the reward window's gold icon, as the editor holds them.
-        internal static void MonthlyPrefabs()
-        {
-            var tab = SceneSetup.Prefab<TabObjectMonthlyLogin>().GetComponent<TabObjectMonthlyLogin>();
-            DailyLoginTabsManager window = IslandWindowsManager.Instance.QuestsWindowPrefab;
-            tab.transform.SetParent(window.transform, false);
-            window.Tabs = new TabObject[] { tab };
-            UILoginRewardWindow reward = IslandWindowsManager.Instance.LoginRewardWindowPrefab;
-            reward.RewardIconParams = new[] { new UILoginRewardWindow.RewardIconParam { RewardType = "Resource", RewardID = 1, SpriteName = "coin" } };
-            reward.BoxParticleScales = reward.StarsParticleScales = new[] { Vector3.one };
-        }
-
-        internal static TabObjectMonthlyLogin OpenMonthlyTab()
-        {
-            IslandUIManager.Instance.QuestsButton.CallMouseUpEvent();
-            EngineLoop.Run(5);
-            return Object.FindObjectOfType<TabObjectMonthlyLogin>();
-        }
-
         [Fact]
         public void TakingTodaysMonthlyRewardCreditsItMarksTheDayAndShowsTheRewardWindow()
         {
-            PlayerData player = Game.StartGame();
-            MetaStart.Island(MonthlyPrefabs, MetaStart.Loaded);
-            TabObjectMonthlyLogin tab = OpenMonthlyTab();
+            PlayerData player = IslandScene.Start();
+            TabObjectMonthlyLogin tab = IslandScene.DailyTab<TabObjectMonthlyLogin>();
             Assert.True(tab.IsShowing);
             Assert.True(tab.ButtonActiveEffect.activeSelf);
 

@@ -26,9 +26,9 @@ namespace Pirates.Tests.Meta
             // A new session: the values an earlier test left unanswered sit in AchivementData's static send queue.
             ((System.Collections.Generic.Queue<AchivementToServer>)typeof(AchivementData).GetField("m_AchivementsToServer",
                 System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-            PlayerData player = IslandScene.StartGame(d => d.PutSFSArray("player_achivemtnts", GameServer.FromJson(
+            PlayerData player = Game.StartGame(d => d.PutSFSArray("player_achivemtnts", GameServer.FromJson(
                 "{\"a\": [{\"achivementType\": \"Progressive\", \"value\": 1, \"rewardTakenLevel\": 0}]}").GetSFSArray("a")));
-            MetaStart.Island(AchievementsPrefab, MetaStart.Loaded);
+            IslandScene.Load(AchievementsPrefab);
             IslandUIManager.Instance.Achievements.CallMouseUpEvent();
             EngineLoop.Run(2);
             var screen = Assert.IsType<IslandAchievementsScreen>(IslandWindowsManager.Instance.GetWindowOnTop());

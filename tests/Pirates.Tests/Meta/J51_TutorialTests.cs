@@ -30,7 +30,7 @@ namespace Pirates.Tests.Meta
         // A tutorial player (hero still "Default") who has done every step but naming the hero: 6 structures, an upgraded ship, a mission passed.
         internal static PlayerData NamelessTutorialPlayer()
         {
-            return IslandScene.StartGame(d =>
+            return Game.StartGame(d =>
             {
                 d.Account().PutUtfString("heroName", "Default");
                 d.Account().PutInt("tutorialPassed", 0);
@@ -56,9 +56,8 @@ namespace Pirates.Tests.Meta
         public void TutorialAsksForTheHerosNameRenamesOnTheServerAndFinishes()
         {
             PlayerData player = NamelessTutorialPlayer();
-            MetaStart.Island(() =>
+            IslandScene.Load(() =>
             {
-                MetaStart.TutorialPrefabs();
                 foreach (SelectCharacterItem item in IslandWindowsManager.Instance.RenameHeroCharacterSelectWindowPrefab.Items)
                     item.gameObject.AddComponent<UIButtonClick>();
             }, () => Girl() == LocalizationManager.GetText("EnterName"));

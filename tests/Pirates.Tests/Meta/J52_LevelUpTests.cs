@@ -13,8 +13,8 @@ namespace Pirates.Tests.Meta
         [Fact]
         public void HeroLevelUpShowsTheLeaguesWindowWithoutSocialButtonsAndOkLeadsToRateMe()
         {
-            IslandScene.StartGame(d => d.Account().PutInt("heroLevel", 2));
-            MetaStart.Island(() =>
+            Game.StartGame(d => d.Account().PutInt("heroLevel", 2));
+            IslandScene.Load(() =>
             {
                 SceneSetup.Add<PopupManager>();
                 var prefab = SceneSetup.Prefab<LevelUpLeagues>().GetComponent<LevelUpLeagues>();

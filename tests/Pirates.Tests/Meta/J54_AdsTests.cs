@@ -1,5 +1,4 @@
 using System.Linq;
-using melritec.unity;
 using melritec.unity.advertising;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.island.adspawner;
@@ -17,7 +16,7 @@ namespace Pirates.Tests.Meta
         {
             Game.StartGame();
             AdSpawner spawner = null;
-            MetaStart.Island(() => spawner = SceneSetup.Add<AdSpawner>(), () => Object.FindObjectOfType<AdObject>() != null);
+            IslandScene.Load(() => spawner = SceneSetup.Add<AdSpawner>(), () => Object.FindObjectOfType<AdObject>() != null);
             Assert.Equal(AdvertisingManager.TimeBound.TO_INFINITE, AdvertisingManager.Instance.TimeBoundOtherLanguages.Bound[0].StopAtMinute);
             Assert.Equal(300, AdvertisingManager.Instance.TimeBoundOtherLanguages.Bound[0].RepeatPeriod);
 
@@ -30,8 +29,7 @@ namespace Pirates.Tests.Meta
             EngineLoop.Run(20);
 
             Assert.False(AdvertisingManager.Instance.VideoInitialized);
-            Assert.Contains(IslandWindowsManager.Instance.InstantiateRoot.GetComponentsInChildren<UILabel>(),
-                l => l.text == LocalizationManager.GetText("RewardedVideoFailed"));
+            Assert.True(IslandScene.Shows("RewardedVideoFailed"));
             Assert.Equal(asked, GameServer.Requests.Count(r => r.Name == "RequestGetMysteryBoxReward"));
         }
     }

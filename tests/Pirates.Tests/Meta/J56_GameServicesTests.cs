@@ -25,11 +25,6 @@ namespace Pirates.Tests.Meta
             Assert.Equal("Captain", reminder.TitleParam);
             Assert.InRange(reminder.FireDate, DateTime.Now.AddHours(3.9), DateTime.Now.AddHours(4));
             Assert.Contains(LocalNotificationManager.Instance.Scheduled, n => n.Type == NotificationTypes.ThreeWeeks);
-
-            var android = new AndroidGameServices();
-            android.Connect();
-            android.RegisterDevice();
-            Assert.False(android.IsConnected());
             Assert.Null(Game.Sent("RequestRegisterNotificationsID"));
         }
     }

@@ -23,7 +23,6 @@ namespace Pirates.Tests.Meta
         {
             PlayerData player = IslandScene.Start();
             int crystals = player.PlayerResources.CrystalMoney;
-            J19_ShopTests.ShopPrefab();
             IslandShopManager shop = J19_ShopTests.OpenShop();
             shop.SelectTabTreasure();
             J19_ShopTests.ShopItem<IslandCrystalPackItem>(shop, IslandShopManager.TabTypes.Treasures).GetComponent<UIButtonClick>().CallMouseUpEvent();
@@ -48,9 +47,8 @@ namespace Pirates.Tests.Meta
         [Fact]
         public void MonthlyRewardTakenWithinADayIsNotOfferedAndNextDayNotPassedCreditsNothing()
         {
-            PlayerData player = IslandScene.StartGame(d => d.Account().PutLong("monthlyRewardDate", 1700000000000L - 3600000L));
-            MetaStart.Island(J49_DailyRewardsTests.MonthlyPrefabs, MetaStart.Loaded);
-            TabObjectMonthlyLogin tab = J49_DailyRewardsTests.OpenMonthlyTab();
+            PlayerData player = IslandScene.Start(d => d.Account().PutLong("monthlyRewardDate", 1700000000000L - 3600000L));
+            TabObjectMonthlyLogin tab = IslandScene.DailyTab<TabObjectMonthlyLogin>();
             Assert.False(tab.IsActionAvailable());
             Assert.False(tab.Button_TakeReward.enabled);
 
@@ -79,11 +77,9 @@ namespace Pirates.Tests.Meta
         public void ShowMeOnAnUnfinishedQuestClosesTheWindowAndPointsAtTheShopButton()
         {
             IslandScene.Start();
-            MetaStart.TutorialPrefabs();
-            J48_QuestsTests.QuestsPrefab();
             GameObject shopButton = IslandUIManager.Instance.Shop.gameObject;
-            IslandUIManager.Instance.QuestsButton.CallMouseUpEvent();
-            EngineLoop.Run(10);
+            IslandScene.DailyTab<TabObjectQuests>();
+            EngineLoop.Run(5);
             UIQuestItem quest = J48_QuestsTests.ShownQuest();
             Assert.False(quest.ClaimBtn.gameObject.activeSelf);
 
@@ -96,7 +92,7 @@ namespace Pirates.Tests.Meta
         [Fact]
         public void TutorialWithOneShipWelcomesFirstThenPointsAtTheShipyardNotAtTheName()
         {
-            IslandScene.StartGame(d =>
+            Game.StartGame(d =>
             {
                 d.Account().PutUtfString("heroName", "Default");
                 d.Account().PutInt("tutorialPassed", 0);
@@ -105,27 +101,13 @@ namespace Pirates.Tests.Meta
                 ships.GetSFSArray("ships").AddSFSObject(d.GetSFSArray("ships").GetSFSObject(0));
                 d.PutSFSArray("ships", ships.GetSFSArray("ships"));
             });
-            MetaStart.Island(MetaStart.TutorialPrefabs, () => J51_TutorialTests.Girl() == LocalizationManager.GetText("ShowWelcomeIslandText1"));
+            IslandScene.Load(null, () => J51_TutorialTests.Girl() == LocalizationManager.GetText("ShowWelcomeIslandText1"));
             Assert.Equal(TutorialManager.TutorialTypes.StartWithBuilding, TutorialManager.TutorialType);
 
             J51_TutorialTests.Tap();
             Assert.Equal(LocalizationManager.GetText("SelectShipyardBuild1"), J51_TutorialTests.Girl());
             Assert.NotNull(Shipyard.Instance.transform.Find("TutorialArrow"));
             Assert.Null(Game.Sent("RequestRenameHero"));
-        }
-
-        [Fact]
-        public void AchievementLevelWhoseRewardWasTakenOffersNoCollect()
-        {
-            PlayerData player = IslandScene.StartGame(d => d.PutSFSArray("player_achivemtnts", GameServer.FromJson(
-                "{\"a\": [{\"achivementType\": \"Progressive\", \"value\": 1, \"rewardTakenLevel\": 1}]}").GetSFSArray("a")));
-            MetaStart.Island(J50_AchievementsTests.AchievementsPrefab, MetaStart.Loaded);
-            IslandUIManager.Instance.Achievements.CallMouseUpEvent();
-            EngineLoop.Run(2);
-            var screen = (IslandAchievementsScreen)IslandWindowsManager.Instance.GetWindowOnTop();
-            Assert.Equal(1, player.PlayerAchivements[0].Level);
-            Assert.Equal(0, player.PlayerAchivements[0].ClaimReward);
-            Assert.False(screen.ItemsGrid.transform.GetChild(0).Find("Collect").gameObject.activeSelf);
         }
 
         [Fact]

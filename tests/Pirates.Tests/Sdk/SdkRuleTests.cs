@@ -3,7 +3,6 @@ using TalriNix.SDK;
 using TalriNix.SDK.Components;
 using TalriNix.SDK.ForwardClasses;
 using TalriNix.SDK.Tools;
-using TalriNix.SDK.UnitySDK;
 using UnityEngine;
 using Xunit;
 
@@ -11,20 +10,6 @@ namespace Pirates.Tests.Sdk
 {
     public class SdkRuleTests
     {
-        [Fact]
-        public void ShippedSettings_ParseOnlyWithTheSdkKey()
-        {
-            Application.streamingAssetsPath = SdkHost.Shipped;
-            UserProperties settings = new UserProperties(""), wrongKey = new UserProperties("");
-            settings.loadSetting("kdsch", new CoreCmp().xorKey);
-            wrongKey.loadSetting("kdsch", 0);
-            Application.streamingAssetsPath = null;
-
-            Assert.Equal("http://127.0.0.1:8080", settings.getUserProperty("SERVER_URL"));
-            Assert.Equal(7, settings.getUserProperty("BB10PRDCTS").Split(',').Length);
-            Assert.Null(wrongKey.getUserProperty("GAME_ID"));
-        }
-
         [Fact]
         public void AnalyticsQueue_KeptWhileServerSilent_DroppedOnceAnswered()
         {

@@ -12,13 +12,14 @@ namespace Pirates.Tests.Social
         [Fact]
         public void VisitFromAChatPopupLoadsThePlayersIslandAndGoesHome()
         {
-            SocialIsland.Start(d =>
+            IslandScene.Start(d =>
             {
                 GameServer.Answer("RequestPublicChatHistory", SocialIsland.Json("{'chatData': ['Ahoy|Bart/120/5/42/0/1700000000/0']}"));
                 GameServer.Answer("RequestShowPlayerIsland", SocialIsland.Json("{'player_data': {'id': 42, 'heroName': 'Bart', 'heroLevel': 5, "
                     + "'gold': 3000, 'rum': 1200, 'trophy': 120, 'maxGold': 5000, 'maxRum': 5000}, 'ships': [], 'structures': [{'id': 7, "
                     + "'structureType': 'PiratePort', 'level': 1, 'currentHealth': 1000, 'health': 1000, 'pointX': 10, 'pointY': 10}]}"));
-            }, () => { SocialIsland.Chat(); SocialIsland.Popups(); });
+            }, SocialIsland.Chat);
+            EngineLoop.Run(5);   // the chat slides aside while the island's windows come and go
             ChatManager.Instance.ChatButton.CallMouseUpEvent();
             EngineLoop.Run(5);
             ChatMessageItem bart = ChatManager.Instance.TabGlobalContent.ItemsParent.GetComponentInChildren<ChatMessageItem>(true);

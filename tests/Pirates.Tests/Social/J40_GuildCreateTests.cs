@@ -1,4 +1,3 @@
-using melritec.unity.pirates;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.windows;
@@ -13,7 +12,7 @@ namespace Pirates.Tests.Social
         [Fact]
         public void GuildCreatedFromTheTavernMakesThePlayerItsLeader()
         {
-            PlayerData player = SocialIsland.Start(d =>
+            PlayerData player = IslandScene.Start(d =>
             {
                 SocialIsland.Tavern(d);
                 GameServer.Answer("RequestCreateGuild", SocialIsland.Json("{'gold': 700, 'guildID': 5}"));

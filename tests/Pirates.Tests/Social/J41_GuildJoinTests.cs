@@ -29,7 +29,7 @@ namespace Pirates.Tests.Social
         [Fact]
         public void RecommendedGuildShowsItsMembersAndThePlayerJoinsIt()
         {
-            PlayerData player = SocialIsland.Start(d =>
+            PlayerData player = IslandScene.Start(d =>
             {
                 SocialIsland.Tavern(d);
                 GameServer.Answer("RequestRecomendedGuilds", SocialIsland.Json("{'guildsData': [" + Guild + "]}"));

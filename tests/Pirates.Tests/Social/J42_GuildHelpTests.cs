@@ -13,7 +13,7 @@ namespace Pirates.Tests.Social
         [Fact]
         public void ItemAskedForInTheGuildChatIsGivenToTheMember()
         {
-            PlayerData player = SocialIsland.Start(d =>
+            PlayerData player = IslandScene.Start(d =>
             {
                 SocialIsland.Member(d, "Member");
                 GameServer.AnswerOnce("RequestPublicChatHistory", SocialIsland.Json("{'chatData': []}"));

@@ -1,6 +1,5 @@
 using System.Linq;
 using melritec.unity;
-using melritec.unity.pirates;
 using melritec.unity.pirates.ui.island;
 using Sfs2X.StandIn;
 using UnityEngine;
@@ -15,13 +14,14 @@ namespace Pirates.Tests.Social
         {
             Game.StartGame();
             GameServer.Answer("RequestPublicChatHistory", SocialIsland.Json("{'chatData': ['Ahoy|Bart/120/5/42/0/1700000000/0']}"));
-            SocialIsland.Load(() => { SocialIsland.Chat(); SocialIsland.Popups(); });
+            IslandScene.Load(SocialIsland.Chat);
             ChatManager chat = ChatManager.Instance;
             GlobalChatTab tab = chat.TabGlobalContent;
             Assert.Equal("english", Game.Sent("RequestPublicChatHistory").GetUtfString("roomName"));
             ChatMessageItem bart = tab.ItemsParent.GetComponentsInChildren<ChatMessageItem>(true).Single();
             Assert.Equal("Ahoy", bart.SenderMessage.text);
 
+            EngineLoop.Run(5);   // the chat slides aside while the island's windows come and go
             chat.ChatButton.CallMouseUpEvent();
             EngineLoop.Run(5);
             Assert.True(chat.ChatIsActive);

@@ -1,5 +1,4 @@
 using System.Linq;
-using melritec.unity.pirates;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.ui.island;
 using Sfs2X.Entities.Data;
@@ -14,7 +13,7 @@ namespace Pirates.Tests.Social
         [Fact]
         public void FoundPlayerInvitedFromTheChatBecomesAFriendWhenHeAccepts()
         {
-            PlayerData player = SocialIsland.Start(d =>
+            PlayerData player = IslandScene.Start(d =>
             {
                 d.PutSFSArray("player_friends", new SFSArray());
                 d.PutSFSArray("player_friends_invites", new SFSArray());

@@ -14,7 +14,7 @@ namespace Pirates.Tests.Social
         [Fact]
         public void ScoreWindowAsksTheLeagueAndShowsTheTopPlayersTab()
         {
-            SocialIsland.Start(d =>
+            IslandScene.Start(d =>
             {
                 d.GetSFSObject("account_data").PutInt("heroLevel", 2);
                 PlayerPrefs.SetInt("heroLevel", 2);
@@ -23,7 +23,7 @@ namespace Pirates.Tests.Social
                     + "{'id': 1, 'heroName': 'Captain', 'trophy': 0, 'rank': 2}]}"));
             }, SocialIsland.Scores);
             IslandUIManager.Instance.Score.CallMouseUpEvent();
-            Assert.True(SocialIsland.RunTapping(() => IslandWindowsManager.Instance.GetWindowOnTop() is IslandScoreManager));
+            Assert.True(IslandScene.RunTapping(() => IslandWindowsManager.Instance.GetWindowOnTop() is IslandScoreManager));
             Assert.NotNull(Game.Sent("RequestPlayerLeague"));
             var score = Assert.IsType<IslandScoreManager>(IslandWindowsManager.Instance.GetWindowOnTop());
             Assert.True(score.IsShowed);

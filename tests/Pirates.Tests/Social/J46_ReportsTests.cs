@@ -1,4 +1,3 @@
-using melritec.unity.pirates;
 using melritec.unity.pirates.Battle;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
@@ -27,12 +26,12 @@ namespace Pirates.Tests.Social
         [Fact]
         public void DefenceReportIsMarkedViewedAndItsRevengeStartsTheBattle()
         {
-            PlayerData player = SocialIsland.Start(d =>
+            PlayerData player = IslandScene.Start(d =>
             {
                 d.PutSFSArray("player_reports", new Sfs2X.Entities.Data.SFSArray());
                 d.GetSFSArray("player_reports").AddSFSObject(SocialIsland.Json(Report));
                 GameServer.Answer("RequestSetViewedDefenceReports", SocialIsland.Json("{}"));
-            }, () => { SocialIsland.ReportPrefab(); SocialIsland.Popups(); });
+            }, SocialIsland.ReportPrefab);
             IslandReportItem item = OpenReport();
             Assert.Equal("Bart", item.UserName.text);
             Assert.Equal("300", item.Gold.text);

@@ -15,7 +15,7 @@ namespace Pirates.Tests.Social
         [Fact]
         public void UnreadNewsOpenTheReportWindowOnTheNewsTabAndTheirLink()
         {
-            PlayerData player = SocialIsland.Start(d =>
+            PlayerData player = IslandScene.Start(d =>
             {
                 d.PutSFSArray("player_reports", new SFSArray());
                 GameServer.Answer("RequestNews", SocialIsland.Json(

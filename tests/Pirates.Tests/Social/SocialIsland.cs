@@ -1,5 +1,4 @@
-// Test helper for the social jobs: IslandScene.Load with parts of window prefabs the island scene doesn't carry yet, and JSON answers.
-using System;
+// Test helper for the social jobs: parts of window prefabs the island scene doesn't carry, and JSON answers.
 using System.Linq;
 using melritec.unity;
 using melritec.unity.pirates;
@@ -7,7 +6,6 @@ using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.windows;
-using melritec.unity.pirates.windows.informationWindows;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using Sfs2X.StandIn;
@@ -36,40 +34,6 @@ namespace Pirates.Tests.Social
             var inbox = new GameObject("Inbox").AddComponent<IslandInboxManager>();
             inbox.transform.SetParent(prefab.transform);
             SceneSetup.Fill(inbox);
-        }
-
-        // IslandScene.StartGame(change) (`change` may also hand in the island's load answers), then Load(scene).
-        public static PlayerData Start(Action<ISFSObject> change, Action scene = null)
-        {
-            IslandScene.StartGame(change);
-            return Load(scene);
-        }
-
-        // IslandScene.Load, the scene objects completed by `scene` before the island wakes.
-        public static PlayerData Load(Action scene)
-        {
-            IslandScene.Build();
-            if (scene != null) scene();
-            if (!RunTapping(() => IslandManager.BuildingsAreLoaded && IslandManager.Instance.LoadingIsFinished))
-                throw new InvalidOperationException(string.Join("\n", EngineLoop.Logs));
-            EngineLoop.Run(5);
-            return GameSettings.Instance.Player;
-        }
-
-        // Runs frames until `done` with no tip shown, tapping the tips away as a player would.
-        public static bool RunTapping(Func<bool> done)
-        {
-            EngineLoop.Step();
-            bool ok = EngineLoop.RunUntil(() =>
-            {
-                Input.MouseButtonsDown.Clear();
-                if (UnityEngine.Object.FindObjectOfType<TutorialInformation>() == null)
-                    return done();
-                Input.MouseButtonsDown.Add(0);
-                return false;
-            }, 600);
-            Input.MouseButtonsDown.Clear();
-            return ok;
         }
 
         // The chat as the scene holds it: a sprite on its button, toggles on its tabs, the global tab first, message items of
@@ -145,11 +109,14 @@ namespace Pirates.Tests.Social
             return label.AddComponent<UILabel>();
         }
 
-        // The score window prefab: clickable top-player rows, its guild and tournament tabs' info panels, no league rows
-        // (LeagueTypes knows no league: their names come only from the server).
+        // The score window prefab: clickable top-player rows, the friends list in a scroll view, its guild and tournament tabs'
+        // info panels, no league rows (LeagueTypes knows no league: their names come only from the server).
         public static void Scores()
         {
             IslandScoreManager score = IslandWindowsManager.Instance.ScoreWindowPrefab;
+            var scroll = new GameObject("FriendsScroll", typeof(UIScrollView));
+            scroll.transform.SetParent(score.transform, false);
+            score.FriendsParent.transform.SetParent(scroll.transform, false);
             score.UIElement_TopPlayers.TopPlayersLoader.PlayerPrefab.gameObject.AddComponent<UIButtonClick>();
             GuildPanel(score.GuildObj.GuildPlayersController);
             GuildPanel(score.GuildObj.TournamentInfo.GuildPlayersController);
@@ -168,12 +135,6 @@ namespace Pirates.Tests.Social
             GuildPanel(IslandWindowsManager.Instance.PlayerGuildInfoWindowPrefab.GuildController);
         }
 
-        // The scene's player popup (ObjectInfoController with its window prefab); its Start sets Instance.
-        public static void Popups()
-        {
-            SceneSetup.Add<ObjectInfoController>("ObjectInfoController");
-        }
-
         // The open popup's button whose label is the text under that localization key.
         public static UIButtonClick PopupButton(string key)
         {
@@ -185,15 +146,6 @@ namespace Pirates.Tests.Social
         public static void ServerJoins(string room)
         {
             UnityEngine.Object.FindObjectOfType<SFSResponseReciver>().SmartFoxObj.Send(new JoinRoomRequest(room, "", -1));
-        }
-
-        // A message string of that localization key is on screen (its text up to the first argument).
-        public static bool Shows(string key)
-        {
-            string text = LocalizationManager.GetText(key);
-            int arg = text.IndexOf("{0}", StringComparison.Ordinal);
-            return WindowsManager.Instance.InstantiateRoot.GetComponentsInChildren<UILabel>()
-                .Any(l => arg < 0 ? l.text == text : l.text.StartsWith(text.Substring(0, arg), StringComparison.Ordinal));
         }
 
         public static ISFSObject Json(string json)

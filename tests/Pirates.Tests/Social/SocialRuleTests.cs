@@ -17,7 +17,7 @@ namespace Pirates.Tests.Social
         [Fact]
         public void GuildJoinAnswersShowTheirMessageAndLeaveThePlayerOutside()
         {
-            PlayerData player = SocialIsland.Start(d =>
+            PlayerData player = IslandScene.Start(d =>
             {
                 SocialIsland.Tavern(d);
                 GameServer.Answer("RequestRecomendedGuilds", SocialIsland.Json("{'guildsData': [" + J41_GuildJoinTests.Guild + "]}"));
@@ -32,10 +32,10 @@ namespace Pirates.Tests.Social
 
             enter.CallMouseUpEvent();
             EngineLoop.Run(2);
-            Assert.True(SocialIsland.Shows("GuildInviteGuildIsFull"));
+            Assert.True(IslandScene.Shows("GuildInviteGuildIsFull"));
             enter.CallMouseUpEvent();
             EngineLoop.Run(20);
-            Assert.True(SocialIsland.Shows("GuildEnterRequestSent"));
+            Assert.True(IslandScene.Shows("GuildEnterRequestSent"));
             Assert.Null(IslandWindowsManager.Instance.GetWindowOnTop());
             Assert.Equal(2, GameServer.Requests.Count(r => r.Name == "RequestJoinToGuild"));
             Assert.False(player.IsInGuild);
@@ -44,7 +44,7 @@ namespace Pirates.Tests.Social
         [Fact]
         public void ChatBanFromTheServerStopsSendingAndMutedPlayersStayMuted()
         {
-            SocialIsland.Start(d =>
+            IslandScene.Start(d =>
             {
                 PlayerPrefs.SetString("mutted_id", "42");
                 GameServer.Answer("RequestPublicChatHistory", SocialIsland.Json("{'chatData': ['Ahoy|Bart/120/5/42/0/1700000000/0']}"));
@@ -55,20 +55,20 @@ namespace Pirates.Tests.Social
 
             GameServer.Push("ResponseBanPlayerChat", SocialIsland.Json("{'bannedChat': 1800000000000, 'minutes': 60}"));
             EngineLoop.Run(2);
-            Assert.True(SocialIsland.Shows("ChatBanned"));
+            Assert.True(IslandScene.Shows("ChatBanned"));
             chat.ChatButton.CallMouseUpEvent();
             EngineLoop.Run(5);
             tab.MessageInput.value = "Let me speak";
             tab.SendMessageButton.CallMouseUpEvent();
             EngineLoop.Run(2);
-            Assert.True(SocialIsland.Shows("BannedInChat"));
+            Assert.True(IslandScene.Shows("BannedInChat"));
             Assert.Single(tab.ItemsParent.GetComponentsInChildren<ChatMessageItem>(true));
         }
 
         [Fact]
         public void GivingAGuildMemberAnItemWaitsOutTheCooldownKeptInPlayerPrefs()
         {
-            SocialIsland.Start(d =>
+            IslandScene.Start(d =>
             {
                 SocialIsland.Member(d, "Member");
                 PlayerPrefs.SetString("give_time", DateTime.Now.AddHours(-1).ToString());
@@ -79,7 +79,7 @@ namespace Pirates.Tests.Social
 
             ask.SendButton.CallMouseUpEvent();
             EngineLoop.Run(2);
-            Assert.True(SocialIsland.Shows("WarningCantSendItemTime"));
+            Assert.True(IslandScene.Shows("WarningCantSendItemTime"));
             Assert.Null(Game.Sent("RequestSendItemToGuildMember"));
             PlayerPrefs.SetString("give_time", DateTime.Now.AddHours(-9).ToString());
             ask.SendButton.CallMouseUpEvent();
@@ -89,7 +89,7 @@ namespace Pirates.Tests.Social
         [Fact]
         public void ContributionShortOfGoldOffersCrystalsAndPaysWithThem()
         {
-            PlayerData player = SocialIsland.Start(d =>
+            PlayerData player = IslandScene.Start(d =>
             {
                 SocialIsland.Member(d, "Member");
                 d.GetSFSArray("structures").AddSFSObject(SocialIsland.Json("{'id': 31, 'structureType': 'Forge', 'level': 1, "
@@ -120,19 +120,24 @@ namespace Pirates.Tests.Social
         public void WithoutFacebookTheFriendsScoresAskToConnectAndTheConnectButtonGivesTheIslandBack()
         {
             Game.StartGame();
-            SocialIsland.Load(SocialIsland.Scores);
+            IslandScene.Load(SocialIsland.Scores);
             IslandUIManager.Instance.FacebookButton.CallMouseUpEvent();
+            EngineLoop.Run(1);
             Assert.False(FacebookUtils.IsLoggedIn());
             Assert.False(IslandManager.Instance.DisableInput);
             Assert.Equal(0, PlayerPrefs.GetInt(FacebookUtils.LOGIN_KEY, 0));
             Assert.Null(Game.Sent("RequestSocialLogin"));
 
             IslandUIManager.Instance.Score.CallMouseUpEvent();
-            Assert.True(SocialIsland.RunTapping(() => IslandWindowsManager.Instance.GetWindowOnTop() is IslandScoreManager));
+            Assert.True(IslandScene.RunTapping(() => IslandWindowsManager.Instance.GetWindowOnTop() is IslandScoreManager));
             var score = (IslandScoreManager)IslandWindowsManager.Instance.GetWindowOnTop();
             score.TabFacebook.CallMouseUpEvent();
             Assert.True(score.FacebookNoPlayersDescriptionObj.gameObject.activeSelf);
             Assert.Null(Game.Sent("RequestFriendList"));
+            score.Invite.CallMouseUpEvent();
+            Assert.False(score.Invite.GetComponent<Collider>().enabled);
+            EngineLoop.Run(1);
+            Assert.True(score.Invite.GetComponent<Collider>().enabled);
         }
     }
 }

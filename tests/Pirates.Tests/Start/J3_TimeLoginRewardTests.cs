@@ -1,7 +1,6 @@
 using melritec.pirates.island.dailyreward.timelogin;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.tabs.dailyLogin;
-using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.windows;
 using Sfs2X.StandIn;
 using UnityEngine;
@@ -14,23 +13,13 @@ namespace Pirates.Tests.Start
         [Fact]
         public void CollectingAnEnabledTimeLoginRewardGivesItsGoldAndShowsTheRewardWindow()
         {
-            PlayerData player = Game.StartGame();
-            EngineLoop.Run(2);
-            SceneSetup.Add<IslandWindowsManager>("IslandWindowsManager", m =>
-            {
-                var prefab = SceneSetup.Prefab<UILoginRewardWindow>().GetComponent<UILoginRewardWindow>();
-                prefab.RewardIconParams = new[] { new UILoginRewardWindow.RewardIconParam { RewardType = "Resource", RewardID = 1, SpriteName = "coin" } };
-                prefab.BoxParticleScales = prefab.StarsParticleScales = new[] { Vector3.one };
-                m.LoginRewardWindowPrefab = prefab;
-            });
-            SceneSetup.Add<IslandUIManager>();
+            PlayerData player = IslandScene.Start();
             TimeLoginItem item = TimeLoginController.Instance.GetItem(1);
             Assert.False(item.IsEnabled);
             EngineLoop.Run(61, 1f);
             Assert.True(item.IsEnabled);
 
-            var tab = SceneSetup.Add<TabObjectTimeLogin>();
-            tab.TabSelectHandler();
+            var tab = IslandScene.DailyTab<TabObjectTimeLogin>();
             GameServer.AnswerOnce("RequestGetTimeLoginReward", GameServer.FromJson(
                 "{\"timeLogins\": [{\"id\": 1, \"expired\": 1800000000000, \"rewards\": [{\"rewardType\": \"Resource\", \"rewardID\": 1, \"amount\": 100}]}]}"));
             tab.CollectButton.CallMouseUpEvent();

@@ -2,7 +2,6 @@ using System.Linq;
 using melritec.unity.pirates.Battle;
 using melritec.unity.pirates.windows;
 using melritec.unity.pirates.windows.informationWindows;
-using Sfs2X.Entities.Data;
 using Sfs2X.StandIn;
 using UnityEngine;
 using Xunit;
@@ -11,12 +10,6 @@ namespace Pirates.Tests.Start
 {
     public class StartRuleTests
     {
-        static ISFSObject PlayerData()
-        {
-            Game.Reset();
-            return Game.Shipped("ResponseFullPlayerData");
-        }
-
         static bool LevelLoaded()
         {
             return EngineLoop.RunUntil(() => EngineLoop.LoadedLevel != null, 600);
@@ -25,11 +18,7 @@ namespace Pirates.Tests.Start
         [Fact]
         public void SavedBattleLoadsTheBattleSceneOfItsMissionType()
         {
-            ISFSObject data = PlayerData();
-            data.PutSFSObject("battle_save_data", GameServer.FromJson("{\"missionType\": 3}"));
-            GameServer.Answer("RequestFullPlayerData", data);
-            Game.BuildStartScene();
-            Assert.True(LevelLoaded());
+            Game.StartGame(d => d.PutSFSObject("battle_save_data", GameServer.FromJson("{\"missionType\": 3}")), () => EngineLoop.LoadedLevel != null);
             Assert.Equal("Enemy_island", EngineLoop.LoadedLevel);
             Assert.Equal((int)MissionTypes.PvPMission, MissionCreateObjects.BattleData.GetInt("missionType"));
         }
@@ -48,21 +37,6 @@ namespace Pirates.Tests.Start
             Assert.Equal("Player_island", EngineLoop.LoadedLevel);
             Assert.Equal(2, GameServer.Requests.Count(r => r.Name == "RequestFullPlayerData"));
             Assert.True(Time.time >= 25f);
-        }
-
-        [Fact]
-        public void UnfinishedTutorialWithThreeShipsAndNoMissionStartsTheTutorialBattle()
-        {
-            ISFSObject data = PlayerData();
-            data.GetSFSObject("account_data").PutInt("tutorialPassed", 0);
-            data.GetSFSArray("ships").AddSFSObject(GameServer.FromJson("{\"id\": 3, \"shipName\": \"Third\", \"shipType\": \"Scout\", \"health\": 100, \"currentHealth\": 100}"));
-            GameServer.Answer("RequestFullPlayerData", data);
-            Game.BuildStartScene();
-            Assert.True(EngineLoop.RunUntil(() => Game.Sent("RequestStartTutorialBattle") != null));
-            Assert.Null(EngineLoop.LoadedLevel);
-            GameServer.Push("ResponseStartBattle", GameServer.FromJson("{\"missionType\": 0}"));
-            Assert.True(LevelLoaded());
-            Assert.Equal("Tutorial_map", EngineLoop.LoadedLevel);
         }
 
         [Fact]

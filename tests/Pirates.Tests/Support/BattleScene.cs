@@ -49,33 +49,20 @@ namespace Pirates.Tests
         }
 
         // Game.StartGame with the battle's rows added to the shipped info tables (Battle/Data/PlayerData.json: the ships'
-        // level-0 sail, powder and cannons, bonus costs, the time-up offers of the bonus and boss missions) and the start
-        // scene's sounds; ends on the island (not built here), which clears Mission.EnterToBattle as IslandManager does.
-        public static PlayerData StartGame(Action<ISFSObject> change = null)
+        // level-0 sail, powder and cannons, bonus costs, the time-up offers of the bonus and boss missions), run until `until`
+        // (default: "Player_island" loaded, not built here); Mission.EnterToBattle cleared then, as IslandManager does.
+        public static PlayerData StartGame(Action<ISFSObject> change = null, Func<bool> until = null)
         {
-            Game.Reset();
-            ISFSObject full = Game.Shipped("ResponseFullPlayerData"), rows = Answer("PlayerData");
-            foreach (string table in rows.GetKeys())
-                foreach (ISFSObject row in rows.GetSFSArray(table))
-                    full.GetSFSArray(table).AddSFSObject(row);
-            if (change != null) change(full);
-            GameServer.Answer("RequestFullPlayerData", full);
-            Game.BuildStartScene();
-            Sounds(PrefabsLibrary.Instance.AudioManager);
-            if (!EngineLoop.RunUntil(() => EngineLoop.LoadedLevel == "Player_island", 600))
-                throw new InvalidOperationException("The start did not load Player_island:\n" + string.Join("\n", EngineLoop.Logs));
+            Game.StartGame(full =>
+            {
+                ISFSObject rows = Answer("PlayerData");
+                foreach (string table in rows.GetKeys())
+                    foreach (ISFSObject row in rows.GetSFSArray(table))
+                        full.GetSFSArray(table).AddSFSObject(row);
+                if (change != null) change(full);
+            }, until);
             Mission.EnterToBattle = false;
             return GameSettings.Instance.Player;
-        }
-
-        // The start scene's sounds as the editor holds them: every sound has a clip; lists (ship shots, bonuses, skills) one a type.
-        static void Sounds(AudioManager audio)
-        {
-            foreach (System.Reflection.FieldInfo f in typeof(AudioManager).GetFields())
-                if (f.FieldType == typeof(AudioClipObj))
-                    f.SetValue(audio, new AudioClipObj { Clip = new AudioClip { length = 1 } });
-                else if (f.FieldType == typeof(AudioClipObj[]))
-                    f.SetValue(audio, Array.ConvertAll(new int[16], i => new AudioClipObj { Clip = new AudioClip { length = 1 } }));
         }
 
         public static string Level(MissionTypes type)
@@ -245,6 +232,25 @@ namespace Pirates.Tests
             Input.touches = new[] { new Touch { position = at, phase = TouchPhase.Ended } };
             EngineLoop.Step();
             Input.touches = new Touch[0];
+        }
+
+        // The first ship card of the placement dragged onto a map cell (mouse down on the card, over the cell, up): the placer puts
+        // the ship there.
+        public static void PlaceShip(UIAttackUnitSelection selection, Point to)
+        {
+            Input.mousePosition = selection.SelectionPanel.root.GetComponentInChildren<Camera>().WorldToScreenPoint(selection.CellsList[0].transform.position);
+            Input.MouseButtons.Add(0);
+            Input.MouseButtonsDown.Add(0);
+            EngineLoop.Step();
+            Input.MouseButtonsDown.Clear();
+            Input.mousePosition = Camera.main.WorldToScreenPoint(MapManager.Instance.GetPositionByCellIndex(to));
+            EngineLoop.Step();
+            Input.MouseButtons.Clear();
+            Input.MouseButtonsUp.Add(0);
+            EngineLoop.Step();
+            Input.MouseButtonsUp.Clear();
+            Input.mousePosition = Vector3.zero;
+            EngineLoop.Run(10);
         }
 
         static GameObject Prefab<T>(Action<T> setup = null) where T : Component

@@ -4,7 +4,10 @@ using System.Collections.Generic;
 using melritec.unity;
 using melritec.unity.pirates;
 using melritec.unity.pirates.island;
+using melritec.unity.pirates.island.tutorial;
 using melritec.unity.pirates.playerData;
+using melritec.unity.pirates.tabs;
+using melritec.unity.pirates.tabs.dailyLogin;
 using melritec.unity.pirates.timer;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.windows;
@@ -17,46 +20,42 @@ namespace Pirates.Tests
 {
     public static class IslandScene
     {
-        // Starts the game and loads the island against the shipped server data, the player data changed by `change` first.
-        public static PlayerData Start(Action<ISFSObject> change = null)
+        // Starts the game and loads the island against the shipped server data, the player data changed by `change` first, the
+        // scene completed by `scene` (see Load).
+        public static PlayerData Start(Action<ISFSObject> change = null, Action scene = null)
         {
-            StartGame(change);
-            return Load();
+            Game.StartGame(change);
+            return Load(scene);
         }
 
-        // Game.StartGame() with the shipped player data changed by `change` (if given); the island is not loaded yet.
-        public static PlayerData StartGame(Action<ISFSObject> change)
-        {
-            if (change == null)
-                return Game.StartGame();
-            Game.Reset();
-            ISFSObject data = Game.Shipped("ResponseFullPlayerData");
-            change(data);
-            GameServer.Answer("RequestFullPlayerData", data);
-            Game.BuildStartScene();
-            if (!EngineLoop.RunUntil(() => EngineLoop.LoadedLevel == "Player_island", 600))
-                throw new InvalidOperationException("The start did not load Player_island:\n" + string.Join("\n", EngineLoop.Logs));
-            return GameSettings.Instance.Player;
-        }
-
-        // After Game.StartGame()/StartGame(change) (and the test's own answers): builds the scene and runs until the island is up (buildings
-        // loaded, input given back), tapping away the tips it shows on the way as a player would.
-        public static PlayerData Load()
+        // After Game.StartGame(change) (and the test's own answers): builds the scene, lets `scene` complete it (its objects
+        // awake, not started yet), and runs until `up` (default: the island is up, buildings loaded, input given back), see RunTapping.
+        public static PlayerData Load(Action scene = null, Func<bool> up = null)
         {
             Build();
-            bool up = EngineLoop.RunUntil(() =>
-            {
-                Input.MouseButtonsDown.Clear();
-                if (UnityEngine.Object.FindObjectOfType<TutorialInformation>() == null)
-                    return IslandManager.BuildingsAreLoaded && IslandManager.Instance.LoadingIsFinished;
-                Input.MouseButtonsDown.Add(0);
-                return false;
-            }, 600);
-            Input.MouseButtonsDown.Clear();
-            if (!up)
+            if (scene != null)
+                scene();
+            if (!RunTapping(up ?? (() => IslandManager.BuildingsAreLoaded && IslandManager.Instance.LoadingIsFinished)))
                 throw new InvalidOperationException("The island did not come up:\n" + string.Join("\n", EngineLoop.Logs)
                     + "\nRequests: " + string.Join(", ", GameServer.Requests.ConvertAll(r => r.Name)));
             return GameSettings.Instance.Player;
+        }
+
+        // Runs a frame, then frames (at most 600) until `up` holds with no tip on screen, tapping the tips away as a player would (not
+        // the tutorial's: it waits for its own steps).
+        public static bool RunTapping(Func<bool> up)
+        {
+            EngineLoop.Step();
+            bool done = EngineLoop.RunUntil(() =>
+            {
+                Input.MouseButtonsDown.Clear();
+                bool tip = UnityEngine.Object.FindObjectOfType<TutorialInformation>() != null && TutorialManager.Instance == null;
+                if (tip)
+                    Input.MouseButtonsDown.Add(0);
+                return !tip && up();
+            }, 600);
+            Input.MouseButtonsDown.Clear();
+            return done;
         }
 
         // The scene's root objects with the fields the editor sets on them; the roots wake in this order. The island map
@@ -88,6 +87,8 @@ namespace Pirates.Tests
             IslandWindowsManager windows = Add<IslandWindowsManager>(roots, "IslandWindowsManager", w => SceneSetup.Fill(w.gameObject.AddComponent<StringShow>()));
             windows.ConfirmScreenPrefab.gameObject.AddComponent<ConfirmScreenTools>();
             windows.ConfirmScreenOverlayPrefab.gameObject.AddComponent<ConfirmScreenTools>();
+            Shop(windows.ShopWindowPrefab);
+            Daily(windows);
             var menu = Add<MainBuildingMenuManager>(roots, "MainBuildingMenu");
             var menuParent = new GameObject("BuildingMenuParent");
             menuParent.transform.SetParent(menu.transform, false);
@@ -126,9 +127,17 @@ namespace Pirates.Tests
                 u.UICharacterBar.AddComponent<BoxCollider>();
             });
             ui.gameObject.AddComponent<Timer>();
-            foreach (GameObject root in roots)
-                foreach (UIButtonClick button in root.GetComponentsInChildren<UIButtonClick>(true))
-                    if (button.GetComponent<Collider>() == null) button.gameObject.AddComponent<BoxCollider>();
+            Add<ObjectInfoController>(roots, "ObjectInfoController");
+            var views = new List<GameObject>(roots);
+            foreach (System.Reflection.FieldInfo f in typeof(IslandWindowsManager).GetFields())
+                if (f.GetValue(windows) is Component prefab) views.Add(prefab.gameObject);
+            foreach (GameObject view in views)
+                foreach (UIButtonClick button in view.GetComponentsInChildren<UIButtonClick>(true))
+                    if (button.GetComponent<Collider>() == null)
+                    {
+                        button.gameObject.AddComponent<BoxCollider>();
+                        new GameObject("Background", typeof(UISprite)).transform.SetParent(button.transform, false);
+                    }
             ui.DefenceUnitsSelection.gameObject.SetActive(false);
             ui.ConfirmScreen.gameObject.SetActive(false);
             ui.OverlayConfirmScreen.gameObject.SetActive(false);
@@ -138,6 +147,72 @@ namespace Pirates.Tests
                     root.transform.position = UiPlace;
                 root.SetActive(true);
             }
+        }
+
+        // Opens the daily window from the island's button and selects its tab of type T.
+        public static T DailyTab<T>() where T : TabObject
+        {
+            IslandUIManager.Instance.QuestsButton.CallMouseUpEvent();
+            EngineLoop.Run(5);
+            T tab = UnityEngine.Object.FindObjectOfType<T>();
+            tab.ClickHandler.CallMouseUpEvent();
+            return tab;
+        }
+
+        // The daily window (IslandUIManager.QuestsButton): quests, monthly-login and time-login tabs; the reward window's gold icon.
+        static void Daily(IslandWindowsManager windows)
+        {
+            var quests = SceneSetup.Prefab<TabObjectQuests>().GetComponent<TabObjectQuests>();
+            quests.ItemPrefab.ClaimBtn.gameObject.AddComponent<BoxCollider>();
+            quests.ItemPrefab.ShowBtn.gameObject.AddComponent<BoxCollider>();
+            quests.RewardAnimation = SceneSetup.Prefab<AchivementItemRewardAnimationController>().GetComponent<AchivementItemRewardAnimationController>();
+            quests.RewardAnimation.gameObject.AddComponent<Animation>();
+            DailyLoginTabsManager window = windows.QuestsWindowPrefab;
+            window.Tabs = new TabObject[] { quests, SceneSetup.Prefab<TabObjectMonthlyLogin>().GetComponent<TabObjectMonthlyLogin>(),
+                SceneSetup.Prefab<TabObjectTimeLogin>().GetComponent<TabObjectTimeLogin>() };
+            foreach (TabObject tab in window.Tabs)
+                tab.transform.SetParent(window.transform, false);
+            UILoginRewardWindow reward = windows.LoginRewardWindowPrefab;
+            reward.RewardIconParams = new[] { new UILoginRewardWindow.RewardIconParam { RewardType = "Resource", RewardID = 1, SpriteName = "coin" } };
+            reward.BoxParticleScales = reward.StarsParticleScales = new[] { Vector3.one };
+        }
+
+        // The shop prefab: main-page tab buttons and, per content tab, a grid with its items (the buildings tab's are the test's:
+        // VillaIsland.BuyFromShop).
+        static void Shop(IslandShopManager shop)
+        {
+            shop.gameObject.AddComponent<UIAnchor>();
+            UnityEngine.Object.DestroyImmediate(shop.BeginnerSetItem.gameObject);
+            shop.BeginnerSetItem = ShopItem<IslandBeginnersSetCrystalPackItem>(i => { }).GetComponent<IslandBeginnersSetCrystalPackItem>();
+            foreach (UIElement_Shop_MainPage_Tab tab in shop.MainPageTabs)
+                tab.gameObject.AddComponent<UIButtonClick>();
+            shop.ContentTabs.Add(ShopTab<UIElement_Shop_Tab_Treasures>(shop, IslandShopManager.TabTypes.Treasures,
+                ShopItem<IslandFillResourcesItem>(i => i.Resource = ResourceTypes.Gold),
+                ShopItem<IslandCrystalPackItem>(i => { i.Id = "1"; i.AndroidPackType = CrystallPacksData.CrystalPackTypes.Android_Pack_Starter; })));
+            shop.ContentTabs.Add(ShopTab<UIElement_Shop_Tab_Buildings>(shop, IslandShopManager.TabTypes.Buildings));
+            shop.ContentTabs.Add(ShopTab<IslandShopTab>(shop, IslandShopManager.TabTypes.Defence));
+            shop.ContentTabs.Add(ShopTab<IslandShopTab>(shop, IslandShopManager.TabTypes.Decorations));
+            shop.ContentTabs.Add(ShopTab<UIElement_Shop_Tab_HeroItems>(shop, IslandShopManager.TabTypes.HeroItems,
+                ShopItem<IslandHeroItemsShopItem>(i => i.ItemType = InventoryItemType.Spyglass)));
+            shop.ContentTabs.Add(ShopTab<UIElement_Shop_Tab_Shields>(shop, IslandShopManager.TabTypes.Shields,
+                ShopItem<IslandShiledShopItem>(i => i.ResourceType = ResourceTypes.Crystals)));
+        }
+
+        static IslandShopTab ShopTab<T>(IslandShopManager shop, IslandShopManager.TabTypes type, params GameObject[] items) where T : IslandShopTab
+        {
+            GameObject tab = SceneSetup.Prefab<T>(type.ToString());
+            foreach (GameObject item in items)
+                item.transform.SetParent(tab.transform.GetChild(0), false);
+            tab.transform.SetParent(shop.transform, false);
+            return tab.GetComponent<T>();
+        }
+
+        public static GameObject ShopItem<T>(Action<T> setup) where T : Component
+        {
+            GameObject item = SceneSetup.Prefab<T>();
+            item.AddComponent<UIButtonClick>();
+            setup(item.GetComponent<T>());
+            return item;
         }
 
         // Where the UI roots sit, away from the island: the stand-in's raycasts see every collider, Unity's layers don't.
@@ -166,6 +241,17 @@ namespace Pirates.Tests
             foreach (UIButtonClick button in IslandManager.Instance.BuildingMenuParent.GetComponentsInChildren<UIButtonClick>())
                 if (button.name.StartsWith(type + "(", StringComparison.Ordinal)) return button;
             return null;
+        }
+
+        // A message string of that localization key is on screen (its text up to the first argument).
+        public static bool Shows(string key)
+        {
+            string text = LocalizationManager.GetText(key);
+            int arg = text.IndexOf("{0}", StringComparison.Ordinal);
+            foreach (UILabel label in WindowsManager.Instance.InstantiateRoot.GetComponentsInChildren<UILabel>())
+                if (arg < 0 ? label.text == text : label.text.StartsWith(text.Substring(0, arg), StringComparison.Ordinal))
+                    return true;
+            return false;
         }
 
         // An inactive root object carrying T; `setup` sets the fields that differ from what SceneSetup fills in.
