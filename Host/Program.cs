@@ -36,7 +36,8 @@ public static class Program
         return dir;
     }
 
-    static void BuildStartScene()
+    // The start scene as the editor holds it: MainScript with its prefabs (the tutorial's, a clip for every sound).
+    public static MainScript BuildStartScene()
     {
         GameObject library = SceneSetup.Prefab<PrefabsLibrary>();
         var lib = library.GetComponent<PrefabsLibrary>();
@@ -56,7 +57,7 @@ public static class Program
         info.InfoTutorialPrefabRight = SceneSetup.Prefab<TutorialInformation>();
         GameObject settings = SceneSetup.Prefab<GameSettings>();
         SceneSetup.Fill(settings.AddComponent<AdvertisingManager>());
-        SceneSetup.Add<MainScript>("MainScript", m =>
+        return SceneSetup.Add<MainScript>("MainScript", m =>
         {
             m.settingsPrefab = settings;
             m.prefabsLibraryPrefab = library;

@@ -1,16 +1,10 @@
 // Test support: resets the engine, the server stand-in and the game's singletons, builds the start scene and runs the start.
 using System;
 using System.IO;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using melritec.unity;
-using melritec.unity.advertising;
 using melritec.unity.pirates;
-using melritec.unity.pirates.island.tutorial;
 using melritec.unity.pirates.playerData;
-using melritec.unity.pirates.quality;
-using melritec.unity.pirates.windows;
-using melritec.unity.pirates.windows.informationWindows;
 using Sfs2X.Entities.Data;
 using Sfs2X.StandIn;
 using UnityEngine;
@@ -31,34 +25,10 @@ namespace Pirates.Tests
             SystemInfo.systemMemorySize = 4096;
         }
 
-        // The start scene as the editor holds it: MainScript with its prefabs (the tutorial's, a clip for every sound).
+        // The start scene as the editor holds it: the Host's (MainScript with its prefabs).
         public static MainScript BuildStartScene()
         {
-            GameObject library = SceneSetup.Prefab<PrefabsLibrary>();
-            var lib = library.GetComponent<PrefabsLibrary>();
-            UnityEngine.Object.DestroyImmediate(lib.ResponseReciver.gameObject);
-            lib.ResponseReciver = SceneSetup.Prefab<SFSResponseReciver>().GetComponent<SFSResponseReciver>();
-            lib.TutorialPrefab = SceneSetup.Prefab<TutorialManager>();
-            lib.TutorialUtilsPrefab = SceneSetup.Prefab<TutorialUtils>();
-            foreach (FieldInfo f in typeof(AudioManager).GetFields())
-                if (f.FieldType == typeof(AudioClipObj))
-                    f.SetValue(lib.AudioManager, new AudioClipObj { Clip = new AudioClip { length = 1 } });
-                else if (f.FieldType == typeof(AudioClipObj[]))
-                    f.SetValue(lib.AudioManager, Array.ConvertAll(new int[16], i => new AudioClipObj { Clip = new AudioClip { length = 1 } }));
-            GameObject windows = SceneSetup.Prefab<InformationWindowsManager>("WindowsController");
-            SceneSetup.Fill(windows.AddComponent<StringShow>());
-            var info = windows.GetComponent<InformationWindowsManager>();
-            info.InfoTutorialPrefabLeft = SceneSetup.Prefab<TutorialInformation>();
-            info.InfoTutorialPrefabRight = SceneSetup.Prefab<TutorialInformation>();
-            GameObject settings = SceneSetup.Prefab<GameSettings>();
-            SceneSetup.Fill(settings.AddComponent<AdvertisingManager>());
-            return SceneSetup.Add<MainScript>("MainScript", m =>
-            {
-                m.settingsPrefab = settings;
-                m.prefabsLibraryPrefab = library;
-                m.windowsController = windows;
-                m.qualityPrefab = SceneSetup.Prefab<QualityManager>();
-            });
+            return Program.BuildStartScene();
         }
 
         // Resets, builds the start scene and runs the start against the shipped server data (the player data changed by `change`)
