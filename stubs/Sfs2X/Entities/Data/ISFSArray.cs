@@ -8,8 +8,6 @@ namespace Sfs2X.Entities.Data
         int Size();
         int Count { get; }
         bool GetBool(int index);
-        byte GetByte(int index);
-        short GetShort(int index);
         int GetInt(int index);
         long GetLong(int index);
         float GetFloat(int index);
@@ -17,16 +15,6 @@ namespace Sfs2X.Entities.Data
         string GetUtfString(int index);
         string GetText(int index);
         ISFSObject GetSFSObject(int index);
-        void AddBool(bool value);
-        void AddByte(byte value);
-        void AddShort(short value);
-        void AddInt(int value);
-        void AddLong(long value);
-        void AddFloat(float value);
-        void AddDouble(double value);
-        void AddUtfString(string value);
-        void AddText(string value);
         void AddSFSObject(ISFSObject value);
-        void AddSFSArray(ISFSArray value);
     }
 }

@@ -17,8 +17,6 @@ namespace Sfs2X.Entities.Data
         public int Count => Data.Count;
         public IEnumerator GetEnumerator() => Data.GetEnumerator();
         public bool GetBool(int index) => Convert.ToBoolean(Get(index));
-        public byte GetByte(int index) => Convert.ToByte(Get(index));
-        public short GetShort(int index) => Convert.ToInt16(Get(index));
         public int GetInt(int index) => Convert.ToInt32(Get(index));
         public long GetLong(int index) => Convert.ToInt64(Get(index));
         public float GetFloat(int index) => Convert.ToSingle(Get(index));
@@ -26,16 +24,6 @@ namespace Sfs2X.Entities.Data
         public string GetUtfString(int index) => (string)Get(index);
         public string GetText(int index) => (string)Get(index);
         public ISFSObject GetSFSObject(int index) => (ISFSObject)Get(index);
-        public void AddBool(bool value) => Data.Add(value);
-        public void AddByte(byte value) => Data.Add(value);
-        public void AddShort(short value) => Data.Add(value);
-        public void AddInt(int value) => Data.Add(value);
-        public void AddLong(long value) => Data.Add(value);
-        public void AddFloat(float value) => Data.Add(value);
-        public void AddDouble(double value) => Data.Add(value);
-        public void AddUtfString(string value) => Data.Add(value);
-        public void AddText(string value) => Data.Add(value);
         public void AddSFSObject(ISFSObject value) => Data.Add(value);
-        public void AddSFSArray(ISFSArray value) => Data.Add(value);
     }
 }
