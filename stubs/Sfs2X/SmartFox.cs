@@ -76,7 +76,7 @@ namespace Sfs2X
                         "message", message.Message, "data", message.Params);
                     break;
                 case ExtensionRequest extension:
-                    GameServer.Receive(extension.Cmd, extension.Params);
+                    GameServer.Receive(this, extension.Cmd, extension.Params);
                     break;
             }
         }

@@ -1,4 +1,4 @@
-// The game-server stand-in (not part of Sfs2X): answers "RequestX" with "ResponseX" from a test's answer or ResponseX.json in DataFolder.
+// The game-server stand-in (not part of Sfs2X): answers "RequestX" with "ResponseX" from a test's answer or ResponseX.json in DataFolder, on the connection that asked; RequestServerTime, by default, with this machine's clock.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,8 +47,13 @@ namespace Sfs2X.StandIn
 
         public static void Push(string cmd, ISFSObject parameters)
         {
-            if (Client != null && Client.IsConnected)
-                Client.Dispatch(SFSEvent.EXTENSION_RESPONSE, "cmd", cmd, "params", parameters);
+            Push(Client, cmd, parameters);
+        }
+
+        private static void Push(SmartFox client, string cmd, ISFSObject parameters)
+        {
+            if (client != null && client.IsConnected)
+                client.Dispatch(SFSEvent.EXTENSION_RESPONSE, "cmd", cmd, "params", parameters);
         }
 
         public static void Reset()
@@ -69,7 +74,7 @@ namespace Sfs2X.StandIn
                 return (ISFSObject)FromJson(doc.RootElement);
         }
 
-        internal static void Receive(string request, ISFSObject parameters)
+        internal static void Receive(SmartFox client, string request, ISFSObject parameters)
         {
             Requests.Add((request, parameters));
             if (!request.StartsWith("Request"))
@@ -78,14 +83,19 @@ namespace Sfs2X.StandIn
             ISFSObject answer;
             if (m_OnceAnswers.TryGetValue(request, out var once) && once.Count > 0)
                 answer = once.Dequeue();
-            else if (!m_Answers.TryGetValue(request, out answer))
+            else if (!m_Answers.TryGetValue(request, out answer) && request == "RequestServerTime")
+            {
+                answer = new SFSObject();
+                answer.PutLong("timeMillis", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+            }
+            else if (answer == null)
             {
                 var file = DataFolder == null ? null : Path.Combine(DataFolder, response + ".json");
                 if (file == null || !File.Exists(file))
                     return;
                 answer = FromJson(File.ReadAllText(file));
             }
-            Push(response, answer);
+            Push(client, response, answer);
         }
 
         private static object FromJson(JsonElement json)

@@ -1,3 +1,4 @@
+using System;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.tabs.dailyLogin;
 using melritec.unity.pirates.ui.island;
@@ -13,6 +14,7 @@ namespace Pirates.Tests.Meta
         [Fact]
         public void TakingTodaysMonthlyRewardCreditsItMarksTheDayAndShowsTheRewardWindow()
         {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
             PlayerData player = IslandScene.Start();
             TabObjectMonthlyLogin tab = IslandScene.DailyTab<TabObjectMonthlyLogin>();
             Assert.True(tab.IsShowing);
@@ -26,7 +28,7 @@ namespace Pirates.Tests.Meta
             Assert.NotNull(Game.Sent("RequestGetMonthlyLoginReward"));
             Assert.Equal(1100, player.PlayerResources.Gold);
             Assert.Equal(1, player.PlayerCharacter.MonthlyLogin);
-            Assert.InRange(player.PlayerCharacter.MonthlyRewardDate, 1700000000000L, IslandUIManager.Instance.StartGameServerTime);
+            Assert.InRange(player.PlayerCharacter.MonthlyRewardDate, now, now + 3600000L);
             Assert.False(tab.IsActionAvailable());
             Assert.False(tab.ButtonActiveEffect.activeSelf);
             var window = Assert.IsType<UILoginRewardWindow>(IslandWindowsManager.Instance.GetWindowOnTop());

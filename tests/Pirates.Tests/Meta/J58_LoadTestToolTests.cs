@@ -10,7 +10,7 @@ namespace Pirates.Tests.Meta
     public class J58_LoadTestToolTests
     {
         [Fact]
-        public void ToolConnectsItsPlayersOneAfterAnotherAndEachSendsRandomRequests()
+        public void ToolConnectsItsPlayersOneAfterAnotherAndEachSendsRandomRequests_TheGamesOwnConnectionIsStillAnswered()
         {
             Game.StartGame();
             int sent = GameServer.Requests.Count;
@@ -21,6 +21,11 @@ namespace Pirates.Tests.Meta
             Assert.Equal("Connected: 1\nConnected: 2\nConnected: 3\n", shown);
             Assert.Equal("request_test2", GameServer.Login.UserName);
             Assert.True(GameServer.Requests.Skip(sent).Select(r => r.Name).Distinct().Count() > 5);
+
+            bool answered = false;
+            GameSettings.Instance.Player.RequestServerTime(data => answered = true);
+            EngineLoop.Run(2);
+            Assert.True(answered);
         }
     }
 }

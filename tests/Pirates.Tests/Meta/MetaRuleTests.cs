@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using melritec.unity;
 using melritec.unity.advertising;
@@ -47,7 +48,7 @@ namespace Pirates.Tests.Meta
         [Fact]
         public void MonthlyRewardTakenWithinADayIsNotOfferedAndNextDayNotPassedCreditsNothing()
         {
-            PlayerData player = IslandScene.Start(d => d.Account().PutLong("monthlyRewardDate", 1700000000000L - 3600000L));
+            PlayerData player = IslandScene.Start(d => d.Account().PutLong("monthlyRewardDate", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 3600000L));
             TabObjectMonthlyLogin tab = IslandScene.DailyTab<TabObjectMonthlyLogin>();
             Assert.False(tab.IsActionAvailable());
             Assert.False(tab.Button_TakeReward.enabled);

@@ -10,7 +10,7 @@ namespace Pirates.Tests.Sdk
     public class J62_BlackBerryStoreTests
     {
         [Fact]
-        public void BlackBerryPurchaseStaysUnpaid_PricesAndScoresFail()
+        public void BlackBerryPurchaseAfterAnUnknownProductStaysUnpaid_PricesAndScoresFail()
         {
             using (var host = new SdkHost(RuntimePlatform.BB10Player))
             {
@@ -22,6 +22,7 @@ namespace Pirates.Tests.Sdk
                 ProfileManagerUnity.PurchaseStateChanedCb = (product, state, data) => states.Add(product + ":" + state);
                 ProfileManagerUnity.ProductInfoCb = (skus, p, count) => prices = p;
 
+                Assert.False(ProfileManagerUnity.purchaseProduct(7));
                 Assert.False(ProfileManagerUnity.purchaseProduct(6));
                 Assert.Equal(new[] { "6:1" }, states);
                 Assert.Contains(host.Sent(SdkHost.Analytics), r => r.EndsWith("\tiap\t6"));

@@ -51,10 +51,12 @@ namespace Pirates.Tests
         // Game.StartGame with the battle's rows added to the shipped info tables (Battle/Data/PlayerData.json: the ships'
         // level-0 sail, powder and cannons, bonus costs, the time-up offers of the bonus and boss missions), run until `until`
         // (default: "Player_island" loaded, not built here); Mission.EnterToBattle cleared then, as IslandManager does.
+        // The server's clock is the battles' data's (1700000000000).
         public static PlayerData StartGame(Action<ISFSObject> change = null, Func<bool> until = null)
         {
             Game.StartGame(full =>
             {
+                GameServer.Answer("RequestServerTime", GameServer.FromJson("{\"timeMillis\": 1700000000000}"));
                 ISFSObject rows = Answer("PlayerData");
                 foreach (string table in rows.GetKeys())
                     foreach (ISFSObject row in rows.GetSFSArray(table))
