@@ -86,6 +86,7 @@ namespace melritec.unity.pirates.tutorial { }
 namespace melritec.unity.pirates.ui.character { }
 namespace melritec.unity.pirates.ui.helpers { }
 namespace melritec.unity.pirates.ui.hero { }
+namespace melritec.unity.pirates.ui.inGame { }
 namespace melritec.unity.pirates.ui.island.ChoosingRewardWindow { }
 namespace melritec.unity.pirates.ui.main { }
 namespace melritec.unity.pirates.ui.ship { }

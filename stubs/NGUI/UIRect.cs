@@ -8,7 +8,6 @@ public abstract class UIRect : MonoBehaviour
         public Transform target;
     }
 
-    public AnchorPoint leftAnchor;
     public AnchorPoint rightAnchor;
     public AnchorPoint bottomAnchor;
     public AnchorPoint topAnchor;
@@ -29,7 +28,7 @@ public abstract class UIRect : MonoBehaviour
 
     public void SetAnchor(Transform t)
     {
-        leftAnchor.target = rightAnchor.target = bottomAnchor.target = topAnchor.target = t;
+        rightAnchor.target = bottomAnchor.target = topAnchor.target = t;
     }
 
     // Nothing is laid out against the anchors here, so there is nothing to recompute.

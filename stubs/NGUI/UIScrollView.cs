@@ -31,24 +31,6 @@ public class UICenterOnChild : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-    public int maxPerLine;
-    public float cellWidth = 200f;
-    public float cellHeight = 200f;
-
-    // Lays the active children out in rows of maxPerLine (one row when 0), left to right, top to bottom.
-    public void Reposition()
-    {
-        int x = 0, y = 0;
-        for (int i = 0; i < transform.childCount; i++)
-        {
-            Transform child = transform.GetChild(i);
-            if (!child.gameObject.activeSelf) continue;
-            child.localPosition = new Vector3(x * cellWidth, -y * cellHeight, child.localPosition.z);
-            if (++x >= maxPerLine && maxPerLine > 0)
-            {
-                x = 0;
-                y++;
-            }
-        }
-    }
+    // Nothing is drawn, so there is nothing to lay out.
+    public void Reposition() { }
 }

@@ -1,6 +1,4 @@
 using UnityEngine;
-using melritec.unity.pirates;
-using static melritec.unity.pirates.quests.QuestsData;
 
 public class QuestsIconController : MonoBehaviour
 {

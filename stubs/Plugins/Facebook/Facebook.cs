@@ -32,12 +32,10 @@ namespace Facebook.Unity
             public string RawResult { get { return "{}"; } }
         }
 
-        public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
         public static void Init(InitDelegate onInitComplete = null)
         {
-            IsInitialized = true;
             if (onInitComplete != null) onInitComplete();
         }
 

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public static class EngineLoop
     {
-        class Invocation { public MonoBehaviour Owner; public string Method; public float At; public float Repeat; }
+        class Invocation { public MonoBehaviour Owner; public string Method; public float At; }
 
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         static readonly List<MonoBehaviour> s_scripts = new List<MonoBehaviour>();
@@ -103,10 +103,10 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine only)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in s_coroutines)
-                if (c.m_owner == owner && (only == null || c == only)) c.m_done = true;
+                if (c.m_owner == owner) c.m_done = true;
             s_coroutines.RemoveAll(c => c.m_done);
         }
 
@@ -117,14 +117,14 @@ namespace UnityEngine
             s_coroutines.RemoveAll(c => c.m_done);
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            s_invokes.Add(new Invocation { Owner = owner, Method = method, At = Time.time + time, Repeat = repeat });
+            s_invokes.Add(new Invocation { Owner = owner, Method = method, At = Time.time + time });
         }
 
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
+        internal static void CancelInvokes(MonoBehaviour owner)
         {
-            s_invokes.RemoveAll(i => i.Owner == owner && (method == null || i.Method == method));
+            s_invokes.RemoveAll(i => i.Owner == owner);
         }
 
         internal static bool IsInvoking(MonoBehaviour owner, string method)
@@ -137,8 +137,7 @@ namespace UnityEngine
             foreach (Invocation i in s_invokes.ToArray())
             {
                 if (i.At > Time.time || !s_invokes.Contains(i)) continue;
-                if (i.Repeat > 0f) i.At += i.Repeat;
-                else s_invokes.Remove(i);
+                s_invokes.Remove(i);
                 LifeCycle.CallWithArg(i.Owner, i.Method, null, true);
             }
         }
@@ -172,8 +171,8 @@ namespace UnityEngine
                 var s = c as MonoBehaviour;
                 if (s != null)
                 {
-                    StopCoroutines(s, null);
-                    CancelInvokes(s, null);
+                    StopCoroutines(s);
+                    CancelInvokes(s);
                     s_scripts.Remove(s);
                 }
                 if (!(c is Transform)) c.gameObject.m_components.Remove(c);

@@ -9,7 +9,7 @@ namespace UnityEngine
 
         internal override void ActiveChanged(bool active)
         {
-            if (!active) EngineLoop.StopCoroutines(this, null);
+            if (!active) EngineLoop.StopCoroutines(this);
             base.ActiveChanged(active);
         }
 
@@ -29,15 +29,7 @@ namespace UnityEngine
             return routine == null ? null : StartCoroutine(routine);
         }
 
-        public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutines(this, routine); }
-
-        public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, null); }
-
-        public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
-
-        public void CancelInvoke(string methodName = null) { EngineLoop.CancelInvokes(this, methodName); }
+        public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time); }
 
         public bool IsInvoking(string methodName = null) { return EngineLoop.IsInvoking(this, methodName); }
     }

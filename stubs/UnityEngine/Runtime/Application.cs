@@ -16,7 +16,6 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static string dataPath { get { return Folder("Data"); } }
         public static string streamingAssetsPath { get { return s_streamingAssets ?? Folder("StreamingAssets"); } set { s_streamingAssets = value; } }
-        public static string persistentDataPath { get { return Folder("Persistent"); } }
 
         public static string loadedLevelName { get { return EngineLoop.LoadedLevel ?? ""; } }
 

@@ -1,11 +1,9 @@
-// Stand-in for UnityEngine.Random (Unity engine): seedable random numbers.
+// Stand-in for UnityEngine.Random (Unity engine): random numbers.
 namespace UnityEngine
 {
     public static class Random
     {
         static System.Random s_random = new System.Random();
-
-        public static void InitState(int seed) { s_random = new System.Random(seed); }
 
         public static int Range(int min, int max) { return max <= min ? min : s_random.Next(min, max); }
 

@@ -6,13 +6,12 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            deltaTime = dt * timeScale;
+            deltaTime = dt;
             time += deltaTime;
             realtimeSinceStartup += dt;
         }
@@ -20,7 +19,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             time = deltaTime = realtimeSinceStartup = 0f;
-            timeScale = 1f;
             frameCount = 0;
         }
     }

@@ -1,3 +1,4 @@
+using melritec.unity.pirates.ui.inGame;
 using UnityEngine;
 using melritec.unity.pirates.timer;
 using melritec.unity.iTweens;
