@@ -1,8 +1,13 @@
 namespace melritec.unity.pirates
 {
-    // The league names come from the server ("league" of info_league, in this order); the code names none: they go before Max and must match the server's.
+    // Named by their number, as the sprites and texts League0..League4 are; the server's "league" must match.
     public enum LeagueTypes
     {
+        League0,
+        League1,
+        League2,
+        League3,
+        League4,
         Max
     }
 }

@@ -28,6 +28,8 @@ namespace Pirates.Tests.Meta
             var levelUp = Object.FindObjectOfType<LevelUpLeagues>();
             Assert.Equal("2", levelUp.Level.text);
             Assert.Equal(LocalizationManager.GetText("LeagueReachedLevelUp"), levelUp.LeagueTitle.text);
+            Assert.Equal(LocalizationManager.GetText("League0") + " III", levelUp.LeagueLabel.text);
+            Assert.Equal("League0", levelUp.LeagueSprite.spriteName);
             Assert.False(levelUp.ShareButton.gameObject.activeSelf);
             Assert.False(levelUp.LikeButton.gameObject.activeSelf);
             Assert.Contains(SA.AndroidNative.Firebase.Analytics.Events, e => e.StartsWith("new_heroLvl param1=2 "));

@@ -1,4 +1,5 @@
 using System.Linq;
+using melritec.unity;
 using melritec.unity.pirates;
 using melritec.unity.pirates.island;
 using melritec.unity.pirates.ui.island;
@@ -34,6 +35,34 @@ namespace Pirates.Tests.Social
             Assert.NotNull(Game.Sent("RequestTopPlayers"));
             ScoreItem[] rows = score.UIElement_TopPlayers.TopPlayersLoader.ParentObj.GetComponentsInChildren<ScoreItem>(true);
             Assert.Equal(new[] { "Bart", "Captain" }, rows.Select(r => r.Name.text).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void PvPTournamentTabListsTheLeaguesAndParticipateInALeagueAsksForTheBattle()
+        {
+            IslandScene.Start(d =>
+            {
+                d.GetSFSObject("account_data").PutInt("heroLevel", 5);
+                PlayerPrefs.SetInt("heroLevel", 5);
+                d.GetSFSArray("ships").AddSFSObject(SocialIsland.Json("{'id': 3, 'shipName': 'Wind', 'shipType': 'Scout', 'experience': 0, 'level': 1, "
+                    + "'health': 100, 'currentHealth': 100, 'isDefence': 0, 'pointX': 0, 'pointY': 0}"));
+                GameServer.Answer("RequestPlayerLeague", SocialIsland.Json("{'playerNotInLeague': true}"));
+                GameServer.Answer("RequestTopPvPTournament", SocialIsland.Json("{'players': [{'n': 1, 'raiting': 30, 'id': 42, 'heroLevel': 4, 'heroName': 'Bart'}]}"));
+            }, SocialIsland.Scores);
+            IslandUIManager.Instance.PvPTournamentButton.CallMouseUpEvent();
+            Assert.True(IslandScene.RunTapping(() => Object.FindObjectOfType<ScoreItemLeagueInfo>() != null));
+            Assert.NotNull(Game.Sent("RequestTopPvPTournament"));
+            var pvp = Object.FindObjectOfType<UIElement_Score_PvPTournamentInfo>();
+            ScoreItemLeagueInfo[] leagues = pvp.LeaguesLoader.ParentObj.GetComponentsInChildren<ScoreItemLeagueInfo>(true);
+            Assert.Equal(15, leagues.Length);
+            Assert.Equal(LocalizationManager.GetText("Level") + "\n43 - 45", leagues[0].Name.text);
+            Assert.Equal("League0", leagues[13].LeagueIcon.spriteName);
+            Assert.Equal(LocalizationManager.GetText("Level") + "\n4 - 6", leagues[13].Name.text);
+            Assert.True(leagues[13].Selection.activeSelf);
+            Assert.Equal("Bart", pvp.TopPlayersLoader.ParentObj.GetComponentInChildren<ScoreItem>(true).Name.text);
+
+            pvp.Button_Participate.CallMouseUpEvent();
+            Assert.NotNull(Game.Sent("RequestStartPvPTournamentBattle"));
         }
     }
 }

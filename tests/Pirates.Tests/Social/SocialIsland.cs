@@ -109,18 +109,25 @@ namespace Pirates.Tests.Social
             return label.AddComponent<UILabel>();
         }
 
-        // The score window prefab: clickable top-player rows, the friends list in a scroll view, its guild and tournament tabs'
-        // info panels, no league rows (LeagueTypes knows no league: their names come only from the server).
+        // The score window prefab: a toggle on its players tab, clickable top-player rows, the friends list in a scroll view, its
+        // guild and tournament tabs' info panels, the PvP tournament's clickable player and league rows (centred on), no league info rows.
         public static void Scores()
         {
             IslandScoreManager score = IslandWindowsManager.Instance.ScoreWindowPrefab;
             var scroll = new GameObject("FriendsScroll", typeof(UIScrollView));
             scroll.transform.SetParent(score.transform, false);
             score.FriendsParent.transform.SetParent(scroll.transform, false);
+            score.TabPlayer.gameObject.AddComponent<UIToggle>();
             score.UIElement_TopPlayers.TopPlayersLoader.PlayerPrefab.gameObject.AddComponent<UIButtonClick>();
             GuildPanel(score.GuildObj.GuildPlayersController);
             GuildPanel(score.GuildObj.TournamentInfo.GuildPlayersController);
             score.LeagueInfoObj.Leagues = new IslandScoreLeague[0];
+            UIElement_Score_PvPTournamentInfo pvp = score.UIElement_TopPlayers.UIElement_PvPTournamentInfo;
+            SceneSetup.Fill(pvp.TopPlayersLoader);
+            pvp.TopPlayersLoader.PlayerPrefab.gameObject.AddComponent<UIButtonClick>();
+            SceneSetup.Fill(pvp.LeaguesLoader);
+            pvp.LeaguesLoader.LeaguePrefab.gameObject.AddComponent<UIButtonClick>();
+            pvp.LeaguesLoader.gameObject.AddComponent<UICenterOnChild>();
         }
 
         // The guild windows' parts the scene holds: the icon customizer, the search window's clipping list of clickable rows,
