@@ -17,6 +17,7 @@ namespace melritec.unity.pirates.island
         public IslandInboxWithOkGuildItem GuildItem;
         public InboxItemWithOkGuildDonation GuildDonationItem;
         public IslandInboxWithOkAndCancellPvPRequest PvPRequestItem;
+        public IslandInboxWithOkAndCancell OkAndCancelItem;
 
         private List<IslandInboxItem> m_Items = new List<IslandInboxItem>();
 
@@ -58,6 +59,8 @@ namespace melritec.unity.pirates.island
         {
             if (data is InboxDataPvPInvite)
                 return PvPRequestItem;
+            if (data is InboxDataWithOKAndCancell)
+                return OkAndCancelItem;
             if (data is InboxDataGuildItem)
                 return GuildItem;
             if (data is InboxDataWithOKGuildDonations)

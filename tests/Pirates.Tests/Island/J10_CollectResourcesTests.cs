@@ -35,5 +35,18 @@ namespace Pirates.Tests.Island
             Assert.Equal(0, player.PlayerBuildings[4].StoredResourceCount);
             Assert.True(villa.CollectResourceButton == null);
         }
+
+        [Fact]
+        public void AVillaOverAThirdFullComesUpShowingItsFirstFillModel()
+        {
+            // A villa that has produced for four hours: 400 of its 1000 gold.
+            VillaIsland.StartGame("4 1 10 13");
+            GameServer.Answer("RequestStructuresCollectedResources", GameServer.FromJson(
+                "{\"structures_resources_collected\": [{\"id\": 4, \"collectedSeconds\": 14400}]}"));
+            IslandScene.Load();
+
+            IslandBuilding villa = IslandManager.Instance.BuildingsInScene[4];
+            Assert.Equal(new[] { true, false, false }, villa.StateList.ConvertAll(s => s.activeSelf));
+        }
     }
 }

@@ -1,6 +1,8 @@
 using System.Linq;
+using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.ui.island;
+using melritec.unity.pirates.windows;
 using Sfs2X.Entities.Data;
 using Sfs2X.StandIn;
 using UnityEngine;
@@ -45,6 +47,36 @@ namespace Pirates.Tests.Social
             EngineLoop.Run(2);
             Assert.True(FriendsManager.IsFriendExists(42));
             Assert.False(FriendsManager.IsFriendInviteSent(42));
+            Assert.Empty(player.PlayerInboxData);
+        }
+
+        [Fact]
+        public void PushedGuildAndFriendInvitesShowInTheInboxAndItsButtonsAnswerThem()
+        {
+            PlayerData player = IslandScene.Start(d =>
+            {
+                d.PutSFSArray("player_friends", new SFSArray());
+                d.PutSFSArray("player_friends_invites", new SFSArray());
+                d.PutSFSArray("player_reports", new SFSArray());
+                SocialIsland.Tavern(d);
+            }, () => { SocialIsland.ReportPrefab(); SocialIsland.GuildIcons(); SocialIsland.Chat(); });
+            GameServer.Push("ResponseInviteToGuildRequest", SocialIsland.Json(J41_GuildJoinTests.Guild));
+            GameServer.Push("ResponseFriendInvite", SocialIsland.Json("{'friend': {'id': 7, 'senderID': 42, 'heroName': 'Bart', 'heroLevel': 5}}"));
+            EngineLoop.Run(2);
+            IslandUIManager.Instance.Report.CallMouseUpEvent();
+            EngineLoop.Run(5);
+            ((IslandReportManager)IslandWindowsManager.Instance.GetWindowOnTop()).TabInbox.CallMouseUpEvent();
+            var items = IslandInboxManager.Instance.ItemParent.GetComponentsInChildren<IslandInboxWithOkAndCancell>();
+            Assert.Equal(new[] { "Sea Wolves", "Bart" }, items.Select(i => i.Description.text));
+
+            items[0].ButtonOK.CallMouseUpEvent();
+            Assert.Equal(5L, Game.Sent("RequestJoinToGuild").GetLong("guildId"));
+            SocialIsland.ServerJoins("5");
+            GameServer.Push("ResponseJoinToGuild", SocialIsland.Json("{'Joined': true}"));
+            EngineLoop.Run(2);
+            Assert.Equal("Sea Wolves", player.PlayerGuild.GuildName);
+            items[1].ButtonCancel.CallMouseUpEvent();
+            Assert.Equal(42, Game.Sent("RequestDeclineFriend").GetInt("targetID"));
             Assert.Empty(player.PlayerInboxData);
         }
     }

@@ -1036,7 +1036,7 @@ namespace melritec.unity.pirates.ui.island
                 else if (deserializeMessage.Length == 1)
                 {
                     var deserializeMessageContent = deserializeMessage[0].Split(m_CHAT_MESSAGE_DATA_SEPARATOR);
-                    if (deserializeMessageContent.Length == 19)
+                    if (deserializeMessageContent.Length == 18)
                     {
                         int level = int.Parse(deserializeMessageContent[3]);
 
@@ -1052,7 +1052,7 @@ namespace melritec.unity.pirates.ui.island
                         int.TryParse(deserializeMessageContent[1], out playerInd);
 
                         int senderInd = 1;
-                        int.TryParse(deserializeMessageContent[16], out senderInd);
+                        int.TryParse(deserializeMessageContent[17], out senderInd);
 
                         int[] unitsLevel = new int[11];
                         for (int i = 0; i < unitsLevel.Length; i++)
