@@ -1,3 +1,4 @@
+using melritec.unity;
 using melritec.unity.pirates;
 using melritec.unity.pirates.Battle;
 using melritec.unity.pirates.island;
@@ -83,7 +84,7 @@ namespace Pirates.Tests.BattleModes
         public void NextSingleMissionIsShownPlayedAndItsBattleLoaded()
         {
             SelectMission window = OpenMissions();
-            Assert.Equal("KillAllUnitsObjective", window.MissionInfo.Objectives.text);
+            Assert.Equal(LocalizationManager.GetText("KillAllUnitsObjective"), window.MissionInfo.Objectives.text);
             Assert.Equal("100      +/-20%", window.MissionInfo.RewardGold.text);
             window.Play.CallMouseUpEvent();
             Assert.Equal((int)ResourceTypes.Rum, Game.Sent("RequestStartSingleBattle").GetInt("currency"));

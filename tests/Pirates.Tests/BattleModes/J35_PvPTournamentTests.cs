@@ -1,3 +1,4 @@
+using melritec.unity;
 using melritec.unity.pirates.Battle.UI;
 using melritec.unity.pirates.Battle.UI.UIInfo;
 using melritec.unity.pirates.windows;
@@ -23,7 +24,7 @@ namespace Pirates.Tests.BattleModes
             EngineLoop.Run(15);
 
             UIResultScreen result = Object.FindObjectOfType<UIResultScreen>();
-            Assert.Equal("FinishReasonOtherPlayerLeaveBattle", result.CapturedText.text);
+            Assert.Equal(LocalizationManager.GetText("FinishReasonOtherPlayerLeaveBattle"), result.CapturedText.text);
             Assert.False(result.GoldRoot.activeSelf || result.TrophyRoot.activeSelf || result.RumRoot.activeSelf);
             Assert.Equal(30, melritec.unity.pirates.GameSettings.Instance.Player.PlayerCharacter.experience);
             Assert.DoesNotContain(EngineLoop.Logs, l => l.StartsWith("Exception"));

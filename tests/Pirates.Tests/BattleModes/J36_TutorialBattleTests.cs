@@ -39,12 +39,12 @@ namespace Pirates.Tests.BattleModes
             GameServer.Push("ResponseEnterToBattle", GameServer.FromJson("{\"id\": 1, \"beginData\": {\"endBattleDate\": 1700000600000}}"));
             GameServer.Push("ResponseStartNextRound", GameServer.FromJson("{\"id\": 1}"));
             EngineLoop.Run(10);
-            Assert.Equal("Tutorial_1IslandAttack", Object.FindObjectOfType<TutorialInformation>().Text.text);
+            Assert.Equal(LocalizationManager.GetText("Tutorial_1IslandAttack"), Object.FindObjectOfType<TutorialInformation>().Text.text);
 
             Input.MouseButtonsDown.Add(0);
             EngineLoop.Step();
             Input.MouseButtonsDown.Clear();
-            Assert.Equal("TutorialAutoBattle", Object.FindObjectOfType<TutorialInformation>().Text.text);
+            Assert.Equal(LocalizationManager.GetText("TutorialAutoBattle"), Object.FindObjectOfType<TutorialInformation>().Text.text);
             Assert.True(ui.EnableAutoControlButton);
 
             ui.ButtonAutoControl.CallMouseUpEvent();
@@ -76,18 +76,18 @@ namespace Pirates.Tests.BattleModes
             GameServer.Push("ResponseEnterToBattle", GameServer.FromJson("{\"id\": 1, \"beginData\": {\"endBattleDate\": 1700000600000}}"));
             GameServer.Push("ResponseStartNextRound", GameServer.FromJson("{\"id\": 1}"));
             EngineLoop.Run(10);
-            Assert.Equal("TipTimeInBattle", Object.FindObjectOfType<TutorialInformation>().Text.text);
+            Assert.Equal(LocalizationManager.GetText("TipTimeInBattle"), Object.FindObjectOfType<TutorialInformation>().Text.text);
             Click();
 
             // Out of range of the enemy Scout at (7,3): the girl asks to select the ship nearest to it, shown by the tutorial hex.
             var hexes = InputManager.Instance.HexController;
-            Assert.Equal("SelectUnitIngame", Object.FindObjectOfType<TutorialInformation>().Text.text);
+            Assert.Equal(LocalizationManager.GetText("SelectUnitIngame"), Object.FindObjectOfType<TutorialInformation>().Text.text);
             var ship = mission.Battle.GetPlayer(1).GetShip(hexes.checkIfPointInsideSelection(HexType.Tutorial, new Point(1, 3)) ? 1 : 2);
             Assert.True(hexes.checkIfPointInsideSelection(HexType.Tutorial, ship.MapPosition));
             BattleScene.Tap(ship.MapPosition);
 
             // Then to move it, within its move radius, to the nearest free cell from which it can shoot the enemy.
-            Assert.Equal("MoveInGame", Object.FindObjectOfType<TutorialInformation>().Text.text);
+            Assert.Equal(LocalizationManager.GetText("MoveInGame"), Object.FindObjectOfType<TutorialInformation>().Text.text);
             Point target = new Point(0, 0);
             for (int x = 0; x < 8; x++)
                 for (int y = 0; y < 8; y++)

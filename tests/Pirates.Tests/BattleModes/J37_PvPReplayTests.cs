@@ -53,7 +53,7 @@ namespace Pirates.Tests.BattleModes
             prefab.ButtonOkText.transform.SetParent(prefab.OkButton.transform, false);
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<UIResultScreen>() != null, 150));
             UIResultScreen result = Object.FindObjectOfType<UIResultScreen>();
-            Assert.Equal(("FinishResultBattleWin", "FinishReasonObjectivesComplete", "7"), (result.WindowTitle.text, result.CapturedText.text, result.TrophyCount.text));
+            Assert.Equal((LocalizationManager.GetText("FinishResultBattleWin"), LocalizationManager.GetText("FinishReasonObjectivesComplete"), "7"), (result.WindowTitle.text, result.CapturedText.text, result.TrophyCount.text));
             var replay = System.Array.Find(result.GetComponentsInChildren<UIButtonClick>(), b => b.GetComponentInChildren<UILabel>()?.text == "Replay");
             replay.CallMouseUpEvent();
             Assert.Equal(42, Game.Sent("RequestBattleReplay").GetInt("reportID"));

@@ -1,4 +1,5 @@
 using System.Linq;
+using melritec.unity;
 using melritec.unity.pirates.Battle;
 using melritec.unity.pirates.Battle.Mission;
 using melritec.unity.pirates.Battle.UI;
@@ -45,7 +46,7 @@ namespace Pirates.Tests.BattleModes
 
             Assert.True(mission.Battle.GetBattleObject(72).IsDestroyed());
             Assert.True(info.Stars[0].activeSelf);
-            Assert.Equal("KillAllUnitsObjective", info.StarLabels[0].text);
+            Assert.Equal(LocalizationManager.GetText("KillAllUnitsObjective"), info.StarLabels[0].text);
             Assert.False(info.Stars[1].activeSelf);
         }
 
@@ -58,7 +59,7 @@ namespace Pirates.Tests.BattleModes
 
             Assert.Equal(new[] { true, true, false }, info.UnobtainedStars.Take(3).Select(s => s.activeSelf));
             Assert.True(info.LostStars[2].activeSelf);
-            Assert.Equal("SaveAllUnitsObjective", info.LostStarLabels[2].text);
+            Assert.Equal(LocalizationManager.GetText("SaveAllUnitsObjective"), info.LostStarLabels[2].text);
             Assert.DoesNotContain(EngineLoop.Logs, l => l.StartsWith("Exception"));
         }
 

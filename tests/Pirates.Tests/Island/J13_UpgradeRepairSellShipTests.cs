@@ -46,6 +46,7 @@ namespace Pirates.Tests.Island
 
             window.SellButton.CallMouseUpEvent();
             var sell = Assert.IsType<InformationWindowOkClose>(IslandWindowsManager.Instance.GetWindowOnTop());
+            Assert.Equal("Sell this ship for 116 gold?", sell.Description.text); // a level 1 Scout: 500 * (20 % + 3.2 %)
             GameServer.AnswerOnce("RequestSellShip", GameServer.FromJson("{\"shipId\": 1, \"gold\": 816}"));
             sell.ButtonOkHandler.CallMouseUpEvent();
             EngineLoop.Run(2);

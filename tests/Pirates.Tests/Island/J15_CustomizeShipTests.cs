@@ -1,4 +1,5 @@
 using System;
+using melritec.unity;
 using melritec.unity.pirates;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.ui.island.shipUpgrade;
@@ -41,7 +42,7 @@ namespace Pirates.Tests.Island
             Assert.Equal((int)ResourceTypes.Gold, sent.GetInt("currency"));
             Assert.Equal(14, player.GetUnit(1).sailDecal);
             Assert.Equal(900, player.PlayerResources.Gold);
-            Assert.Equal("SailDecalEquiped", crab.Text.text);
+            Assert.Equal(LocalizationManager.GetText("SailDecalEquiped"), crab.Text.text);
         }
     }
 }

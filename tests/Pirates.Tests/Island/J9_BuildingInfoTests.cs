@@ -23,5 +23,16 @@ namespace Pirates.Tests.Island
             Assert.Equal("Attack ships 3", info.UpgradeInfo.PortInfo.AttackLabel.text);
             Assert.Equal("Defence ships 2", info.UpgradeInfo.PortInfo.DefenceLabel.text);
         }
+
+        [Fact]
+        public void InfoButtonShowsTheShipyardsEnglishNameAndDescription()
+        {
+            IslandScene.Start();
+            VillaIsland.ClickMenu(Shipyard.Instance, IslandBuilding.MenuIconTypes.InfoBuildingButton);
+
+            var info = Assert.IsType<BuildingInfo>(IslandWindowsManager.Instance.GetWindowOnTop());
+            Assert.Equal("Shipyard", info.BuildingName.text);
+            Assert.Equal("Builds new ships. A higher level opens stronger ships.", info.BuildingDescription.text);
+        }
     }
 }
