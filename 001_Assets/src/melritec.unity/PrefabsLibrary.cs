@@ -158,10 +158,13 @@ namespace melritec.unity
             building.gameObject.AddComponent<BoxCollider>();
             building.gameObject.AddComponent<Timer>();
             building.ScaffoldingName = string.Empty;
-            for (int i = 0; building is ResourceStructure && i < 3; i++)
+            if (building is ResourceStructure)
             {
-                building.StateList.Add(AddChild(building.gameObject, "State" + i));
-                building.StateList[i].SetActive(false);
+                for (int i = 0; i < 3; i++)
+                {
+                    building.StateList.Add(AddChild(building.gameObject, "State" + i));
+                    building.StateList[i].SetActive(false);
+                }
             }
             Builder builder = building as Builder;
             if (builder != null)

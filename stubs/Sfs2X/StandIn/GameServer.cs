@@ -83,17 +83,20 @@ namespace Sfs2X.StandIn
             ISFSObject answer;
             if (m_OnceAnswers.TryGetValue(request, out var once) && once.Count > 0)
                 answer = once.Dequeue();
-            else if (!m_Answers.TryGetValue(request, out answer) && request == "RequestServerTime")
+            else if (!m_Answers.TryGetValue(request, out answer))
             {
-                answer = new SFSObject();
-                answer.PutLong("timeMillis", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
-            }
-            else if (answer == null)
-            {
-                var file = DataFolder == null ? null : Path.Combine(DataFolder, response + ".json");
-                if (file == null || !File.Exists(file))
-                    return;
-                answer = FromJson(File.ReadAllText(file));
+                if (request == "RequestServerTime")
+                {
+                    answer = new SFSObject();
+                    answer.PutLong("timeMillis", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+                }
+                else
+                {
+                    var file = DataFolder == null ? null : Path.Combine(DataFolder, response + ".json");
+                    if (file == null || !File.Exists(file))
+                        return;
+                    answer = FromJson(File.ReadAllText(file));
+                }
             }
             Push(client, response, answer);
         }
