@@ -57,7 +57,6 @@ namespace Pirates.Tests.Social
             {
                 d.PutSFSArray("player_friends", new SFSArray());
                 d.PutSFSArray("player_friends_invites", new SFSArray());
-                d.PutSFSArray("player_reports", new SFSArray());
                 SocialIsland.Tavern(d);
             }, () => { SocialIsland.ReportPrefab(); SocialIsland.GuildIcons(); SocialIsland.Chat(); });
             GameServer.Push("ResponseInviteToGuildRequest", SocialIsland.Json(J41_GuildJoinTests.Guild));

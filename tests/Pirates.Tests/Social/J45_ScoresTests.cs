@@ -59,6 +59,7 @@ namespace Pirates.Tests.Social
             Assert.Equal("League0", leagues[13].LeagueIcon.spriteName);
             Assert.Equal(LocalizationManager.GetText("Level") + "\n4 - 6", leagues[13].Name.text);
             Assert.True(leagues[13].Selection.activeSelf);
+            Assert.Equal(new[] { "22", "20", "18" }, pvp.BonusReward.Select(r => r.Reward.text)); // League0's 2nd division: places 40-42
             Assert.Equal("Bart", pvp.TopPlayersLoader.ParentObj.GetComponentInChildren<ScoreItem>(true).Name.text);
 
             pvp.Button_Participate.CallMouseUpEvent();

@@ -28,7 +28,6 @@ namespace Pirates.Tests.Social
         {
             PlayerData player = IslandScene.Start(d =>
             {
-                d.PutSFSArray("player_reports", new Sfs2X.Entities.Data.SFSArray());
                 d.GetSFSArray("player_reports").AddSFSObject(SocialIsland.Json(Report));
                 GameServer.Answer("RequestSetViewedDefenceReports", SocialIsland.Json("{}"));
             }, SocialIsland.ReportPrefab);

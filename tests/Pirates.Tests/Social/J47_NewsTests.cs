@@ -17,7 +17,6 @@ namespace Pirates.Tests.Social
         {
             PlayerData player = IslandScene.Start(d =>
             {
-                d.PutSFSArray("player_reports", new SFSArray());
                 GameServer.Answer("RequestNews", SocialIsland.Json(
                     "{'news': [{'news_id': 7, 'title': 'New ships', 'text': 'The Dragon sails|http://127.0.0.1/news/7', 'type': 'info', 'icon_name': 'ship'}]}"));
             }, SocialIsland.ReportPrefab);

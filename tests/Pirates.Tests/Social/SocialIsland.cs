@@ -110,7 +110,8 @@ namespace Pirates.Tests.Social
         }
 
         // The score window prefab: a toggle on its players tab, clickable top-player rows, the friends list in a scroll view, its
-        // guild and tournament tabs' info panels, the PvP tournament's clickable player and league rows (centred on), no league info rows.
+        // guild and tournament tabs' info panels, the PvP tournament's clickable player and league rows (centred on) and its three reward
+        // rows, no league info rows.
         public static void Scores()
         {
             IslandScoreManager score = IslandWindowsManager.Instance.ScoreWindowPrefab;
@@ -128,6 +129,7 @@ namespace Pirates.Tests.Social
             SceneSetup.Fill(pvp.LeaguesLoader);
             pvp.LeaguesLoader.LeaguePrefab.gameObject.AddComponent<UIButtonClick>();
             pvp.LeaguesLoader.gameObject.AddComponent<UICenterOnChild>();
+            pvp.BonusReward = Enumerable.Range(0, 3).Select(i => new GuildBonusReward { Index = Label(pvp, "Index" + i), Reward = Label(pvp, "Reward" + i) }).ToArray();
         }
 
         // The guild windows' parts the scene holds: the icon customizer, the search window's clipping list of clickable rows,
