@@ -3,7 +3,6 @@ using melritec.unity.pirates.island;
 using melritec.unity.pirates.playerData;
 using melritec.unity.pirates.ui.island;
 using melritec.unity.pirates.windows;
-using Sfs2X.Entities.Data;
 using Sfs2X.StandIn;
 using UnityEngine;
 using Xunit;
