@@ -42,7 +42,8 @@ namespace melritec.unity.pirates.island
             int upgradeIndex = 0;
             foreach (SFSObject levelHH in data)
             {
-                m_HeroHomeUpgradesData[upgradeIndex++] = new HeroHomeUpgradesData(levelHH, upgradeIndex + 1);
+                m_HeroHomeUpgradesData[upgradeIndex] = new HeroHomeUpgradesData(levelHH, upgradeIndex + 1);
+                upgradeIndex++;
             }
         }
 
