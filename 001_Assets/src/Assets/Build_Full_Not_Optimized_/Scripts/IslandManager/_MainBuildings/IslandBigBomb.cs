@@ -36,7 +36,7 @@ namespace melritec.unity.pirates.island
             int upgradeIndex = 0;
             foreach (SFSObject levelBG in data)
             {
-                m_BigBombUpgradesData[upgradeIndex++] = new BigBombUpgradesData(levelBG, upgradeIndex + 1);
+                m_BigBombUpgradesData[upgradeIndex++] = new BigBombUpgradesData(levelBG, upgradeIndex);
             }
 
         }
