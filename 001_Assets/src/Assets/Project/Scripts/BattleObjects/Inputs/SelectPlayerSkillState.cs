@@ -77,6 +77,7 @@ namespace melritec.unity.pirates.Battle.Inputs {
 		}
 
 		private void m_SelectedSkill_OnSkillAnimationEnd(ActiveSkill skill) {
+			skill.OnSkillAnimationEnd -= m_SelectedSkill_OnSkillAnimationEnd;
 			if (skill.Player.IsAnyShipCanMove() || skill.Player.IsAnyShipCanShoot()) {
 				m_InputManager.UnselectObject();
 				m_InputManager.SetState(m_InputManager.NonSelectState);
