@@ -40,7 +40,8 @@ namespace melritec.unity.pirates.island
 
         public override void SetOnlineStatus(bool state)
         {
-            Online.gameObject.SetActive(true);
+            if (Online != null)
+                Online.gameObject.SetActive(true);
             if (state)
             {
                 if (Online != null)
