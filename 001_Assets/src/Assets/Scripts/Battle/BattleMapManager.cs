@@ -113,6 +113,10 @@ namespace melritec.unity.pirates.Battle
             {
                 foreach (Point delta in m_deltas[obj.ID])
                 {
+                    // segments out of map bounds were never placed
+                    if (delta.X < 0 || delta.X >= MapSizeX || delta.Y < 0 || delta.Y >= MapSizeY)
+                        continue;
+
                     UnSetObject(obj, delta);
                 }
                 m_deltas.Remove(obj.ID);
