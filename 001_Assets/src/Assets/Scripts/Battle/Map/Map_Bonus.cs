@@ -128,7 +128,7 @@ namespace melritec.unity.pirates.map
 			int mapSizeX = -1;
 			int mapSizeY = -1;
 
-			switch(mapSizeY)
+			switch(3)
 			{
 				case 2:
 					mapSizeX = 8;
