@@ -31,6 +31,7 @@ namespace melritec.unity.pirates.map
 				ShootRadius = data.GetInt("shootRadius");
 				MoveRadius = data.GetInt("moveRadius");
 				Health = data.GetInt("health");
+				CurrentHealth = data.GetInt("currentHealth");
 				PointX = data.GetInt("pointX");
 				PointY = data.GetInt("pointY");
 				Damage = data.GetInt("damage");
