@@ -126,7 +126,7 @@ namespace melritec.unity.pirates.map
 							building.BuildingType = StructureTypes.PiratePort;
 							building.BuildingLevel = structureLevel;
 							building.health = buildingData.Health;
-							building.RestoreHP();
+							building.RestoreHP(buildingData.CurrentHealth);
 							building.ExperienceForDestruction = Port.GetPiratePorthUpgradeData(structureLevel).ExperienceForDestruction;
 						break;
 
@@ -135,7 +135,7 @@ namespace melritec.unity.pirates.map
 							building.BuildingType = StructureTypes.Shipyard;
 							building.BuildingLevel = structureLevel;
 							building.health = buildingData.Health;
-							building.RestoreHP();
+							building.RestoreHP(buildingData.CurrentHealth);
 							building.ExperienceForDestruction = Shipyard.GetShipyardUpgradeData(structureLevel).ExperienceForDestruction;
 						break;
 					}
