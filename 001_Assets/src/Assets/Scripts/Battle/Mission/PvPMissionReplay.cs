@@ -207,7 +207,7 @@ namespace melritec.unity.pirates.Battle.Mission
                     reason2 = reason;
                     break;
             }
-            resultScreen.SetResult(result == FinishResult.BattleWin ? FinishResult.BattleLose : FinishResult.BattleWin, reason2);
+            resultScreen.SetResult(result == FinishResult.Draw ? FinishResult.Draw : (result == FinishResult.BattleWin ? FinishResult.BattleLose : FinishResult.BattleWin), reason2);
 
             ISFSArray playersData = data.GetSFSArray("playersData");
             foreach (SFSObject playerData in playersData)
