@@ -177,6 +177,7 @@ namespace melritec.unity.pirates.Battle.Mission
             InputManager.Instance.SetState(moveState);
             InputManager.Instance.SelectObject(moveShip);
             
+            moveShip.mthMoveEnd -= EndShipMoveHandler;
             moveShip.mthMoveEnd += EndShipMoveHandler;
         }
         private void EndShipMoveHandler(Ship ship)
@@ -205,6 +206,7 @@ namespace melritec.unity.pirates.Battle.Mission
                 m_BuildingInfoShowed = true;
                 TutorialUtils.Instance.ShowTutorialGirl("SelectShipyardAndPort", RelativeDirections.Left);
             }
+            attacker.mthShootEnd -= EndShipShoot;
             attacker.mthShootEnd += EndShipShoot;
             InputManager.Instance.UnselectObject();
             InputManager.Instance.SetState(InputManager.Instance.SelectPlayerObjectState);
