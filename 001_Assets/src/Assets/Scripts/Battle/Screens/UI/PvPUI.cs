@@ -131,6 +131,10 @@ namespace melritec.unity.pirates.Battle.UI
                                                                   EnemyNotFoundHandler,
                                                                   EnemyNotFoundHandler);
             }
+			else
+			{
+				DisableInput(false);
+			}
 		}
 
         private void EnemyNotFoundHandler(object sender)
@@ -162,6 +166,7 @@ namespace melritec.unity.pirates.Battle.UI
             {
                 WindowsManager.Instance.GetWindowOnTop().DisableWindow();
                 
+                DisableInput(false);
                 ShowAskRum();
             }
             else
