@@ -54,7 +54,9 @@ public class CreateMapPoints
         List<Point> points = new List<Point>();
 
         points.Add(center);
-        List<Point> p = deltas[structureType];
+        List<Point> p;
+        if (!deltas.TryGetValue(structureType, out p))
+            return points;
         Point c = Point.Zero;
 
         for (int i = 0; i < p.Count; i++)
