@@ -184,6 +184,7 @@ namespace melritec.unity.pirates.island
                 }
                 else
                 {
+                    m_EnemyPlayerStructures.Remove(building.gameObject);
                     GameObject.Destroy(building.gameObject);
                 }
             }
@@ -203,6 +204,7 @@ namespace melritec.unity.pirates.island
                 }
                 else
                 {
+                    m_EnemyPlayerStructures.Remove(building.gameObject);
                     GameObject.Destroy(building.gameObject);
                 }
             }
@@ -226,6 +228,7 @@ namespace melritec.unity.pirates.island
 
                 if (data.CurrentHealth <= 0)
                 {
+                    m_EnemyPlayerStructures.Remove(building.gameObject);
                     GameObject.Destroy(building.gameObject);
                 }
             }
