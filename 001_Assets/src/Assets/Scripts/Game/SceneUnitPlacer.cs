@@ -192,6 +192,8 @@ namespace melritec.unity.pirates
         public void ShowPlacementGrid()
         {
             List<Point> grid = MapManager.Instance.GetCellsListOfType(ObstacleType.UnitPlacement);
+            m_CenterPos = Vector3.zero;
+            m_ShowedCells.Clear();
             foreach (Point p in grid)
             {
                 m_CenterPos += MapManager.Instance.GetPositionByCellIndex(p);
