@@ -581,6 +581,7 @@ namespace melritec.unity.pirates.island
             else
             {
                 Debug.Log(data.GetDump());
+                DisableInput(false);
             }          
         }
 
@@ -635,6 +636,7 @@ namespace melritec.unity.pirates.island
             else
             {
                 Debug.Log(data.GetDump());
+                DisableInput(false);
             }   
         }
 
@@ -688,6 +690,7 @@ namespace melritec.unity.pirates.island
             else
             {
                 Debug.Log(data.GetDump());
+                DisableInput(false);
             }   
         }
 
