@@ -79,7 +79,7 @@ namespace melritec.unity.pirates
 				m_CurTime += Time.deltaTime;
 				if (m_CurTime >= m_ItemTime)
 				{
-					if (m_CurIndex > 0)
+					if (m_CurIndex >= 0)
 					{
 						Path[m_CurIndex].gameObject.SetActive(true);
 						m_CurIndex--;
