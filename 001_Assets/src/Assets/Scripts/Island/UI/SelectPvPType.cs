@@ -149,6 +149,9 @@ namespace melritec.unity.pirates.island
                                                                          EnemyNotFoundHandler, EnemyNotFoundHandler);
                 DisableInput(true);
             }
+            else {
+                DisableInput(false);
+            }
         }
 
         private void EnemyNotFoundHandler(object sender)
@@ -272,7 +275,7 @@ namespace melritec.unity.pirates.island
         {
             ButtonClose.GetComponent<Collider>().enabled = !state;
             PVPData.ActionButton.GetComponent<Collider>().enabled = !state;
-            OnlinePVPData.ActionButton.GetComponent<Collider>().enabled = !state;
+            OnlinePVPData.ActionButton.GetComponent<Collider>().enabled = !state && GameSettings.Instance.Player.PlayerCharacter.level >= m_ONLINE_PVP_ENABLE_LVL;
             CloseByEsc = !state;
             m_Click = state;
         }
