@@ -262,7 +262,13 @@ namespace melritec.unity.pirates.island
         void GiveRumRequestCallback(IResult result)
         {
             Dictionary<string, object> response = FacebookUtils.ParseResult(result);
-            string requestID = response["request"].ToString();
+            object requestObj;
+            if (response == null || !response.TryGetValue("request", out requestObj) || requestObj == null)
+            {
+                CloseHandler();
+                return;
+            }
+            string requestID = requestObj.ToString();
             GameSettings.Instance.Player.RequestSendGiftToFriends(ConfirmSendGiftToFriendReceived, FacebookUtils.RumGiftType,
                                                                   FacebookUtils.UserID(), m_SelectedPlayersId.ToArray(),
                                                                   requestID);
