@@ -230,7 +230,15 @@ namespace melritec.unity.pirates.island
             }
 
             //Requesting guild members onscreen
-            GameSettings.Instance.Player.RequestGuildMembers(GuildMembersReceived, data.ID);
+            ScoreDataGuild requestedGuild = data;
+            GameSettings.Instance.Player.RequestGuildMembers(response =>
+            {
+                //Response is applied only to the guild it was requested for
+                if (m_CurGuild == requestedGuild)
+                {
+                    GuildMembersReceived(response);
+                }
+            }, data.ID);
         }
 
         /// <summary>
@@ -372,6 +380,12 @@ namespace melritec.unity.pirates.island
         {
             if (!m_IsInit)
             {
+                //Loading is still in progress: dropping pending guild and onscreen icon
+                m_CurGuild = null;
+                if (m_IconController != null)
+                {
+                    Destroy(m_IconController.gameObject);
+                }
                 return;
             }
             m_GuildPlayersData.Clear();
