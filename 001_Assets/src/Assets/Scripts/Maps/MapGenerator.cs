@@ -69,7 +69,7 @@ namespace melritec.unity.pirates.map
             textorSize.y += HexagonCell.Height / 2;
             textorSize.x += HexagonCell.H;
 
-            Material _hexMaterial = null;
+            Material _hexMaterial = GetComponent<Renderer>().material;
 
             if (xSize == 8 && ySize == 8)
             {
