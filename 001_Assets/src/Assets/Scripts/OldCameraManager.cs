@@ -207,8 +207,8 @@ namespace melritec.unity.pirates
 
                 Move(true);
 
-                if (Input.touches[0].phase == TouchPhase.Ended ||
-                    Input.touches[0].phase == TouchPhase.Canceled)
+                if (Input.touchCount > 0 && (Input.touches[0].phase == TouchPhase.Ended ||
+                    Input.touches[0].phase == TouchPhase.Canceled))
                 {
                     StopMovingCamera();
                     if (m_prev != Vector3.zero)
