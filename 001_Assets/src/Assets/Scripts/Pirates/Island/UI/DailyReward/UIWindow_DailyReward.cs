@@ -128,10 +128,8 @@ namespace melritec.unity.pirates.island
                     switch (rewardData.RType)
                     {
                         case DataTableMonthyReward.RewardTypes.Experiance:
-                            int curLevelExp = PlayerTables.GetHeroExpToLevel(GameSettings.Instance.Player.PlayerCharacter.level);
-                            int levelUpExp = PlayerTables.GetHeroExpToLevel(GameSettings.Instance.Player.PlayerCharacter.level + 1);
-                            var requiredLevelUpExp = levelUpExp - curLevelExp;
-                            if (requiredLevelUpExp <= rewardData.Amount) //level up
+                            while (GameSettings.Instance.Player.PlayerCharacter.level < PlayerTables.MaxHeroLevel &&
+                                   GameSettings.Instance.Player.PlayerCharacter.experience + rewardData.Amount >= PlayerTables.GetHeroExpToLevel(GameSettings.Instance.Player.PlayerCharacter.level + 1)) //level up
                             {
                                 GameSettings.Instance.Player.PlayerCharacter.level++;
                                 GameSettings.Instance.Player.PlayerCharacter.skillPoints++;
