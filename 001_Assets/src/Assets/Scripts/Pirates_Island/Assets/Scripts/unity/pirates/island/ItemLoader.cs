@@ -289,7 +289,7 @@ namespace melritec.unity.pirates.island
 
             protected override ScoreItem CreatePutOfTopItem()
             {
-                return CreateItem(m_PlayerPrefab, m_OFFSET * -m_PlayersList.Count - 50f);
+                return CreateItem(m_PlayerPrefab, m_OFFSET * -GetItems().Count - 50f);
             }
 
             protected override void SelectionOrCallback(ScoreItem player, ScoreDataPlayer dataPlayer, int index)
