@@ -220,7 +220,8 @@ namespace melritec.unity.pirates.tabs.dailyLogin
                     rewardData.Add(new LoginRewardData(ID, amount));
                 }
                 
-                m_Items[m_CurrentDayIndex - 1].SetPassedDay(); // m_CurrentDayIndex - 1 because of this is an index in the array (ex. if it was the first collect - will be claculated 1-1 = 0  )
+                if (m_CurrentDayIndex > 0 && m_CurrentDayIndex <= m_Items.Count)
+                    m_Items[m_CurrentDayIndex - 1].SetPassedDay(); // m_CurrentDayIndex - 1 because of this is an index in the array (ex. if it was the first collect - will be claculated 1-1 = 0  )
                 GameSettings.Instance.Player.PlayerCharacter.MonthlyRewardDate = (long)IslandUIManager.Instance.StartGameServerTime;
                 GameSettings.Instance.Player.PlayerCharacter.MonthlyLogin = data.GetInt("takeCount");
                 
