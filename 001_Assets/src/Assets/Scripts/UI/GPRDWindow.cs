@@ -47,7 +47,7 @@ public class GPRDWindow : MonoBehaviour
             m_Dialog.OnClose += onClose;
             m_Dialog.ShowDialog();
         }
-        else
+        else if (onClose != null)
         {
             onClose();
         }
