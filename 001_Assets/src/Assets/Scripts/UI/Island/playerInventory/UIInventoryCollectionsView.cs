@@ -203,6 +203,7 @@ namespace melritec.unity.pirates.ui.island.playerInventory
             {
                 UnityEngine.Object.Destroy(m_CollectionObjs[i].gameObject);
             }
+            m_CollectionObjs.Clear();
         }
 
         void BuyInventoryItemRecived(ISFSObject data)
