@@ -354,7 +354,7 @@ namespace melritec.unity.advertising
 
             if (m_VideoTimeBound.IsNull)
             {
-                m_VideoTimeBound = TimeBoundOtherLanguages;
+                m_VideoTimeBound = TimeBoundVideoOtherLanguages;
             }
 
             m_ShowVideoAfter = PlayerPrefs.GetInt(m_SHOW_VIDEO_AFTER_KEY, 5);
@@ -394,7 +394,7 @@ namespace melritec.unity.advertising
             int total = curTime + m_TotalPlayTimeVideo;
 
             Debug.Log("cur " + curTime + " total " + total + " after " + m_ShowVideoAfter);
-            if (total < m_VideoTimeBound.Bound[0].StartAtMinute || total < m_ShowVideoAfter)
+            if (m_VideoTimeBound.Bound.Length > 0 && (total < m_VideoTimeBound.Bound[0].StartAtMinute || total < m_ShowVideoAfter))
             {
                 return;
             }
