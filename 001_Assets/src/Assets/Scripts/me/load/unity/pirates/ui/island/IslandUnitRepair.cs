@@ -940,6 +940,7 @@ namespace melritec.unity.pirates.ui.island
             {
                 RepairAllButton.GetComponent<Collider>().enabled = false;
 
+                m_InputEnabled = true;
                 m_QueueForCrystalCost = data.GetInt("crystalsCost");
                 
                 InformationWindowOkClose wmd = (InformationWindowOkClose) IslandWindowsManager.Instance.ShowInfoWindowWithOkClose(LocalizationManager.GetText("CrystalTitle"), LocalizationManager.GetText("CrystalDescritionGold"), m_QueueForCrystalCost.ToString(), StartQueueCrystalsOkHandler, StartQueueCrystalsCancelHandler);
