@@ -73,6 +73,8 @@ public class CollapseScene : MonoBehaviour
             foreach (GameObject structureObject in structureObjects)
             {
                 BattleObject battleObject = structureObject.GetComponentInChildren<BattleObject>();
+                if (battleObject == null)
+                    continue;
                 structures.Add(battleObject);
                 if (battleObject is Bomb)
                     bombs.Add(battleObject as Bomb);
