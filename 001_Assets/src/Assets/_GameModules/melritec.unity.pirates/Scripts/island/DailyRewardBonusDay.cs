@@ -25,6 +25,7 @@ namespace melritec.unity.pirates.island {
       public override void SetDayVisitedWithoutAnimation() {
          if (Stairway != null) {
             if (SmallStairway) Stairway.spriteName = SMALL_STAIRWAY_VISITED;
+            else Stairway.spriteName = BIG_STAIRWAY_VISITED;
             RewardTwoLabel.color = m_RewardTwoColor;
          }
       }
