@@ -65,7 +65,10 @@ namespace melritec.unity.pirates.ui.island {
       }
 
       public void ClearGuildIcon() {
-         if (m_IconController != null) Destroy(m_IconController);
+         if (m_IconController != null) {
+            Destroy(m_IconController.gameObject);
+            m_IconController = null;
+         }
       }
 
       public void ClearChat() {
