@@ -87,7 +87,7 @@ namespace melritec.unity.pirates.island
 			int i = 0;
 			foreach(Sfs2X.Entities.Data.SFSObject dataProject in data)
 			{
-				m_BuilderHutUpgradesData[i++] = new BuilderHutUpgradesData(dataProject, i + 1);
+				m_BuilderHutUpgradesData[i] = new BuilderHutUpgradesData(dataProject, ++i);
 			}
 		}
 		
