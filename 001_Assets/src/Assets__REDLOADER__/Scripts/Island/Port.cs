@@ -52,7 +52,7 @@ namespace melritec.unity.pirates.island
             int i = 0;
             foreach (SFSObject it in data)
             {
-                m_PiratePortUpgradesData[i++] = new PiratePortUpgradesData(it, i+1);
+                m_PiratePortUpgradesData[i++] = new PiratePortUpgradesData(it, i);
             }
         }
 
