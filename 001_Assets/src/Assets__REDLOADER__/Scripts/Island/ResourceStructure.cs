@@ -446,7 +446,7 @@ namespace melritec.unity.pirates.island
 
             if (m_CollectResourceButton != null)
             {
-                Destroy(m_CollectResourceButton);
+                Destroy(m_CollectResourceButton.gameObject);
                 m_CallOnUnselect = false;
             }
             base.UpgradeBuilding();
