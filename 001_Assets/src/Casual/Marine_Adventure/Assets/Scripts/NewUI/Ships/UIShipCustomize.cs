@@ -396,7 +396,7 @@ public class UIShipCustomize : MonoBehaviour
             totalPrice += currency.Price;
         }
 
-        if (currency != null && ShipCustomizer.IsItemBought(m_UnitData.id, currency.ID))
+        if (currency != null && GetSelectedItemsParams().IDs.All(id => ShipCustomizer.IsItemBought(m_UnitData.id, id)))
         {
             this.BuyButtonRoot.SetActive(true);
             this.BuyButtonCurrency.gameObject.SetActive(false);
@@ -501,10 +501,10 @@ public class UIShipCustomize : MonoBehaviour
     private void BuyButton_OnMouseUpClick(object sender)
     {
         SelectedItemsParams itemsParams = GetSelectedItemsParams();
-        bool needBuyNIstAndCustomize = false;
+        bool needBuyNIstAndCustomize = itemsParams.IDs.Count > 0;
         for (int i = 0; i < itemsParams.IDs.Count; i++)
         {
-            needBuyNIstAndCustomize |= ShipCustomizer.IsItemBought(m_UnitData.id, itemsParams.IDs[i]);
+            needBuyNIstAndCustomize &= ShipCustomizer.IsItemBought(m_UnitData.id, itemsParams.IDs[i]);
         }
         //this time we dont need buy ist, but customize ship
         if (needBuyNIstAndCustomize)
@@ -673,6 +673,7 @@ public class UIShipCustomize : MonoBehaviour
                     this.ConfirmCrystalsBuy_CancelPress,
                     ResourceTypes.Crystals);
                     m_ConfirmWnd.OnWindowDisabled += this.m_ConfirmWnd_OnWindowDisabled;
+                    return;
                 }
                 else
                 {
