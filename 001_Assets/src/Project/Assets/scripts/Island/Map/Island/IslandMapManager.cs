@@ -45,13 +45,13 @@ namespace melritec.unity.pirates
 
             if (obj.objType == ObjectType.Building)
             {
-                if (m_objects[obj.MapPosition.X, obj.MapPosition.Y] != null)
+                if (m_objects[idx.X, idx.Y] != null)
                 {
-                    Log.Error(string.Format("IslandMapManager.AddObject: error, trying to place some Building object to cell ({0},{1}) already contains other object", obj.MapPosition.X, obj.MapPosition.Y));
+                    Log.Error(string.Format("IslandMapManager.AddObject: error, trying to place some Building object to cell ({0},{1}) already contains other object", idx.X, idx.Y));
                     return;
                 }
-                m_objects[obj.MapPosition.X, obj.MapPosition.Y] = obj;
-                m_map.CellsTypeRows[obj.MapPosition.X].Row[obj.MapPosition.Y] = obj.ObstacleKind;
+                m_objects[idx.X, idx.Y] = obj;
+                m_map.CellsTypeRows[idx.X].Row[idx.Y] = obj.ObstacleKind;
             }
             else
             {
