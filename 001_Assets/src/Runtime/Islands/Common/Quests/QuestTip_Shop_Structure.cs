@@ -68,7 +68,9 @@ namespace melritec.unity.pirates.quests.tips
 				if(t.Type == m_TabType)
 					targetTab = t;
 			}
-			FindItem(targetTab, false);
+			UIButtonClick item = FindItem(targetTab, false);
+			if (item != null)
+				item.RemoveCallback(ExecuteHandler);
 			CallEvent();
 		}
 	}
