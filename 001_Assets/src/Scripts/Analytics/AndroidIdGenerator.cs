@@ -72,7 +72,7 @@ namespace melritec.unity.pirates
 			//	UUID
 			try
 			{
-				id = GetUUID (id);
+				id = GetUUID (Guid.NewGuid ().ToString ());
 				if (!isBadDeviceId (id) && !id.Equals (EMULATOR_ANDROID_ID))
 					return id;
 			}
@@ -166,7 +166,7 @@ namespace melritec.unity.pirates
 						string s_Catalog = envObject.Call<string> ("toString") + INSTALATION_DIRECTORY;
 						using (var fileObj = new AndroidJavaObject ("java.io.File", s_Catalog, INSTALLATION_FILE))
 						{
-							if (!fileObj.Call<bool> ("exists"))
+							if (!fileObj.Call<bool> ("exists") || fileObj.Call<long> ("length") < 2)
 							{
 								writeInstallationFile (activity, fileObj);
 							}
