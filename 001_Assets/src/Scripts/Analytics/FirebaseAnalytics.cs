@@ -83,7 +83,7 @@ namespace melritec.unity.pirates
 
 			public void SetPlayerData (PlayerData playerData)
 			{	
-				m_Tracker = new AndroidTracker ();
+				m_Tracker = Application.platform == RuntimePlatform.IPhonePlayer ? (iTracker) new IOSTracker () : new AndroidTracker ();
 				string userID = GameSettings.Instance.Player.PlayerID;
 				string userPropertyName = string.Format ("_{0}", GameSettings.Instance.Player.PlayerCharacter.ID);
 				string userPropertyValue = GameSettings.Instance.Player.PlayerCharacter.level.ToString ();
