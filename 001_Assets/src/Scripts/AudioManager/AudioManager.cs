@@ -134,7 +134,16 @@ namespace melritec.unity
 
 		public ObjectPool<AudioSource>.Node Play (AudioClipObj sound, float delay)
 		{
-			if (sound == null || sound.Clip == null)
+			if (sound == null)
+				return null;
+
+			if (sound.Clip == null && sound.LoadFromResources)
+			{
+				if (sound.ResourceName.Equals (string.Empty))
+					return null;
+				sound.Clip = Resources.Load (string.Format ("Sounds/{0}", sound.ResourceName)) as AudioClip;
+			}
+			if (sound.Clip == null)
 				return null;
 		
 			ObjectPool<AudioSource>.Node item = GetFreeSourceNode ();
