@@ -76,11 +76,11 @@ namespace melritec.unity.pirates
 
         public static int GetHeroLevelByExp(int exp) {
             for (int i = 1; i < m_HeroInfo.Length; i++) {
-                if (exp >= m_HeroInfo[i - 1] && exp <= m_HeroInfo[i]) {
+                if (exp >= m_HeroInfo[i - 1] && exp < m_HeroInfo[i]) {
                     return i;
                 }
             }
-            return -1;
+            return (m_HeroInfo.Length > 0 && exp >= m_HeroInfo[m_HeroInfo.Length - 1]) ? m_HeroInfo.Length : -1;
         }
     }
 }
