@@ -108,6 +108,8 @@ namespace melritec.unity.pirates.playerData
             sailDecal = other.sailDecal;
             sailDecalColor = other.sailDecalColor;
             status = other.status;
+            isDefence = other.isDefence;
+            MapPosition = new Point(other.MapPosition.X, other.MapPosition.Y);
         }
 
         public override string ToString()
