@@ -2481,7 +2481,7 @@ namespace melritec.unity.pirates.island
 
                     if (obj.ContainsKey("repairComplete"))
                     {
-                        RepairComplete(id, GameSettings.Instance.Player.PlayerBuildings[id].Health);
+                        IslandManager.Instance.BuildingsInScene[id].RepairComplete(id, GameSettings.Instance.Player.PlayerBuildings[id].Health);
                     }
                     else
                     {
