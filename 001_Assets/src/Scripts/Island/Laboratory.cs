@@ -43,7 +43,7 @@ namespace melritec.unity.pirates.island
             int index = 0;
             foreach (SFSObject param in data)
             {
-                m_LaboratoryUpgradesData[index++] = new playerData.tables.structures.LaboratoryUpgradesData(param, index + 1);
+                m_LaboratoryUpgradesData[index++] = new playerData.tables.structures.LaboratoryUpgradesData(param, index);
             }
         }
         public static playerData.tables.structures.LaboratoryUpgradesData GetLaboratoryhUpgradeData(int level)
