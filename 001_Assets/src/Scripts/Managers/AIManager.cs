@@ -888,10 +888,10 @@ namespace melritec.unity.pirates
 		static Unit GetPriorityTarget(Unit u, List<Unit> targets)
 		{
 			Unit target = null;
-			for (int i = 1; i < targets.Count; i++)
+			for (int i = 0; i < targets.Count; i++)
 			{
-				if (targets[i].IsDead || targets[i - 1].IsDead) continue;
-				target = GetBestPriorityTarget(u, targets[i], targets[i - 1]);
+				if (targets[i].IsDead) continue;
+				target = target == null ? targets[i] : GetBestPriorityTarget(u, targets[i], target);
 			}
 
 			return target;
