@@ -58,7 +58,7 @@ namespace melritec.unity.pirates.ui.shipManager
 
             foreach (UnitData unit in GameSettings.Instance.Player.PlayerUnits.Values)
             {
-                if (unit.status == UnitStatus.Guild)
+                if (unit.status == UnitStatus.Guild && unit.currentHealth > 0)
                 {
                     ++m_GuildUnitAvailable;
                     ++m_GuldMaxUnitAvailable;
@@ -101,7 +101,6 @@ namespace melritec.unity.pirates.ui.shipManager
                 {
                     if (unit.currentHealth > 0)
                         AddToCell(CreateUIUnit(unit.id, unit.shipType), m_Cells[index++]);
-                    break;
                 }
             }
 
