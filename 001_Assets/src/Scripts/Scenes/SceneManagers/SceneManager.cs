@@ -401,8 +401,12 @@ namespace melritec.unity.pirates
 				{
 					nextFaction = Faction.User;
 				}
+				if(CheckUnitsWontSpawn(nextFaction))
+				{
+					break;
+				}
 			}
-			return cur;
+			return nextFaction;
 		}
 		
 		private bool CheckUnitsWontSpawn(Faction fact)
