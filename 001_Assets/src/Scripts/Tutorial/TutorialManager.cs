@@ -1019,6 +1019,9 @@ namespace melritec.unity.pirates.island.tutorial
 
 		void m_Timer_OnRepairShipCompleteTimeElapsed( melritec.unity.pirates.timer.Timer sender )
 		{
+			m_isIngameRaycast = false;
+			OnClick -= ClickOnShipyardToRepairShip;
+
 			if ( IslandManager.Instance.SelectedBuilding != null )
 			{
 				IslandManager.Instance.SelectedBuilding.UnselectBuilding();
@@ -1029,6 +1032,9 @@ namespace melritec.unity.pirates.island.tutorial
 
 		void m_Timer_OnUpgradeShipCompleteTimeElapsed( melritec.unity.pirates.timer.Timer sender )
 		{
+			m_isIngameRaycast = false;
+			OnClick -= ClickOnShipyardToRepairShip;
+
 			if ( IslandManager.Instance.SelectedBuilding != null ) 
 			{
 				IslandManager.Instance.SelectedBuilding.UnselectBuilding();
@@ -1553,6 +1559,7 @@ namespace melritec.unity.pirates.island.tutorial
             UIShipUpgrade.Instance.FinishButtonCrystal.GetComponent<Collider>().enabled = true;
 
 			m_Timer.Init( (float)(int)ShipUpgrater.Instance.UpgradeTimeLeft.TotalSeconds );
+			m_Timer.OnTotalTimeElapsed -= UpgradeTimer_OnTotalTimeElapsed;
 			m_Timer.OnTotalTimeElapsed += new Timer.TimeElapsedHandler(UpgradeTimer_OnTotalTimeElapsed);
 			m_Timer.StartCountdown();
         }
