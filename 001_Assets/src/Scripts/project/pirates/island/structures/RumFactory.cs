@@ -37,7 +37,8 @@ namespace melritec.unity.pirates.island
             int index = 0;
             foreach (SFSObject structure in data)
             {
-                m_RumFactoryUpgradesData[index++] = new melritec.unity.pirates.playerData.tables.structures.RumFacotryUpgradesData(structure, index + 1);
+                m_RumFactoryUpgradesData[index] = new melritec.unity.pirates.playerData.tables.structures.RumFacotryUpgradesData(structure, index + 1);
+                index++;
             }
         }
 
