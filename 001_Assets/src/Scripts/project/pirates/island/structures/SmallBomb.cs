@@ -51,7 +51,7 @@ namespace melritec.unity.pirates.island
             int index = 0;
             foreach (SFSObject structure in data)
             {
-                m_SmallBombbUpgradesData[index++] = new melritec.unity.pirates.playerData.tables.structures.SmallBombUpgradesData(structure, index + 1);
+                m_SmallBombbUpgradesData[index++] = new melritec.unity.pirates.playerData.tables.structures.SmallBombUpgradesData(structure, index);
             }
         }
 
