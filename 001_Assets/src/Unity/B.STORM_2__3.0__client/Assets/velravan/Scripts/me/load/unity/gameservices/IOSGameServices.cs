@@ -85,9 +85,8 @@ namespace melritec.unity.gameservices
                 if (PlayerPrefs.GetString("notID", string.Empty) != result.Token.DeviceId)
                 {
                     string curLanguage = ((LocalizationManager.Languages)LocalizationManager.CurrentLanguage).ToString();
+                    m_PendingNotID = result.Token.DeviceId;
                     GameSettings.Instance.Player.RequestRegisterNotificationsID(RegisterNotificationsIDRecived, result.Token.DeviceId, curLanguage);
-                    PlayerPrefs.SetString("notID", result.Token.DeviceId);
-                    PlayerPrefs.Save();
                 }
             }
             else
@@ -99,6 +98,13 @@ namespace melritec.unity.gameservices
         private void RegisterNotificationsIDRecived(Sfs2X.Entities.Data.SFSObject data)
         {
             Debug.Log("DeviceID save success: " + data.ContainsKey("success"));
+            if (data.ContainsKey("success") && !string.IsNullOrEmpty(m_PendingNotID))
+            {
+                PlayerPrefs.SetString("notID", m_PendingNotID);
+                PlayerPrefs.Save();
+            }
         }
+
+        private string m_PendingNotID = null;
     }
 }
