@@ -2210,6 +2210,11 @@ namespace melritec.unity.pirates.ui.island.shipUpgrade
 				Shipyard.Instance.HideUpgrades = false;
 			}
 
+			if (m_UsedTimeStepHandler != null && ShipUpgrater.Instance != null && ShipUpgrater.Instance.CurrentTimer != null)
+			{
+				ShipUpgrater.Instance.CurrentTimer.OnStep -= m_UsedTimeStepHandler;
+			}
+
             foreach (var item in IslandManager.Instance.BuildingsInScene.Values)
             {
                 item.UpdateUI();
