@@ -25,8 +25,9 @@ namespace melritec.unity.pirates
             {
                 if (m_Instance == null)
                 {
-                    m_Instance = null;
-                    DontDestroyOnLoad(m_Instance);
+                    m_Instance = FindObjectOfType<BonusManager>();
+                    if (m_Instance != null)
+                        DontDestroyOnLoad(m_Instance);
                 }
                 return m_Instance;
             }
