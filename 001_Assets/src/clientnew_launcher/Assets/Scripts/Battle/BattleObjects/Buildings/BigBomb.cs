@@ -11,12 +11,17 @@ namespace melritec.unity.pirates
         public override void DestroyBomb(Unit.EndOfTaskDelegate endDestroyHandler, Unit unit, TaskType tt)
         {
             m_EndDestroyHandler = endDestroyHandler;
+            m_Unit = unit;
             m_TaskType = tt;
             BaseObject unitInRadius = GetTargetInRadius();
             int[] splashTargets = GetSplashTargetIDs();
             if((splashTargets != null && splashTargets.Length > 0) || unitInRadius != null)
             {
                 m_ReuestSended = true;
+            }
+            else
+            {
+                base.DestroyBomb(endDestroyHandler, unit, tt);
             }
         }
 
