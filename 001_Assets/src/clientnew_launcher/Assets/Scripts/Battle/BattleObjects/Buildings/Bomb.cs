@@ -52,7 +52,9 @@ namespace melritec.unity.pirates
         public static Bomb Instantiate(Vector3 pos, Quaternion rotation)
         {
             GameObject bombObject = new GameObject();
-            return bombObject.GetComponent<Bomb>();
+            bombObject.transform.position = pos;
+            bombObject.transform.rotation = rotation;
+            return bombObject.AddComponent<Bomb>();
         }
 
         public void Init(List<Point> pts)
@@ -216,6 +218,7 @@ namespace melritec.unity.pirates
                 {
                     if (target.objType != ObjectType.Bomb && target.factionId != factionId)
                         break;
+                    target = null;
                 }
                 else
                     target = null;
