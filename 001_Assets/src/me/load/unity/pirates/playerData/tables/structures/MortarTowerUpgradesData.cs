@@ -7,7 +7,7 @@ namespace melritec.unity.pirates.playerData.tables.structures {
 		public int AttackRange;
 		
 		public MortarTowerUpgradesData(SFSObject data, int level)
-			: base(StructureTypes.PirateStash, level, data.GetInt("health"), data.GetInt("buildTimeSeconds"), data.GetInt("buildCost"), data.GetInt("portLevel"), ResourceTypes.Gold)
+			: base(StructureTypes.MortarTower, level, data.GetInt("health"), data.GetInt("buildTimeSeconds"), data.GetInt("buildCost"), data.GetInt("portLevel"), ResourceTypes.Gold)
 		{
 			AttackRange = data.GetInt("attackRange");
 			Damage = data.GetInt("damage");
