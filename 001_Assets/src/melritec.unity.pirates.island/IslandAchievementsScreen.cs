@@ -42,6 +42,7 @@ namespace melritec.unity.pirates.island
         {
             foreach (GameObject item in m_Items)
             {
+                item.transform.parent = null;
                 Destroy(item);
             }
             m_Items.Clear();
