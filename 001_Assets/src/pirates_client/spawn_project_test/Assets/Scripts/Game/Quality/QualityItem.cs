@@ -33,7 +33,7 @@ public class QualityItem : MonoBehaviour
 
     protected virtual void SetQuality(bool state)
     {
-        if (IsInLowAndMiddle())
+        if (VisibleQualityLevel == QualityLevels.MiddleAndHightQuality ? IsInMiddleAndHight() : IsInLowAndMiddle())
         {
             this.gameObject.SetActive(false);
         }
