@@ -114,8 +114,6 @@ namespace melritec.unity.gameservices
                     }
                     string curLanguage = ((LocalizationManager.Languages)LocalizationManager.CurrentLanguage).ToString();
                     GameSettings.Instance.Player.RequestRegisterNotificationsID(RegisterNotificationsIDRecived, Singleton<GoogleCloudMessageService>.Instance.registrationId, curLanguage);
-                    PlayerPrefs.SetString("notifID", Singleton<GoogleCloudMessageService>.Instance.registrationId);
-                    PlayerPrefs.Save();
                 }
             }
             else
@@ -127,6 +125,11 @@ namespace melritec.unity.gameservices
         private void RegisterNotificationsIDRecived(Sfs2X.Entities.Data.SFSObject data)
         {
             Debug.Log("DeviceID save success: " + data.ContainsKey("success"));
+            if (data.ContainsKey("success"))
+            {
+                PlayerPrefs.SetString("notifID", Singleton<GoogleCloudMessageService>.Instance.registrationId);
+                PlayerPrefs.Save();
+            }
         }
     }
 }
