@@ -45,7 +45,7 @@ namespace melritec.unity.pirates.island
             int index = 0;
             foreach (SFSObject param in data)
             {
-                m_PirateStasUpgradesData[index++] = new playerData.tables.structures.PirateStashUpgradesData(param, index + 1);
+                m_PirateStasUpgradesData[index++] = new playerData.tables.structures.PirateStashUpgradesData(param, index);
             }
         }
 
