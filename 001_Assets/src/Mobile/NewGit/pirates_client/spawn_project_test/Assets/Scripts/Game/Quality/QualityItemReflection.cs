@@ -14,7 +14,7 @@ public class QualityItemReflection : QualityItem
 
     protected override void SetQuality(bool state)
     {
-        if (IsInLowAndMiddle())
+        if (VisibleQualityLevel == QualityLevels.MiddleAndHightQuality ? IsInMiddleAndHight() : IsInLowAndMiddle())
         {
             this.GetComponent<MirrorReflection>().enableMirrorReflection = true;
         }
