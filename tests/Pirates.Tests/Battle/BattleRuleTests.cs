@@ -131,5 +131,16 @@ namespace Pirates.Tests.Battle
             ((InformationWindowOkClose)BattleWindowsManager.Instance.GetWindowOnTop()).ButtonOkHandler.CallMouseUpEvent();
             Assert.NotNull(Game.Sent("RequestLeaveBattle"));
         }
+        [Fact]
+        public void AnObjectWithASegmentOffTheMapIsRemovedWhole()
+        {
+            MissionCreateObjects mission = BattleScene.MyTurn();
+            BattleMapManager map = BattleMapManager.BattleInstance;
+            BattleObject enemy = mission.Battle.GetBattleObject(101);
+            map.RemoveObject(enemy, enemy.MapPosition);
+            map.AddObject(enemy, new Point(0, 0), new Point(-1, 0), new Point(1, 0));
+            map.RemoveObject(enemy, new Point(0, 0));
+            Assert.Equal(ObstacleType.None, map.GetCellObstacleType(new Point(1, 0)));
+        }
     }
 }

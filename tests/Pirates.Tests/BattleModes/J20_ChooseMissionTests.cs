@@ -114,5 +114,17 @@ namespace Pirates.Tests.BattleModes
             Assert.True(EngineLoop.RunUntil(() => EngineLoop.LoadedLevel == "SingleMission_map", 5));
             Assert.Equal(10, GameSettings.Instance.Player.PlayerResources.CrystalMoney);
         }
+
+        [Fact]
+        public void AnErrorAnswerGivesTheWindowBackItsButtons()
+        {
+            SelectMission window = OpenMissions();
+            window.Play.CallMouseUpEvent();
+            Assert.False(window.Close.GetComponent<Collider>().enabled);
+            GameServer.Push("ResponseStartBattle", GameServer.FromJson("{\"Error\": \"BattleNotStarted\"}"));
+            EngineLoop.Step();
+            Assert.True(window.Play.GetComponent<Collider>().enabled);
+            Assert.True(window.Close.GetComponent<Collider>().enabled);
+        }
     }
 }

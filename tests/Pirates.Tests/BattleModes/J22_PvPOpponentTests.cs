@@ -70,5 +70,19 @@ namespace Pirates.Tests.BattleModes
             Assert.Equal(("Level 4", Color.red), (online.ButtonLabel.text, online.ButtonLabel.color));
             Assert.False(online.ActionButton.GetComponent<Collider>().enabled);
         }
+
+        [Fact]
+        public void AnErrorAnswerGivesTheButtonsBackButKeepsTheLevelLock()
+        {
+            OpenPvPTypes(2);
+            SelectPvPType window = SelectPvPType.SelectPvPTypeInstance;
+            window.PVPData.ActionButton.CallMouseUpEvent();
+            Assert.False(window.ButtonClose.GetComponent<Collider>().enabled);
+            GameServer.Push("ResponseStartBattle", GameServer.FromJson("{\"Error\": \"BattleNotStarted\"}"));
+            EngineLoop.Step();
+            Assert.True(window.ButtonClose.GetComponent<Collider>().enabled);
+            Assert.True(window.PVPData.ActionButton.GetComponent<Collider>().enabled);
+            Assert.False(window.OnlinePVPData.ActionButton.GetComponent<Collider>().enabled);
+        }
     }
 }

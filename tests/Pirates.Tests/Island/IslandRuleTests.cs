@@ -81,5 +81,14 @@ namespace Pirates.Tests.Island
             Assert.Null(Game.Sent("RequestUpgradeStructure"));
             Assert.True(IslandScene.Shows("UpgradePortRequest"));
         }
+        [Fact]
+        public void UpgradeTablesNumberTheirLevelsFromOne()
+        {
+            Game.StartGame();
+            Assert.Equal(new[] { 1, 1, 1, 1, 1, 1, 1, 1 }, new[] { Port.GetPiratePorthUpgradeData(1).Level,
+                Builder.GetBuilderHuthUpgradeData(1).Level, HeroHome.GetHeroHomeUpgradeData(1).Level, RumFactory.GetRumFactoryUpgradeData(1).Level,
+                PirateStash.GetPirateStashUpgradeData(1).Level, Laboratory.GetLaboratoryhUpgradeData(1).Level,
+                IslandBigBomb.GetBigBombUpgradeData(1).Level, SmallBomb.GetSmallBombUpgradeData(1).Level });
+        }
     }
 }

@@ -44,5 +44,33 @@ namespace Pirates.Tests.Island
             Assert.Equal(900, player.PlayerResources.Gold);
             Assert.Equal(LocalizationManager.GetText("SailDecalEquiped"), crab.Text.text);
         }
+        [Fact]
+        public void ABoughtSailColourDoesNotLetANewDecalColourGoWithoutConfirmation()
+        {
+            ShipIsland.Start(d =>
+            {
+                var items = new SFSArray();
+                for (int i = 0; i < 8; i++)
+                {
+                    items.AddSFSObject(GameServer.FromJson(string.Format(
+                        "{{\"equipType\": \"sailColor\", \"id\": {0}, \"itemType\": \"{1}\", \"currency\": \"Crystals\", \"price\": 5}}", i + 101, (ShipCustomizer.SailColorTypes)i)));
+                    items.AddSFSObject(GameServer.FromJson(string.Format(
+                        "{{\"equipType\": \"sailDecalColor\", \"id\": {0}, \"itemType\": \"{1}\", \"currency\": \"Crystals\", \"price\": 5}}", i + 201, (ShipCustomizer.DecalColorTypes)i)));
+                }
+                d.PutSFSArray("info_ships_customize", items);
+            });
+            UIShipUpgrade window = ShipIsland.ShipUpgrade();
+            window.CustumizeButton.CallMouseUpEvent();
+            EngineLoop.Run(60);
+            UIShipCustomize customize = window.ShipCustomizerManager;
+            ShipCustomizer.AddBoughtItem(1, 104);
+            Array.Find(customize.SailColorsAnchor.GetComponentsInChildren<UIShipColorItem>(), i => (int)i.SailItemType == 3).GetComponent<UIButtonClick>().CallMouseUpEvent();
+            Array.Find(customize.DecalColorsAnchor.GetComponentsInChildren<UIShipColorItem>(), i => (int)i.DecalItemType == 3).GetComponent<UIButtonClick>().CallMouseUpEvent();
+            Assert.Equal("10", customize.BuyButtonMoneyText.text);
+
+            customize.BuyButton.CallMouseUpEvent();
+            EngineLoop.Run(2);
+            Assert.Null(Game.Sent("RequestCustomizeShip"));
+        }
     }
 }

@@ -129,5 +129,11 @@ namespace Pirates.Tests.Meta
             Assert.Equal(1000, PlayerPrefs.GetInt("show_ad_after"));
             Assert.True(ads.CantShowAd());
         }
+        [Fact]
+        public void AHeroWithExactlyALevelsExperienceHasThatLevel()
+        {
+            Game.StartGame();
+            Assert.Equal(new[] { 1, 2 }, new[] { PlayerTables.GetHeroLevelByExp(99), PlayerTables.GetHeroLevelByExp(PlayerTables.MaxHeroExp) });
+        }
     }
 }
