@@ -230,11 +230,10 @@ namespace melritec.unity.pirates.island
             }
 
             //Requesting guild members onscreen
-            ScoreDataGuild requestedGuild = data;
             GameSettings.Instance.Player.RequestGuildMembers(response =>
             {
                 //Response is applied only to the guild it was requested for
-                if (m_CurGuild == requestedGuild)
+                if (m_CurGuild == data)
                 {
                     GuildMembersReceived(response);
                 }

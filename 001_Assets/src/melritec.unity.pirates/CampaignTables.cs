@@ -80,7 +80,7 @@ namespace melritec.unity.pirates
                     return i;
                 }
             }
-            return (m_HeroInfo.Length > 0 && exp >= m_HeroInfo[m_HeroInfo.Length - 1]) ? m_HeroInfo.Length : -1;
+            return (MaxHeroLevel > 0 && exp >= MaxHeroExp) ? MaxHeroLevel : -1;
         }
     }
 }
