@@ -396,7 +396,7 @@ public class UIShipCustomize : MonoBehaviour
             totalPrice += currency.Price;
         }
 
-        if (currency != null && GetSelectedItemsParams().IDs.All(id => ShipCustomizer.IsItemBought(m_UnitData.id, id)))
+        if (currency != null && IsAllBought(GetSelectedItemsParams()))
         {
             this.BuyButtonRoot.SetActive(true);
             this.BuyButtonCurrency.gameObject.SetActive(false);
@@ -483,6 +483,11 @@ public class UIShipCustomize : MonoBehaviour
         return selectedParams;
     }
 
+    private bool IsAllBought(SelectedItemsParams itemsParams)
+    {
+        return itemsParams.IDs.Count > 0 && itemsParams.IDs.All(id => ShipCustomizer.IsItemBought(m_UnitData.id, id));
+    }
+
     #region buy selected decals    
     private class SelectedItemsParams
     {
@@ -501,11 +506,7 @@ public class UIShipCustomize : MonoBehaviour
     private void BuyButton_OnMouseUpClick(object sender)
     {
         SelectedItemsParams itemsParams = GetSelectedItemsParams();
-        bool needBuyNIstAndCustomize = itemsParams.IDs.Count > 0;
-        for (int i = 0; i < itemsParams.IDs.Count; i++)
-        {
-            needBuyNIstAndCustomize &= ShipCustomizer.IsItemBought(m_UnitData.id, itemsParams.IDs[i]);
-        }
+        bool needBuyNIstAndCustomize = IsAllBought(itemsParams);
         //this time we dont need buy ist, but customize ship
         if (needBuyNIstAndCustomize)
         {

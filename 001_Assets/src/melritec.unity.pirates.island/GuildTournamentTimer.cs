@@ -14,8 +14,6 @@ public class GuildTournamentTimer : MonoBehaviour
     public static GuildTournamentTimer Instance;
     private Timer m_GuildTimer;
     private Timer m_PvPTimer;
-    private Timer.TimeElapsedHandler m_PvPOnStep;
-    private Timer.TimeElapsedHandler m_PvPOnElapsed;
     private long m_GuildTime;
 
     public long GuildLeftTime
@@ -70,10 +68,7 @@ public class GuildTournamentTimer : MonoBehaviour
 
         m_PvPTimer.Init((float)time);
         m_PvPTimer.StartCountdown();
-        m_PvPTimer.OnStep -= m_PvPOnStep;
-        m_PvPTimer.OnTotalTimeElapsed -= m_PvPOnElapsed;
-        m_PvPOnStep = onStep;
-        m_PvPOnElapsed = onElapsed;
+        m_PvPTimer.ResetEvents();
         m_PvPTimer.OnStep += onStep;
         m_PvPTimer.OnTotalTimeElapsed += onElapsed;
     }

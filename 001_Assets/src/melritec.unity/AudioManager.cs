@@ -113,16 +113,7 @@ namespace melritec.unity
 
 		public ObjectPool<AudioSource>.Node Play (AudioClipObj sound)
 		{
-			if (sound == null)
-				return null;
-
-			if (sound.Clip == null && sound.LoadFromResources)
-			{
-				if (sound.ResourceName.Equals (string.Empty))
-					return null;
-				sound.Clip = Resources.Load (string.Format ("Sounds/{0}", sound.ResourceName)) as AudioClip;
-			}
-			if (sound.Clip == null)
+			if (!LoadClip (sound))
 				return null;
 			
 			ObjectPool<AudioSource>.Node item = GetFreeSourceNode ();
@@ -134,16 +125,7 @@ namespace melritec.unity
 
 		public ObjectPool<AudioSource>.Node Play (AudioClipObj sound, float delay)
 		{
-			if (sound == null)
-				return null;
-
-			if (sound.Clip == null && sound.LoadFromResources)
-			{
-				if (sound.ResourceName.Equals (string.Empty))
-					return null;
-				sound.Clip = Resources.Load (string.Format ("Sounds/{0}", sound.ResourceName)) as AudioClip;
-			}
-			if (sound.Clip == null)
+			if (!LoadClip (sound))
 				return null;
 		
 			ObjectPool<AudioSource>.Node item = GetFreeSourceNode ();
@@ -151,6 +133,16 @@ namespace melritec.unity
 			item.Obj.PlayDelayed (delay);
 			StartCoroutine (SetFreeNode (item, delay + sound.Clip.length));
 			return item;
+		}
+
+		static bool LoadClip (AudioClipObj sound)
+		{
+			if (sound == null)
+				return false;
+
+			if (sound.Clip == null && sound.LoadFromResources && !sound.ResourceName.Equals (string.Empty))
+				sound.Clip = Resources.Load (string.Format ("Sounds/{0}", sound.ResourceName)) as AudioClip;
+			return sound.Clip != null;
 		}
 
 		public ObjectPool<AudioSource>.Node PlayRandomSound (AudioClipObj[] sound)

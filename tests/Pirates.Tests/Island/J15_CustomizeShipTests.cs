@@ -12,6 +12,13 @@ namespace Pirates.Tests.Island
 {
     public class J15_CustomizeShipTests
     {
+        // One row of info_ships_customize.
+        static ISFSObject Item(string equipType, int id, object itemType, string currency, int price)
+        {
+            return GameServer.FromJson(string.Format("{{\"equipType\": \"{0}\", \"id\": {1}, \"itemType\": \"{2}\", \"currency\": \"{3}\", \"price\": {4}}}",
+                equipType, id, itemType, currency, price));
+        }
+
         [Fact]
         public void BuyingASailDecalForGoldEquipsItOnTheShip()
         {
@@ -19,8 +26,7 @@ namespace Pirates.Tests.Island
             {
                 var items = new SFSArray();
                 for (int i = 0; i < (int)ShipCustomizer.DecalTypes.Max; i++)
-                    items.AddSFSObject(GameServer.FromJson(string.Format(
-                        "{{\"equipType\": \"sailDecal\", \"id\": {0}, \"itemType\": \"{1}\", \"currency\": \"Gold\", \"price\": 100}}", i + 1, (ShipCustomizer.DecalTypes)i)));
+                    items.AddSFSObject(Item("sailDecal", i + 1, (ShipCustomizer.DecalTypes)i, "Gold", 100));
                 d.PutSFSArray("info_ships_customize", items);
             });
             UIShipUpgrade window = ShipIsland.ShipUpgrade();
@@ -52,10 +58,8 @@ namespace Pirates.Tests.Island
                 var items = new SFSArray();
                 for (int i = 0; i < 8; i++)
                 {
-                    items.AddSFSObject(GameServer.FromJson(string.Format(
-                        "{{\"equipType\": \"sailColor\", \"id\": {0}, \"itemType\": \"{1}\", \"currency\": \"Crystals\", \"price\": 5}}", i + 101, (ShipCustomizer.SailColorTypes)i)));
-                    items.AddSFSObject(GameServer.FromJson(string.Format(
-                        "{{\"equipType\": \"sailDecalColor\", \"id\": {0}, \"itemType\": \"{1}\", \"currency\": \"Crystals\", \"price\": 5}}", i + 201, (ShipCustomizer.DecalColorTypes)i)));
+                    items.AddSFSObject(Item("sailColor", i + 101, (ShipCustomizer.SailColorTypes)i, "Crystals", 5));
+                    items.AddSFSObject(Item("sailDecalColor", i + 201, (ShipCustomizer.DecalColorTypes)i, "Crystals", 5));
                 }
                 d.PutSFSArray("info_ships_customize", items);
             });
