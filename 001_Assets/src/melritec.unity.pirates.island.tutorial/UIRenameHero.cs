@@ -44,9 +44,9 @@ namespace melritec.unity.pirates.island.tutorial
 
         protected override void OkHandler(object sender)
         {
-            OK.ResetEvents();
             if (!InputLabel.text.Equals(string.Empty) && !InputLabel.text.Equals("Default"))
             {
+                OK.ResetEvents();
                 GameSettings.Instance.Player.RequestRenameHero(
                     RenameHeroReceived,
                     InputLabel.text,

@@ -342,10 +342,9 @@ namespace melritec.unity.pirates.island
 
                 LeagueInfoObj.gameObject.SetActive(false);
                 LeagueObj.Init(leaguePlayers, m_PlayerLeague, m_PlayerDivision, data.GetInt("playerPos"));
-
-                LeagueObj.transform.localPosition = new Vector3(LeagueObj.transform.localPosition.x, LeagueObj.transform.localPosition.y, 0);
-                LeagueInfoObj.transform.localPosition = new Vector3(LeagueInfoObj.transform.localPosition.x, LeagueInfoObj.transform.localPosition.y, 0);
             }
+            LeagueObj.transform.localPosition = new Vector3(LeagueObj.transform.localPosition.x, LeagueObj.transform.localPosition.y, 0);
+            LeagueInfoObj.transform.localPosition = new Vector3(LeagueInfoObj.transform.localPosition.x, LeagueInfoObj.transform.localPosition.y, 0);
             if (!m_LoadLeagueOnActive)
                 Show();
         }

@@ -14,7 +14,7 @@ using melritec.unity.analytics;
 
 namespace melritec.unity.pirates.island
 {
-    public class IslandShiledShopItem : IslandShopItem
+    public class IslandShieldShopItem : IslandShopItem
     {
         public UILabel Name;
         public UILabel Cost;

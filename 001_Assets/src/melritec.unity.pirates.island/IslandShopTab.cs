@@ -99,7 +99,7 @@ namespace melritec.unity.pirates.island
                 return;
             }
 
-            IslandShiledShopItem shield = button.GetComponent<IslandShiledShopItem>();
+            IslandShieldShopItem shield = button.GetComponent<IslandShieldShopItem>();
             if (shield != null)
             {
                 shield.OnShieldBuy();

@@ -22,7 +22,7 @@ namespace melritec.unity.pirates.island
 
                 if (shopItem == null) 
                 {
-                    IslandShiledShopItem shieldShopItem = Items[i].GetComponent<IslandShiledShopItem>();
+                    IslandShieldShopItem shieldShopItem = Items[i].GetComponent<IslandShieldShopItem>();
 
                     if (shieldShopItem != null)
                     {

@@ -160,6 +160,7 @@ namespace melritec.unity.pirates.island
                             IslandUIManager.Instance.UpdateUIResourcesWithoutAnimation();
                             break;
                     }
+                    TakeItemInfo.Init(rewardData.RType, rewardData.RewardID, rewardData.Amount);
                 }
 
                 TakeItemInfo.transform.parent.gameObject.SetActive(true);

@@ -141,8 +141,8 @@ namespace melritec.unity.pirates.playerData
             data.PutInt("sailDecalColor", sailDecalColor);
             data.PutUtfString("status", status.ToString());
             data.PutInt("isDefence", isDefence ? 1 : 0);
-            data.PutInt("PtX", MapPosition.X);
-            data.PutInt("PtY", MapPosition.Y);
+            data.PutInt("pointX", MapPosition.X);
+            data.PutInt("pointY", MapPosition.Y);
             return data;
         }
     }

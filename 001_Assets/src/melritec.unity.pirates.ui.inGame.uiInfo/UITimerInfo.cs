@@ -246,6 +246,7 @@ namespace melritec.unity.pirates.ui.inGame.uiInfo
             {
                 m_ShowedConfirmWnd.Hide();
             }              
+            GameSettings.Instance.Player.SetTimeUpHandler(OnTimeUpRecived);
             GameSettings.Instance.Player.RequestTimeUp();
         }
 

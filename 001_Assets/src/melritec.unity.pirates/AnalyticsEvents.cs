@@ -79,6 +79,7 @@ namespace melritec.unity.pirates
             events.Add(AnalyticsEventTypes.TorunamentReward, "get_tournament_reward");
             events.Add(AnalyticsEventTypes.SellItem, "sell_item");
             events.Add(AnalyticsEventTypes.GatherCollection, "gather_collection");
+            events.Add(AnalyticsEventTypes.CollectionBuyItem, "buy_collection_item");
             events.Add(AnalyticsEventTypes.OpenQuestWnd, "open_quest_wnd");
             events.Add(AnalyticsEventTypes.ClaimQuestReward, "claim_quest_reward");
             events.Add(AnalyticsEventTypes.TutorialStartIslandAttack, "Tut_start_IslandAttack");

@@ -133,7 +133,7 @@ namespace melritec.unity.pirates
         private static Color[] m_DecalColorSequentially = new Color[]
         {
             new Color(230,230,230,1),   //decal_white
-            new Color(255,205,10,1),    //decal_purpule
+            new Color(126,42,79,1),     //decal_purpule
             new Color(30,30,30,1),      //decal_black
             new Color(76,163,25,1),     //decal_green
             new Color(21,28,86,1),      //decal_darkBlue

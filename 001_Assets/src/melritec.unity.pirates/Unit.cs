@@ -1408,7 +1408,7 @@ namespace melritec.unity.pirates
         }
         public static Unit Instantiate(melritec.unity.pirates.playerData.UnitData unitData, Vector3 position, Quaternion rotation, Faction fact)
         {
-            Unit unit = null;
+            Unit unit = Instantiate(position, rotation, (UnitClassType)unitData.shipType);
             unit.factionId = fact;
             unit.SetParams(unitData);
             unit.SetAllUpgradeModels(unitData);

@@ -283,8 +283,8 @@ namespace melritec.unity.pirates
 		public void AttachShip() {
 			// store relative position to restore
 			relativePosition = ship.transform.localPosition;
-			ship.transform.parent = devilFishShip.transform;
 			devilFishShip.transform.position = ship.transform.position;
+			ship.transform.parent = devilFishShip.transform;
 		}
 
 		public void DetachShip() {

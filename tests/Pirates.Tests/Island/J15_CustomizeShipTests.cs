@@ -75,6 +75,8 @@ namespace Pirates.Tests.Island
             customize.BuyButton.CallMouseUpEvent();
             EngineLoop.Run(2);
             Assert.Null(Game.Sent("RequestCustomizeShip"));
+            Assert.Equal(Array.Find(customize.SailColorsAnchor.GetComponentsInChildren<UIShipColorItem>(), i => i.SailItemType == ShipCustomizer.SailColorTypes.sail_purpule).Icon.color,
+                Array.Find(customize.DecalColorsAnchor.GetComponentsInChildren<UIShipColorItem>(), i => i.DecalItemType == ShipCustomizer.DecalColorTypes.decal_purpule).Icon.color);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace Pirates.Tests.Meta
 
             shop = OpenShop();
             shop.SelectTabShields();
-            BuyAndConfirm(ShopItem<IslandShiledShopItem>(shop, IslandShopManager.TabTypes.Shields), "RequestBuyShield",
+            BuyAndConfirm(ShopItem<IslandShieldShopItem>(shop, IslandShopManager.TabTypes.Shields), "RequestBuyShield",
                 "{\"crystals\": 88, \"isShield\": true, \"shieldLeftSeconds\": 3600}");
             Assert.Equal((int)CharacterData.ShieldTypes.SmallShield, Game.Sent("RequestBuyShield").GetInt("shieldType"));
             Assert.True(player.PlayerCharacter.IsShield);

@@ -29,6 +29,7 @@ namespace Pirates.Tests.Social
             var score = Assert.IsType<IslandScoreManager>(IslandWindowsManager.Instance.GetWindowOnTop());
             Assert.True(score.IsShowed);
             Assert.Equal(LeagueTypes.Max, score.PlayerLeague);
+            Assert.Equal(0f, score.LeagueObj.transform.localPosition.z); // not in a league: the panels come back from their -500 start depth
 
             score.TabPlayer.CallMouseUpEvent();
             EngineLoop.Run(2);

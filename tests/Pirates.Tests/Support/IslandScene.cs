@@ -195,7 +195,7 @@ namespace Pirates.Tests
             shop.ContentTabs.Add(ShopTab<UIElement_Shop_Tab_HeroItems>(shop, IslandShopManager.TabTypes.HeroItems,
                 ShopItem<IslandHeroItemsShopItem>(i => i.ItemType = InventoryItemType.Spyglass)));
             shop.ContentTabs.Add(ShopTab<UIElement_Shop_Tab_Shields>(shop, IslandShopManager.TabTypes.Shields,
-                ShopItem<IslandShiledShopItem>(i => i.ResourceType = ResourceTypes.Crystals)));
+                ShopItem<IslandShieldShopItem>(i => i.ResourceType = ResourceTypes.Crystals)));
         }
 
         static IslandShopTab ShopTab<T>(IslandShopManager shop, IslandShopManager.TabTypes type, params GameObject[] items) where T : IslandShopTab
